@@ -1,0 +1,18 @@
+namespace AlvoNix.Classes
+{
+    /// <summary>
+    /// Summary description for Global.
+    /// </summary>
+    public class Global
+    {
+        /// <summary>
+        /// Caption of every message box shown by ConnectionForm.
+        /// </summary>
+        public const string MSG_BOX_TITLE = "Rack Tx Manager (MTK952) Service";
+        /// <summary>
+        /// Float literal widened to double; 1,000,000 is exactly representable in both, so the
+        /// value is exact.
+        /// </summary>
+        public const double ONE_MHZ = 1000000F;
+    }
+}

@@ -1,0 +1,888 @@
+namespace QuavoNex.Forms
+{
+	using System;
+	using System.Data;
+	using System.Drawing;
+	using System.Windows.Forms;
+	using System.ComponentModel;
+	using System.Threading;
+
+	using SeldeVo;
+	using SeldeVo.MCR42;
+	using QuavoNex.Classes;
+
+	public partial class MainForm : Form
+	{
+		#region Methods
+
+		/// <summary>
+		/// Switching to the view already shown does nothing, so a reload of the same view must
+		/// first pass through None (see ReadWdfFile) or ResetChMemView.
+		/// </summary>
+		private void SelectChMemView(ChMemView view)
+		{
+			if (_chMemView != view)
+			{
+				switch (view)
+				{
+					case ChMemView.None :
+						_chMem = null;
+
+						ResetChMemView();
+
+						tsbMemViewWdf.Checked = false;
+						mnuChMemViewWdf.Checked = false;
+						tsbMemViewDevice.Checked = false;
+						mnuChMemViewDevice.Checked = false;
+
+						break;
+
+					case ChMemView.Wdf :
+						// The WDF view edits _chMemWdf itself, not a copy, so grid edits change
+						// the loaded file data.
+						_chMem = _chMemWdf;
+
+						tsbMemViewWdf.Checked = true;
+						mnuChMemViewWdf.Checked = true;
+						tsbMemViewDevice.Checked = false;
+						mnuChMemViewDevice.Checked = false;
+
+						EnabledChannelsMemory(true);
+
+						break;
+
+					case ChMemView.Device :
+						_chMem = _device.ChMem;
+
+						tsbMemViewWdf.Checked = false;
+						mnuChMemViewWdf.Checked = false;
+						tsbMemViewDevice.Checked = true;
+						mnuChMemViewDevice.Checked = true;
+
+						break;
+				}
+
+				_chMemView = view;
+
+				// The None view leaves _chMem null, so the table stays as ResetChMemView left it.
+				if (_chMem != null)
+				{
+					LoadChMemTable();
+				}
+			}
+		}
+
+		private void ReadWdfFile()
+		{
+			if (IsActivityEnabled())
+			{
+				// Only one WDF read or write runs at a time; further requests are ignored while
+				// _wdfFileThread is set.
+				if (_wdfFileThread == null)
+				{
+					OpenFileDialog dlg = new OpenFileDialog();
+					dlg.Filter = "WDF file (*.wdf)|*.wdf";
+
+					if (dlg.ShowDialog(this) == DialogResult.OK)
+					{
+						_wdfFile = dlg.FileName;
+
+						// Clearing to None first empties the grid during the read and makes the
+						// later SelectChMemView(Wdf) reload the table even if Wdf was the view
+						// before.
+						SelectChMemView(ChMemView.None);
+
+						BkgActivityStart(Status.ReadingWdf, 100);
+						
+						ThreadStart	+= new EventHandler(MainForm_ThreadStart);
+						ThreadEnd += new EventHandler(MainForm_ThreadEnd);
+
+						_wdfFileThread = new Thread(new ThreadStart(WdfReadThread));
+						_wdfFileThread.Start();
+					}
+				}
+			}
+		}
+
+		private void WriteWdfFile (String fileName)
+		{
+			if (IsActivityEnabled())
+			{
+				if (_wdfFileThread == null)
+				{
+					String file = fileName;
+
+					// A null or empty name asks for a file; cancelling returns before any
+					// background activity starts.
+					if (String.IsNullOrEmpty(fileName))
+					{
+						SaveFileDialog dlg = new SaveFileDialog();
+						dlg.Filter = "WDF file (*.wdf)|*.wdf";
+
+						if (dlg.ShowDialog(this) != DialogResult.OK)
+						{
+							return;
+						}
+
+						file = dlg.FileName;
+					}
+
+					_wdfFile = file;
+
+					BkgActivityStart(Status.WritingWdf, 100);
+
+					ThreadStart	+= new EventHandler(MainForm_ThreadStart);
+					ThreadEnd += new EventHandler(MainForm_ThreadEnd);
+
+					_wdfFileThread = new Thread(new ThreadStart(WdfWriteThread));
+					_wdfFileThread.Start();
+				}
+			}
+		}
+
+		private void MainForm_ThreadStart(Object sender, EventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				// These handlers run on the worker thread, so they are marshalled back to the UI
+				// thread before touching controls.
+				Invoke(new EventHandler(MainForm_ThreadStart), sender, e);
+			}
+			else
+			{
+				Cursor = Cursors.WaitCursor;
+			}
+		}
+
+		private void MainForm_ThreadEnd(Object sender, EventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				Invoke(new EventHandler(MainForm_ThreadEnd), sender, e);
+			}
+			else
+			{
+				// The status is tested before it is reset to Idle below; reordering would stop the
+				// grid from showing a freshly read file.
+				if (_status == Status.ReadingWdf)
+				{
+					SelectChMemView(ChMemView.Wdf);
+				}
+
+				_wdfModified = false;
+
+				mnuFileSaveAs.Enabled = true;
+				mnuFileSave.Enabled = _wdfModified;
+				tsbSave.Enabled = _wdfModified;
+				
+				_wdfFileThread = null;
+
+				_status = Status.Idle;
+
+				Cursor = Cursors.Default;
+
+				// A close requested while a file thread ran is done here, once the thread has
+				// finished.
+				if (_closing)
+				{
+					_closing = false;
+					Close();
+				}
+			}
+		}
+
+		private void WdfReadThread()
+		{
+			b(this, EventArgs.Empty);
+
+			if (_chMemWdf != null)
+			{
+				_chMemWdf = null;
+			}
+
+			// The static Activity event is hooked only for the duration of the read, so progress
+			// goes to this form only while it reads.
+			ChMem.Activity += new ActivityEventHandler(OnMCR42_Activity);
+			
+			try
+			{
+				// 40 groups by 60 channels, the same grid size ResetChMemView clears.
+				_chMemWdf = ChMem.ReadFromWDF (_wdfFile, 40, 60);
+			}
+			catch (System.SystemException e)
+			{
+				MessageBox.Show(this, e.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+
+			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
+
+			c(this, EventArgs.Empty);
+		}
+
+		private void WdfWriteThread()
+		{
+			b(this, EventArgs.Empty);
+
+			ChMem.Activity += new ActivityEventHandler(OnMCR42_Activity);
+			
+			_chMem.SaveToWDF(_wdfFile);
+
+			_wdfModified = false;
+
+			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
+
+			c(this, EventArgs.Empty);
+		}
+
+		private void LoadChMemTable()
+		{
+			dgvChMem.SuspendLayout();
+
+			DataRow row;
+
+			// Rows 0 and 1 hold channel names and expander names; columns 0 to 3 are group name,
+			// description, hidden and locked, so channel ch lives in column 4 + ch. Channels
+			// without a name entry show "-".
+			for (int ch = 0; ch < _chMem.ChNum; ch++)
+			{
+				_dataTable.Rows[0][4 + ch] = "-";
+				_dataTable.Rows[1][4 + ch] = "-";
+
+				dgvChMem.Rows[1].Cells[4 + ch].Style.ForeColor = SystemColors.ControlText;
+			}
+
+			foreach (ChMem.ChNameExp chNameExp in _chMem.ChNamesExp.Values)
+			{
+				row = _dataTable.Rows[0];
+				row[4 + chNameExp.Channel] = chNameExp.Name;
+
+				row = _dataTable.Rows[1];
+				row[4 + chNameExp.Channel] = chNameExp.ExpanderName;
+
+				// Expander 255 is the value CheckNameExp reports as unknown, so it is shown in red
+				// here.
+				if ((int)chNameExp.Expander == 255)
+				{
+					dgvChMem.Rows[1].Cells[4 + chNameExp.Channel].Style.ForeColor = Color.Red;
+				}
+			}
+
+			int gr;
+			ChMem.Group mgr;
+
+			for (gr = 0; gr < _chMem.GrNum; gr++)
+			{
+				mgr = _chMem.Groups[gr];
+
+				// Group rows start at _firstChMemRow, below the name and expander rows.
+				row = _dataTable.Rows[_firstChMemRow + gr];
+				row[0]  = mgr.Name;
+				row[1]  = mgr.Descr;
+				row[2]  = mgr.IsHidden;
+				row[3]  = mgr.IsLocked;
+
+				SetGrMemCellColor(gr);
+
+				for (int ch = 0; ch < mgr.Channels.Length; ch++)
+				{
+					if (mgr.Channels[ch].Freq != 0)
+					{
+						// Frequencies are stored in Hz and shown in MHz with three decimals, e.g.
+						// 823125000 becomes "823.125". Zero means no frequency and shows as an
+						// empty cell.
+						row[4 + ch] = String.Format("{0:F3}", Math.Round((double)mgr.Channels[ch].Freq / 1000000, 3));
+					}
+					else
+					{
+						row[4 + ch] = DBNull.Value;
+					}
+
+					SetChMemCellColor(gr, ch);
+				}
+			}
+
+			dgvChMem.ResumeLayout();
+		}
+
+		private void SetChMemCellColor(int gr, int ch)
+		{
+			if (_chMem != null)
+			{
+				Boolean selected;
+				ChMem.Channel chMemChannel;
+
+				selected = false;
+				chMemChannel = _chMem.Groups[gr].Channels[ch];
+
+				if (_chMemView == ChMemView.Device)
+				{
+					// A cell counts as selected only in the device view, when it is the group and
+					// channel tuned on RX1, or on RX2 if the device has two receivers.
+					selected = (_device.RX[0].Group == gr  && _device.RX[0].Channel == ch);
+
+					if (_device.DeviceConfig.RxNum == 2)
+					{
+						selected |= (_device.RX[1].Group == gr && _device.RX[1].Channel == ch);
+					}
+				}
+
+				// Hidden takes priority over locked and over selection; locked keeps its own
+				// selected colour.
+				if (chMemChannel.IsHidden)
+				{
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = _chHiddenColor;
+				}
+				else if (chMemChannel.IsLocked)
+				{
+					if (selected)
+					{
+						dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = _chSelectedLockedColor;
+					}
+					else
+					{
+						dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = _chLockedColor;
+					}
+				}
+				else
+				{
+					if (selected)
+					{
+						dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = _chSelectColor;
+					}
+					else
+					{
+						dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = _chFreeColor;
+					}
+				}
+			}
+		}
+
+		private void SetGrMemCellColor(int gr)
+		{
+			if (_chMem != null)
+			{
+				ChMem.Group chMemGroup = _chMem.Groups[gr];
+
+				if (chMemGroup.IsHidden)
+				{
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = _chHiddenColor;
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = _chHiddenColor;
+				}
+				else if (chMemGroup.IsLocked)
+				{
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = _chLockedColor;
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = _chLockedColor;
+				}
+				else
+				{
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = _chFreeColor;
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = _chFreeColor;
+				}
+			}
+		}
+
+		private void ResetChMemView()
+		{
+			dgvChMem.SuspendLayout();
+
+			for (int ch = 0; ch < 60; ch++)
+			{
+				_dataTable.Rows[0][4 + ch] = "";
+				_dataTable.Rows[1][4 + ch] = "";
+			}
+
+			DataRow row;
+
+			for (int gr = 0; gr < 40; gr++)
+			{
+				row = _dataTable.Rows[_firstChMemRow + gr];
+				row[1]  = "";
+				row[0]  = "";
+				row[2]  = false;
+				row[3]  = false;
+
+				dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = Color.White;
+				dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = Color.White;
+
+				for (int ch = 0; ch < 60; ch++)
+				{
+					row[4 + ch] = DBNull.Value;
+
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.BackColor = Color.White;
+					dgvChMem.Rows[_firstChMemRow + gr].Cells[4 + ch].Style.ForeColor = SystemColors.ControlText;
+				}
+			}
+
+			dgvChMem.ResumeLayout();
+
+			// Marking the view None lets the next SelectChMemView call reload the table whatever
+			// view was shown before.
+			_chMemView = ChMemView.None;
+		}
+
+		private void CellChanged(int rowIndex, int colIndex)
+		{
+			if (_chMem != null)
+			{
+				// Rows 0 and 1 give a negative group, so the frequency case below only acts for
+				// rows past 1.
+				Int32 gr = rowIndex - _firstChMemRow;
+
+				switch (colIndex)
+				{
+					case 1:
+						_chMem.Groups[gr].Descr = Convert.ToString(dgvChMem.Rows[rowIndex].Cells[colIndex].Value);
+
+						// Descriptions are cut to 32 characters and names to 8 below; the grid
+						// cell keeps what was typed.
+						if (_chMem.Groups[gr].Descr.Length > 32)
+						{
+							_chMem.Groups[gr].Descr = _chMem.Groups[gr].Descr.Substring(0, 32);
+						}
+
+						break;
+
+					case 0:
+						_chMem.Groups[gr].Name = Convert.ToString(dgvChMem.Rows[rowIndex].Cells[colIndex].Value);
+
+						if (_chMem.Groups[gr].Name.Length > 8)
+						{
+							_chMem.Groups[gr].Name = _chMem.Groups[gr].Name.Substring(0, 8);
+						}
+
+						break;
+
+					case 2:
+						_chMem.Groups[gr].IsHidden = Convert.ToBoolean(dgvChMem.Rows[rowIndex].Cells[colIndex].Value);
+						SetGrMemCellColor(gr);
+
+						break;
+
+					case 3:
+						_chMem.Groups[gr].IsLocked = Convert.ToBoolean(dgvChMem.Rows[rowIndex].Cells[colIndex].Value);
+						SetGrMemCellColor(gr);
+
+						break;
+
+					default:
+						if (rowIndex > 1)
+						{
+							ChMem.Channel chMemChannel =  _chMem.Groups[gr].Channels[colIndex - 4];
+
+							// The MHz text goes back to Hz, rounded so that e.g. 823.125 gives
+							// exactly 823125000 rather than a value one short from floating point
+							// error.
+							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value) * 1000000, 0);
+							chMemChannel.Freq = freq;
+						}
+						break;
+				}
+
+				// Only edits in the WDF view mark the file as modified and enable Save; edits in
+				// the device view do not.
+				if (_chMemView == ChMemView.Wdf)
+				{
+					if (_wdfModified == false)
+					{
+						_wdfModified = true;
+						mnuFileSave.Enabled = _wdfModified;
+						tsbSave.Enabled = _wdfModified;
+					}
+				}
+			}
+		}
+
+		private void ReadDeviceChMem()
+		{
+			if (_device != null)
+			{
+				if (_device.BootloaderRunning)
+				{
+					String details = "Device is in bootloader mode.\n";
+					details += "\n";
+					details += "Press Yes to reset device and go to user mode,\n";
+					details += "then enable IR interface from panel.";
+
+					// Yes resets the device and skips the read; No goes on and reads anyway.
+					if (MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+					{
+						this.SendReset(false);
+
+						return;
+					}
+				}
+
+				if (IsActivityEnabled())
+				{
+					// Resetting sets the view to None, so ChMemMgrRdDoneHandler's switch to Device
+					// reloads the table even if Device was already shown.
+					this.ResetChMemView();
+
+					this.BkgActivityStart(Status.ReadingDevChMem, 100);
+
+					IChMemManager iChMemManager = _device as IChMemManager;
+
+					iChMemManager.RdDone += new ActivityDoneEventHandler (this.ChMemMgrRdDoneHandler);
+					iChMemManager.ReadChMem(_isChPrsNamesEnabled);
+				}
+			}
+			else
+			{
+				MessageBox.Show (this, "No device connected!", Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			}
+		}
+
+		private void ChMemMgrRdDoneHandler (Object sender, ActivityDoneEventArgs e)
+		{
+			if (this.InvokeRequired)
+			{
+				this.Invoke (new ActivityDoneEventHandler(this.ChMemMgrRdDoneHandler), sender, e);
+			}
+			else
+			{
+				// The current status tells which request this completion belongs to.
+				switch (_status)
+				{
+					case Status.ReadingDevChMem:
+						_status = Status.Idle;
+						_deviceChMemRead = true;
+						SelectChMemView(ChMemView.Device);
+
+						tmrStatus.Start();
+						EnablePanel(true);
+						mnuFileSaveAs.Enabled = true;
+
+						break;
+
+					case Status.ReadingDevChNameExpMem:
+						_status = Status.Idle;
+
+						try
+						{
+							_device.SaveChNamesFile(_chNamesWrFile);
+							MessageBox.Show (this, "File saved.", Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
+						}
+						catch (System.SystemException xc)
+						{
+							MessageBox.Show (this, xc.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+						}
+
+						tmrStatus.Start();
+
+						EnablePanel(true);
+
+						break;
+				}
+
+				((IChMemManager)_device).RdDone -= new ActivityDoneEventHandler(this.ChMemMgrRdDoneHandler);
+			}
+		}
+
+		private void ChMemMgrWrDoneHandler (Object sender, ActivityDoneEventArgs e)
+		{
+			if (this.InvokeRequired)
+			{
+				this.Invoke (new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler), sender, e);
+			}
+			else
+			{
+				switch (_status)
+				{
+					case Status.WritingDevChMem:
+						_status = Status.Idle;
+						MessageBox.Show (this, "Channels memory writing completed, please turn-off the device.", 
+							Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
+						
+						_deviceChMemRead = true;
+						tmrStatus.Start();
+						EnablePanel(true);
+
+						break;
+
+					case Status.WritingDevChNameExpMem:
+						_status = Status.Idle;
+						tmrStatus.Start();
+						EnablePanel(true);
+
+						break;
+				}
+
+				IChMemManager iChMmeManager = _device as IChMemManager;
+				iChMmeManager.WrDone -= new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+			}
+		}
+
+		private void WriteDeviceChMem()
+		{
+			if (_device != null)
+			{
+				String details;
+
+				if (_device.BootloaderRunning)
+				{
+					details = "Device is in bootloader mode.\n";
+					details += "\n";
+					details += "Press Yes to reset device and go to user mode,\n";
+					details += "then enable IR interface from panel.";
+
+					if (MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+					{
+						this.SendReset(false);
+
+						return;
+					}
+				}
+
+				// Checks run in order: all groups hidden, all channels hidden, each receiver's
+				// tuned channel, frequency limits, then names and expanders. Any failure returns
+				// before WrDone is hooked, so no handler is left attached.
+				if (_chMem.AllGroupsHidden())
+				{
+					details = "All groups are hidden.\n";
+					details += "Please modify channels memory to have at least one group not hidden.";
+
+					MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+				else if (_chMem.AllChannelsHidden())
+				{
+					details = "All channels are hidden.\n";
+					details += "Please modify channels memory to have at least one channel not hidden.";
+
+					MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+				else
+				{
+					int gr;
+					int ch;
+
+					// The channel a receiver is tuned to must stay in a visible group and on a
+					// visible channel.
+					for (int rx = 0; rx < _device.DeviceConfig.RxNum; rx++)
+					{
+						gr = _device.RX[rx].Group;
+						ch = _device.RX[rx].Channel;
+
+						if (_chMem.Groups[gr].IsHidden)
+						{
+							details = String.Format("Selected channel ({0}/{1}) on RX{2} will be on hidden group.\n", gr, ch, (rx + 1));
+							details += "Please modify channels memory or select new channel on receiver";
+						
+							MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+							
+							return;
+						}
+						else if (_chMem.Groups[gr].Channels[ch].IsHidden)
+						{
+							details = String.Format("Selected channel ({0}/{1}) on RX{2} will be on hidden channel.\n", gr, ch, (rx + 1));
+							details += "Please modify channels memory or select new channel on receiver";
+
+							MessageBox.Show (this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+							
+							return;
+						}
+					}
+
+					try
+					{
+						// Limits come from RX1 only and are turned from MHz to Hz, e.g. 470 MHz
+						// gives 470000000.
+						_chMem.Validate(_device.RX[0].RxConfig.MinFreqMHz * 1000000, _device.RX[0].RxConfig.MaxFreqMHz * 1000000, _device.RX[0].RxConfig.PllStepHz);
+					}
+					catch (System.SystemException xc)
+					{
+						details = xc.Message + ".\n\n";
+						details += "Channels memory contains one or more values which can not be written to connected device,\n";
+						details += "because of a violation of operating parameters:\n";
+						details += "    * Min Freq: " + _device.RX[0].RxConfig.MinFreqMHz.ToString() + " MHz;\n";
+						details += "    * Max Freq: " + _device.RX[0].RxConfig.MaxFreqMHz.ToString() + " MHz;\n";
+						// The step is shown in kHz, e.g. 25000 Hz shows as 25.
+						details += "    * Freq Step: " + (_device.RX[0].RxConfig.PllStepHz / 1000).ToString() + " KHz.\n";
+
+						MessageBox.Show(this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return;
+					}
+
+					// Names and expanders are checked only when that feature is on and there is at
+					// least one entry.
+					if (_isChPrsNamesEnabled && (_chMem.ChNamesExp.Count  > 0))
+					{
+						if (!CheckNameExp())
+						{
+							return;
+						}
+					}
+
+					IChMemManager iChMmeManager = _device as IChMemManager;
+
+					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+
+					BkgActivityStart(Status.WritingDevChMem, 100);
+					iChMmeManager.WriteChMem(_chMem, false, _isChPrsNamesEnabled);
+				}
+			}
+		}
+
+		private void WriteDeviceChNameExp()
+		{
+			if (_isChPrsNamesEnabled && (_chMem.ChNamesExp.Count  > 0))
+			{
+				if (CheckNameExp())
+				{
+					IChMemManager iChMmeManager = _device as IChMemManager;
+
+					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+
+					// This uses the WritingDevChMem status, so its completion takes the same
+					// branch as a full memory write.
+					BkgActivityStart(Status.WritingDevChMem, 100);
+					iChMmeManager.WriteChChNamesExp(_chMem.ChNamesExp);
+				}		
+			}
+		}
+
+		private Boolean CheckNameExp()
+		{
+			String details;
+
+			foreach (ChMem.ChNameExp chNameExp in _chMem.ChNamesExp.Values)
+			{
+				if (!_device.IsNrEnabled(chNameExp.Expander))
+				{
+					// An expander the device does not enable is rejected; 255 gets the unknown
+					// expander message instead.
+					if ((int)chNameExp.Expander != 255)
+					{
+						details = String.Format("CH{0:D2} contains not enabled expander on this device: '{1}'.", chNameExp.Channel, chNameExp.ExpanderName);
+						MessageBox.Show(this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+						return false;
+					}
+					else
+					{
+						details = String.Format("CH{0:D2}  contains unknown expander: '{1}'.", chNameExp.Channel, chNameExp.ExpanderName);
+						MessageBox.Show(this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+						return false;
+					}
+				}
+			}
+
+			return true;
+		}
+
+		private void dgvCh_MouseUp(object sender, MouseEventArgs e)
+		{
+			if (_chMem != null)
+			{
+				if (e.Button == MouseButtons.Right)
+				{
+					DataGridView.HitTestInfo i = dgvChMem.HitTest(e.X, e.Y);
+
+					GridContextMenu gridContextMenu = GridContextMenu.None;
+
+					switch (i.Type)
+					{
+						case DataGridViewHitTestType.Cell:
+							// Frequencies
+							if (i.ColumnIndex >= 4)
+							{
+								// The right-clicked cell is added to the current selection before
+								// the menu is chosen.
+								dgvChMem.Rows[i.RowIndex].Cells[i.ColumnIndex].Selected = true;
+								gridContextMenu = GridContextMenu.EditCh;
+
+								// The channel menu needs every selected cell to be a frequency
+								// cell, meaning column 4 or more and row past 1.
+								foreach (DataGridViewCell cell in dgvChMem.SelectedCells)
+								{
+									if (cell.ColumnIndex < 4)
+									{
+										gridContextMenu = GridContextMenu.None;
+
+										break;
+									}
+									else if (cell.RowIndex <= 1)
+									{
+										gridContextMenu = GridContextMenu.None;
+
+										break;
+									}
+								}
+
+								if (gridContextMenu == GridContextMenu.EditCh)
+								{
+									ShowGridContextMenu(gridContextMenu, e.Location);
+								}
+								else
+								{
+									gridContextMenu = GridContextMenu.None;
+
+									// Otherwise the name and expander menu needs either one cell
+									// in rows 0 to 1, or two cells of the same channel column in
+									// those rows.
+									if (dgvChMem.SelectedCells.Count == 1)
+									{
+										if ((dgvChMem.SelectedCells[0].ColumnIndex >= 4) && (dgvChMem.SelectedCells[0].RowIndex <= 1))
+										{
+											gridContextMenu = GridContextMenu.EditNameExp;
+										}
+									}
+									else if (dgvChMem.SelectedCells.Count == 2)
+									{
+										foreach (DataGridViewCell cell in dgvChMem.SelectedCells)
+										{
+											if (cell.ColumnIndex < 4)
+											{
+												return;
+											}
+											else if (cell.RowIndex > 1)
+											{
+												return;
+											}
+										}
+
+										if (dgvChMem.SelectedCells[0].ColumnIndex == dgvChMem.SelectedCells[1].ColumnIndex)
+										{
+											gridContextMenu = GridContextMenu.EditNameExp;
+										}
+									}
+								}
+
+								if (gridContextMenu == GridContextMenu.EditNameExp)
+								{
+									ShowGridContextMenu(gridContextMenu, e.Location);
+								}
+
+							}
+						
+							// Name, Description
+							else
+							{
+								// Group cells get the group menu for one cell, or two cells in the
+								// same group row, below the name rows.
+								if ((dgvChMem.SelectedCells.Count == 1) && (dgvChMem.SelectedCells[0].RowIndex > 1))
+								{
+									ShowGridContextMenu(GridContextMenu.EditGr, e.Location);
+								}
+								else if ((dgvChMem.SelectedCells.Count == 2) && (dgvChMem.SelectedCells[0].RowIndex == dgvChMem.SelectedCells[1].RowIndex)
+									&& dgvChMem.SelectedCells[0].RowIndex > 1)
+								{
+									ShowGridContextMenu(GridContextMenu.EditGr, e.Location);
+								}
+							}
+							break;
+						
+						case DataGridViewHitTestType.RowHeader:
+							// The whole-group menu needs exactly one selected row.
+							if (dgvChMem.SelectedRows.Count == 1)
+							{
+								ShowGridContextMenu(GridContextMenu.EditAllGr, e.Location);
+							}
+							break;
+					}
+				}
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace SeldeVo
+{
+    public class ChMemReadEventArgs : EventArgs
+    {
+        #region Props & Vars
+
+        /// <summary>
+        /// Carries the channel memory produced by a completed read.
+        /// </summary>
+        public ChMem ChMem { get; set; }
+
+        #endregion
+    }
+}

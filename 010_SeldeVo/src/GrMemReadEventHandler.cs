@@ -1,0 +1,7 @@
+namespace SeldeVo
+{
+    /// <summary>
+    /// Signature for handlers that receive a completed group memory read.
+    /// </summary>
+    public delegate void GrMemReadEventHandler(object sender, GrMemReadEventArgs e);
+}
