@@ -86,6 +86,8 @@ namespace Norberio.DevComm
 			APPVER			 = 0x06,
 			BOOTVER     	 = 0x07,
       ECHO            = 0x08, 
+      RESET           = 0x09,
+      MEMORY_RAW_READ = 0x0A,
 
       
       STATUS				 = 0x0D,

@@ -2,6 +2,12 @@ using System;
 
 namespace SeldeVo
 {
+    public enum ActivityResultCode
+    {
+        Success,
+        WrVerifyFailed
+    }
+
 	/// <summary>
 	/// Event used by asychronus background code to return value.
 	/// </summary>
@@ -18,7 +24,19 @@ namespace SeldeVo
 		{
 			_result = result;
 			_message = message;
+			Code = result;
 		}
+
+        /// <summary>
+        /// Derived from Code, so it is true only for Success; any other code, including
+        /// WrVerifyFailed, reads as false.
+        /// </summary>
+        public bool Succes
+        {
+            get { return Code == ActivityResultCode.Success; }
+        }
+
+        public ActivityResultCode Code { get; set; }
 
 		public ActivityResultCode Result
 		{

@@ -34,5 +34,10 @@ namespace SeldeVo
 		{
 			get { return _msg; }
 		}
+
+        /// <summary>
+        /// Free-text description of the current activity step, not a result code.
+        /// </summary>
+        public string State { get; set; }
 	}
 }

@@ -18,7 +18,7 @@ using System.Text;
 
 namespace SeldeVo
 {
-    public class GrMemReadEventArgs : EventArgs
+    public partial class GrMemReadEventArgs : EventArgs
     {
         private int _gr;
 
@@ -36,7 +36,7 @@ namespace SeldeVo
         }
     }
 
-    public class ChMemReadEventArgs : EventArgs
+    public partial class ChMemReadEventArgs : EventArgs
     {
         private int _gr,_ch;
 

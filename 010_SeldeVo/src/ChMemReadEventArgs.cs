@@ -2,7 +2,7 @@ using System;
 
 namespace SeldeVo
 {
-    public class ChMemReadEventArgs : EventArgs
+    public partial class ChMemReadEventArgs : EventArgs
     {
         #region Props & Vars
 

@@ -370,7 +370,7 @@ namespace SeldeVo
           // Command 0x5b with no sub-command is a channel-name response of 11 bytes, with the
           // channel number in byte 1.
           WBMsg.SubCmd subCmd = msg.SubCommand;
-          if (subCmd == WBMsg.SubCmd.None)
+          if (subCmd == WBMsg.SubCmd.CHMEM2_NAME)
           {
             if (msg.PayloadSize == 11)
             {

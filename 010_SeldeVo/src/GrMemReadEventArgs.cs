@@ -2,14 +2,14 @@ using System;
 
 namespace SeldeVo
 {
-    public class GrMemReadEventArgs : EventArgs
+    public partial class GrMemReadEventArgs : EventArgs
     {
         #region Props and Vars
 
         /// <summary>
         /// Carries the group memory produced by a completed read.
         /// </summary>
-        public GrMem GrMem { get; set; }
+        public ChMem.Group GrMem { get; set; }
 
         #endregion
     }

@@ -2,6 +2,11 @@ using System;
 
 namespace SeldeVo
 {
+    /// <summary>
+    /// Ordered by severity, from Info to Error.
+    /// </summary>
+    public enum LogLevel { Info, Warning, Error };
+
 	public class LogMsgEventArgs : EventArgs
 	{
 		private string _msg;

@@ -25,7 +25,7 @@ namespace SeldeVo
 
       if (_commMgr != null)
       {
-        _commMgr.CommProtocol = CommMgr.Protocol.NETv2;
+        _commMgr.CommProtocol = CommMgr.Protocol.NETV2;
         _commMgr.RxMsg        += new WBMsgEventHandler(OnCommMgr_RxMsg);
         _commMgr.TxMsg        += new WBMsgEventHandler(OnCommMgr_TxMsg);
         _commMgr.Timeout      += new WBMsgEventHandler(OnCommMgr_Timeout);
@@ -104,6 +104,6 @@ namespace SeldeVo
         RxByMe(this, new MsgEventArgs(msg));
       }
     }
-    public CommMgr.Protocol Protocol { get { return CommMgr.Protocol.NETv2; } }
+    public CommMgr.Protocol Protocol { get { return CommMgr.Protocol.NETV2; } }
   }
 }

@@ -292,7 +292,7 @@ namespace SeldeVo
                 }
                 break;
 
-              case Hex.Record.Type.ExtendedLinearAddress:
+              case Hex.Record.Type.ExtLinearAd:
                 // The high 16 address bits, taken big-endian from the first two data bytes, apply
                 // to every following data record.
                 _wrMemAdH = (record.Data[0] << 8) + record.Data[1];

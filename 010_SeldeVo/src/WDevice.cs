@@ -307,9 +307,9 @@ namespace SeldeVo
             // Set max size
             switch (transmitter.Protocol)
             {
-                case CommMgr.Protocol.Communication: _rxDevBuffSize = 64; break;
-                case CommMgr.Protocol.Bootloader: _rxDevBuffSize = 64; break;
-                case CommMgr.Protocol.BootloaderNet: _rxDevBuffSize = 64; break; // Buffer Size not checked
+                case CommMgr.Protocol.NETV2: _rxDevBuffSize = 64; break;
+                case CommMgr.Protocol.UPK300: _rxDevBuffSize = 64; break;
+                case CommMgr.Protocol.UPKmini: _rxDevBuffSize = 64; break; // Buffer Size not checked
             }
         }
 
@@ -324,7 +324,7 @@ namespace SeldeVo
 
             switch (rxMsg.Command)
             {
-                case WBMsg.CMD.Open:
+                case WBMsg.CMD.OPEN:
                     if (rxMsg.PayloadSize == 1)
                     {
                         // Set Open flag
@@ -334,18 +334,18 @@ namespace SeldeVo
                             OnDataChanged(rxMsg);
                         }
                     }
-                    else OnError(WBMsg.CMD.Open, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.OPEN, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.Close:
+                case WBMsg.CMD.CLOSE:
                     if (rxMsg.PayloadSize == 0)
                     {
                         // Clear Open flag
                         _opened = false;
                         OnDataChanged(rxMsg);
                     }
-                    else OnError(WBMsg.CMD.Close, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.CLOSE, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.GetId:
+                case WBMsg.CMD.ID:
                     if (rxMsg.PayloadSize == ID.ID_MSG_SIZE)
                     {
                         // Get model + options
@@ -366,9 +366,9 @@ namespace SeldeVo
 
                         OnDataChanged(rxMsg);                        
                     }
-                    else OnError(WBMsg.CMD.GetId, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.ID, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.GetSerialId:
+                case WBMsg.CMD.SERIAL:
                     if (rxMsg.PayloadSize == SERIAL_SIZE)
                     {
                         // Get serial id
@@ -381,9 +381,9 @@ namespace SeldeVo
 
                         OnDataChanged(rxMsg);
                     }
-                    else OnError(WBMsg.CMD.GetSerialId, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.SERIAL, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.GetWho: 
+                case WBMsg.CMD.WHO: 
                     if (rxMsg.PayloadSize == 2)
                     {
                         // Get device info
@@ -413,9 +413,9 @@ namespace SeldeVo
                             }
                         }
                     }
-                    else OnError(WBMsg.CMD.GetWho, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.WHO, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.GetAppVer:
+                case WBMsg.CMD.APPVER:
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Application Version
@@ -423,9 +423,9 @@ namespace SeldeVo
 
                         OnDataChanged(rxMsg);
                     }
-                    else OnError(WBMsg.CMD.GetAppVer, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.APPVER, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.GetBootVer:
+                case WBMsg.CMD.BOOTVER:
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Bootloader Version
@@ -447,13 +447,13 @@ namespace SeldeVo
 
                         OnDataChanged(rxMsg);
                     }
-                    else OnError(WBMsg.CMD.GetBootVer, WBMsg.RespCode.K_ERR_BAD_SIZE);
+                    else OnError(WBMsg.CMD.BOOTVER, WBMsg.RespCode.WRONG_SIZE);
                     break;
-                case WBMsg.CMD.Reset:
+                case WBMsg.CMD.RESET:
                     // NO response expected
                     OnDataChanged(rxMsg);
                     break;                
-                case WBMsg.CMD.ReadError:
+                case WBMsg.CMD.ERRORS:
                     // Each ReadError or ReadEvent reply replaces the whole previous list. An empty
                     // payload leaves the list empty.
                     _errors.Clear();
@@ -463,7 +463,7 @@ namespace SeldeVo
                     }
                     OnDataChanged(rxMsg);
                     break;
-                case WBMsg.CMD.ReadEvent:
+                case WBMsg.CMD.EVENTS:
                     _events.Clear();
                     for (int i = 0; i < rxMsg.PayloadSize; i++)
                     {
@@ -471,15 +471,15 @@ namespace SeldeVo
                     }
                     OnDataChanged(rxMsg);
                     break;
-                case WBMsg.CMD.Micro:
+                case WBMsg.CMD.BOOTLOADER:
                     // The sub command is in payload byte 0. A ReadMicro reply only stores the
                     // processor and raises no DataChanged event.
                     switch (rxMsg.Payload[0])
                     {
-                        case (byte)WBMsg.SubCMD.Ok:                            
+                        case (byte)BL_SUB_CMD.RESET:                            
                             OnDataChanged(rxMsg);                            
                             break;
-                        case (byte)WBMsg.SubCMD.ReadMicro:
+                        case (byte)BL_SUB_CMD.MICRO:
                             // Payload byte 1 is cast to Processor without a range check.
                             _processor = (Processor)rxMsg.Payload[1];
                             break;                        
@@ -529,11 +529,11 @@ namespace SeldeVo
                 byte subCmd = 0xff;
                 switch (msg.Command)
                 {
-                    case WBMsg.CMD.Micro:
-                    case WBMsg.CMD.MemoryRawRead:
-                    case WBMsg.CMD.NrEnumerate:
-                    case WBMsg.CMD.NetCmd:
-                    case WBMsg.CMD.DebugMode:
+                    case WBMsg.CMD.BOOTLOADER:
+                    case WBMsg.CMD.MEMORY_RAW_READ:
+                    case WBMsg.CMD.NRSYSTEM:
+                    case WBMsg.CMD.CH_MEM2:
+                    case WBMsg.CMD.DEBUG:
                         subCmd = msg.Payload[0];
                     break;
                 }
@@ -608,17 +608,17 @@ namespace SeldeVo
                 }
             }
             
-            Send(WBMsg.Create(WBMsg.CMD.Open, _ad, pswB));
+            Send(WBMsg.Create(WBMsg.CMD.OPEN, _ad, pswB));
         }
 
         public void SendCmd_Close()
         {
-            Send(WBMsg.Create(WBMsg.CMD.Close, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.CLOSE, _ad, null));
         }
 
         public void SendCmd_ReadID()
         {
-            Send(WBMsg.Create(WBMsg.CMD.GetId, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.ID, _ad, null));
         }
 
         /// <summary>
@@ -646,43 +646,43 @@ namespace SeldeVo
             buf[1 + 8] = id.HWClass;
             buf[1 + 9] = id.HWRev;
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         public void SendCmd_ReadSerial()
         {
-            Send(WBMsg.Create(WBMsg.CMD.GetSerialId, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.SERIAL, _ad, null));
         }
 
         public void SendCmd_ReadWho()
         {
-            Send(WBMsg.Create(WBMsg.CMD.GetWho, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.WHO, _ad, null));
         }
 
         public void SendCmd_ReadBlMicro()
         {
-            byte[] payload = new byte[1] { (byte)WBMsg.SubCMD.ReadMicro };
-            Send(WBMsg.Create(WBMsg.CMD.Micro, _ad, payload));
+            byte[] payload = new byte[1] { (byte)BL_SUB_CMD.MICRO };
+            Send(WBMsg.Create(WBMsg.CMD.BOOTLOADER, _ad, payload));
         }
 
         public void SendCmd_ReadAppVer()
         {
-            Send(WBMsg.Create(WBMsg.CMD.GetAppVer, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.APPVER, _ad, null));
         }
 
         public void SendCmd_ReadBlVer()
         {
-            Send(WBMsg.Create(WBMsg.CMD.GetBootVer, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.BOOTVER, _ad, null));
         }
 
         public void SendCmd_ReadErrors()
         {
-            Send(WBMsg.Create(WBMsg.CMD.ReadError, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.ERRORS, _ad, null));
         }
 
         public void SendCmd_ReadEventss()
         {
-            Send(WBMsg.Create(WBMsg.CMD.ReadEvent, _ad, null));
+            Send(WBMsg.Create(WBMsg.CMD.EVENTS, _ad, null));
         }
 
         /// <summary>
@@ -728,7 +728,7 @@ namespace SeldeVo
         public void SendCmd_ReadMemory(int ad, int size)
         {
             byte[] payload = new byte[6];
-            payload[0] = (byte)WBMsg.SubCMD.ReadMemory;
+            payload[0] = (byte)BL_SUB_CMD.READ;
 
             byte[] adBytes = BitConverter.GetBytes(ad);
             if (_endianess == Endianess.Big)
@@ -743,7 +743,7 @@ namespace SeldeVo
 
             payload[5] = (byte)size;
             
-            Send(WBMsg.Create(WBMsg.CMD.Micro, _ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.BOOTLOADER, _ad, payload));
         }
 
         public void EraseMemory(MemID memId, int ad, int size)
@@ -768,7 +768,7 @@ namespace SeldeVo
         public void SendCmd_EraseMemory(int ad, int size)
         {
             byte[] payload = new byte[9];
-            payload[0] = (byte)WBMsg.SubCMD.EraseMemory;
+            payload[0] = (byte)BL_SUB_CMD.ERASE;
 
             byte[] adBytes = BitConverter.GetBytes(ad);
             if (_endianess == Endianess.Big)
@@ -790,7 +790,7 @@ namespace SeldeVo
             payload[7] = adBytes[2];
             payload[8] = adBytes[3];
 
-            Send(WBMsg.Create(WBMsg.CMD.Micro, _ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.BOOTLOADER, _ad, payload));
         }
 
         /// <summary>
@@ -800,7 +800,7 @@ namespace SeldeVo
         public void SendCmd_WriteMemory(int ad, byte[] buffer)
         {
             byte[] payload = new byte[6 + buffer.Length];
-            payload[0] = (byte)WBMsg.SubCMD.WriteMemory;
+            payload[0] = (byte)BL_SUB_CMD.WRITE;
 
             byte[] adBytes = BitConverter.GetBytes(ad);            
             if (_endianess == Endianess.Big)
@@ -819,18 +819,18 @@ namespace SeldeVo
                 payload[6 + i] = buffer[i];
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.Micro, _ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.BOOTLOADER, _ad, payload));
         }
 
         public void SendCmd_Reset(bool startBootloader)
         {
             byte[] payload = new byte[2];
-            payload[0] = (byte)WBMsg.SubCMD.Reset;
+            payload[0] = (byte)BL_SUB_CMD.RESET;
             // 0x01 asks the device to restart into the bootloader, and 0x00 asks for a normal
             // restart.
             payload[1] = startBootloader ? (byte)0x01 : (byte)0x00;
 
-            Send(WBMsg.Create(WBMsg.CMD.Micro, _ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.BOOTLOADER, _ad, payload));
         }
 
         public void SendCmd_ReadGrHeader(byte ad, int gr)
@@ -838,7 +838,7 @@ namespace SeldeVo
             byte[] payload = new byte[1];
             payload[0] = (byte)gr;
 
-            Send(WBMsg.Create(WBMsg.CMD.GroupMemoryRead, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.MEMGROUP, ad, payload));
         }
 
         /// <summary>
@@ -886,7 +886,7 @@ namespace SeldeVo
                 }
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.GroupMemoryRead, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.MEMGROUP, ad, payload));
         }
 
         public void WriteGrHeader(byte ad, int gr, bool locked, bool hidden, string name)
@@ -900,7 +900,7 @@ namespace SeldeVo
             payload[0] = (byte)gr;
             payload[1] = (byte)ch;
 
-            Send(WBMsg.Create(WBMsg.CMD.ChannelMemoryRead, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, ad, payload));
         }
 
         /// <summary>
@@ -932,7 +932,7 @@ namespace SeldeVo
                 payload[3] = (byte)((tmp >> 16) & 0xFF);
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.ChannelMemoryRead, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, ad, payload));
         }
 
         public void SendCmd_ReadChName(byte ad, int ch)
@@ -941,7 +941,7 @@ namespace SeldeVo
             payload[0] = 0x00;
             payload[1] = (byte)ch;
 
-            Send(WBMsg.Create(WBMsg.CMD.NetCmd, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.CH_MEM2, ad, payload));
         }
 
         /// <summary>
@@ -973,7 +973,7 @@ namespace SeldeVo
 
             payload[10] = (byte)nr;
 
-            Send(WBMsg.Create(WBMsg.CMD.NetCmd, ad, payload));
+            Send(WBMsg.Create(WBMsg.CMD.CH_MEM2, ad, payload));
         }
 
         /// <summary>
@@ -996,7 +996,7 @@ namespace SeldeVo
                 buf[1 + i] = 0x20;    // Empty space
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         public void SendCmd_ReadDebugSerial()
@@ -1004,7 +1004,7 @@ namespace SeldeVo
             byte[] buf = new byte[1];
             buf[0] = 0x01;
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         public void SendCmd_ReadRfMemPll()
@@ -1012,7 +1012,7 @@ namespace SeldeVo
             byte[] buf = new byte[1];
             buf[0] = 0x03;
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         public void SendCmd_ReadHwPorts(byte port, byte mask)
@@ -1022,7 +1022,7 @@ namespace SeldeVo
             buf[1] = port;
             buf[2] = mask;
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         public void SendCmd_WriteHwPorts(byte port, byte mask, byte value )
@@ -1033,7 +1033,7 @@ namespace SeldeVo
             buf[2] = mask;
             buf[3] = value;
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
 
         /// <summary>
@@ -1080,7 +1080,7 @@ namespace SeldeVo
             buf[9] = tmp[0];
             buf[10] = tmp[1];
 
-            Send(WBMsg.Create(WBMsg.CMD.DebugMode, _ad, buf));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, buf));
         }
         #endregion
         
@@ -1234,10 +1234,10 @@ namespace SeldeVo
             switch (protocol)
             {
                                 
-                case CommMgr.Protocol.Communication:
-                case CommMgr.Protocol.BootloaderNet:
+                case CommMgr.Protocol.NETV2:
+                case CommMgr.Protocol.UPKmini:
                     packetSize = 8;	// calculate header and crc size
-                    if (protocol == CommMgr.Protocol.BootloaderNet) packetSize += 7;
+                    if (protocol == CommMgr.Protocol.UPKmini) packetSize += 7;
                     packetSize += 6;	// command, size and crc bytes
                     for (int i = 0; i < data.Length; i++)
                     {
@@ -1253,7 +1253,7 @@ namespace SeldeVo
                         }
                         
                         // Extra escapes here 
-                        if (protocol == CommMgr.Protocol.BootloaderNet)
+                        if (protocol == CommMgr.Protocol.UPKmini)
                         {
                             if (data[i] == 0xFF) packetSize += 1;
                         }
@@ -1261,7 +1261,7 @@ namespace SeldeVo
                         packetSize += 1;
                     }
                 break;
-                case CommMgr.Protocol.Bootloader:
+                case CommMgr.Protocol.UPK300:
                     packetSize = 7;	// calculate header and crc size
                     packetSize += 6;	// command, size and crc bytes
                     for (int i = 0; i < data.Length; i++)
