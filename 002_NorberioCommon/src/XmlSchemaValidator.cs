@@ -20,14 +20,15 @@ namespace Norberio.Common
             _errors = "";
             _validationResult = true;
 
-            XmlTextReader xmlReader = new XmlTextReader(infile);
-            // With no resolver, external entities and DTDs the file refers to are not fetched.
-            xmlReader.XmlResolver = null;
-            XmlValidatingReader reader = new XmlValidatingReader(xmlReader);
-            reader.XmlResolver = null;
-            reader.Schemas.Add(xmlSchema);
+            // With no resolver, external entities and DTDs the file refers to are not fetched; the
+            // schema comes from the settings, which an XmlValidatingReader without a resolver ignores.
+            XmlReaderSettings settings = new XmlReaderSettings();
+            settings.XmlResolver = null;
+            settings.ValidationType = ValidationType.Schema;
+            settings.Schemas.Add(xmlSchema);
 
-            reader.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
+            settings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
+            XmlReader reader = XmlReader.Create(infile, settings);
 
             try
             {
