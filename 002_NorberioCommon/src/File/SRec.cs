@@ -137,7 +137,7 @@ namespace Norberio.Common.File
                     {
                         int pos = 1;
                         string hex = line.Substring(pos, 1);
-                        // A digit with no enum member (such as 4 or 6) converts without error but
+                        // A type with no case below (such as S4 or S6) converts without error but
                         // matches no case, leaving dataLen 0.
                         record._type = (Record.Type)Convert.ToByte(hex, 16);
                         pos++;
