@@ -156,6 +156,39 @@ namespace Norberio.DevComm
 			SAVE_PARAM   	   = 0x59,
 			EV_MEM           = 0x5A, 
 			CH_MEM2   	   	 = 0x5B,
+			UPGRADE_UPLOAD = 0x60,
+			UPGRADE_DOWNLOAD = 0x61,
+			ERROR = 0x62,
+			MEM_WRITE = 0x63,
+			BAND = 0x64,
+			CMD_ACT_OR_BYME = 0x65,
+			CMD_VERSION = 0x66,
+			CMD_ADVANCED_OP = 0x67,
+			CMD_CUSTOM_SETTINGS = 0x68,
+			CMD_INVALID = 0x69,
+			VERSIONS = 0x80,
+			ADDR = 0x81,
+			SCANNER = 0x82,
+			LOCKKEY = 0x83,
+			SIGNAL_QUALITY = 0x84,
+			PILOT = 0x85,
+			PRODCODE = 0x86,
+			HEADER_GAIN = 0x87,
+			SIGNAL_CLIP = 0x88,
+			RD_CH_NAME_EXP_TABLE = 0x89,
+			WR_CH_NAME_EXP_TABLE = 0x8A,
+			WRITE_MEM = 0x8B,
+			NET_SAVE_CHANNEL_CFG = 0x8C,
+			NET_SET_ib_audio_out_sensitivity = 0x8D,
+			NET_SET_RF_POWER = 0x8E,
+			NET_SET_RF_ENABLE = 0x8F,
+			NET_SET_ib_audio_mute = 0x90,
+			NET_SET_RF_CHANNEL = 0x91,
+			NET_SET_AUDIO_COMP_LEVEL = 0x92,
+			NET_SET_AUDIO_COMP_ENABLE = 0x93,
+			NET_SET_RF_IF_FILTER = 0x94,
+			NET_SET_RF_FREQ = 0x95,
+			NET_SET_AS2_CHANNEL = 0x96,
 			INTERDATA    	   = 0xFC,
 			DEBUG					   = 0xFD,
     };
@@ -474,6 +507,13 @@ namespace Norberio.DevComm
 
       return new WBMsg(header, cmd, payload);
     }
+
+    /// <summary>
+    /// Shorter forms of Create: the destination defaults to address 0 and the payload to none.
+    /// </summary>
+    public static WBMsg Create(CMD cmd) { return Create(cmd, 0, null); }
+    public static WBMsg Create(CMD cmd, byte dest) { return Create(cmd, dest, null); }
+    public static WBMsg Create(CMD cmd, byte[] data) { return Create(cmd, 0, data); }
     
     /// <summary>
     /// Rejects streams shorter than the 7-byte minimum or shorter than the header's stated payload

@@ -90,7 +90,7 @@ namespace SeldeVo.MPR30Eng
                     {
                     case WBMsg.CMD.NET_SAVE_CHANNEL_CFG:
                     case WBMsg.CMD.NET_SET_ib_audio_out_sensitivity:
-                    case WBMsg.CMD.NET_ECHO:
+                    case WBMsg.CMD.ECHO:
                     case WBMsg.CMD.NET_SET_RF_POWER:
                     case WBMsg.CMD.NET_SET_RF_ENABLE:
                     case WBMsg.CMD.NET_SET_ib_audio_mute:
@@ -101,7 +101,7 @@ namespace SeldeVo.MPR30Eng
                         base.RxMsg(sender, e);
                         break;
 
-                    case WBMsg.CMD.NET_GET_VERSION:
+                    case WBMsg.CMD.VERSIONS:
                         if (msg.PayloadSize == 16)
                         {
                             _verProd = new Version(msg.Payload[2], msg.Payload[1], msg.Payload[0]);
@@ -114,7 +114,7 @@ namespace SeldeVo.MPR30Eng
 
                         break;
 
-                    case WBMsg.CMD.NET_FW_UPGRADE:
+                    case WBMsg.CMD.BOOTLOADER:
                         // Sub-codes 0x02 to 0x04 go to the upgrader only while an upgrade is
                         // running. Otherwise, and for every other sub-code, they take the generic
                         // handling in the base class.
@@ -142,15 +142,15 @@ namespace SeldeVo.MPR30Eng
 
                     // Channel memory write and read frames are handed to the manager, which tracks
                     // the frame sequence itself.
-                    case WBMsg.CMD.NET_WRITE_CH_MEM_FRAME:
+                    case WBMsg.CMD.MEMGROUP:
                         this._chMemWrManager.RxMsg(msg);
                         break;
 
-                    case WBMsg.CMD.NET_READ_CH_MEM_FRAME:
+                    case WBMsg.CMD.MEMCHANNEL:
                         this._chMemWrManager.RxMsg(msg);
                         break;
 
-                    case WBMsg.CMD.NET_DEV_DEBUG:
+                    case WBMsg.CMD.DEBUG:
                         if (msg.PayloadSize > 0)
                         {
                             switch (msg.Payload[0])
@@ -197,7 +197,7 @@ namespace SeldeVo.MPR30Eng
                                 }
                                 else
                                 {
-                                    base.OnError(WBMsg.CMD.NET_DEV_DEBUG, 0x23, WBMsg.RespCode.DATA_INVALID);
+                                    base.OnError(WBMsg.CMD.DEBUG, 0x23, WBMsg.RespCode.WRONG_SIZE);
                                 }
 
                                 break;
@@ -217,14 +217,14 @@ namespace SeldeVo.MPR30Eng
                     {
                     case WBMsg.CMD.NET_SET_RF_FREQ:
                     case WBMsg.CMD.NET_SET_AS2_CHANNEL:
-                    case WBMsg.CMD.NET_DEV_DEBUG:
+                    case WBMsg.CMD.DEBUG:
                         // These errors carry a sub-type in the first payload byte, which is passed
                         // on so the caller can tell which operation failed. This assumes an error
                         // reply still has at least one payload byte.
                         base.OnError(msg.Command, msg.Payload[0], msg.ResponseCode);
                         break;
 
-                    case WBMsg.CMD.NET_WRITE_CH_MEM_FRAME:
+                    case WBMsg.CMD.MEMGROUP:
                         // Write-frame errors are left to the channel memory manager and raise no
                         // device error here.
                         break;
@@ -258,7 +258,7 @@ namespace SeldeVo.MPR30Eng
             payload[1] = bvals[0];
             payload[2] = bvals[1];
 
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, _ad, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, payload));
         }
 
         public void SendCmd_SwitchToDspDebugProtocol()
@@ -268,7 +268,7 @@ namespace SeldeVo.MPR30Eng
             payload[0] = 0x14; // debug command type
 
             // Unlike the other debug commands, this is always sent to address 0 instead of _ad.
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, 0x00, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, 0x00, payload));
         }
         
         public void SendCmd_WriteNrBitMask(byte[] mask)
@@ -291,7 +291,7 @@ namespace SeldeVo.MPR30Eng
                 payload[1 + i] = mask[i];
             }
 
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, _ad, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, payload));
         }
 
         public void SendCmd_ReadAntennaSuggestionData()
@@ -300,7 +300,7 @@ namespace SeldeVo.MPR30Eng
 
             payload[0] = 0x23; // debug command type
 
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, _ad, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, payload));
         }
 
         public void SendCmd_WriteAntennaSuggestionData(int freq1MHz, int freq2MHz, string str1, string str2, string str3)
@@ -329,7 +329,7 @@ namespace SeldeVo.MPR30Eng
             payload[12] = (byte)str3[1];
             payload[13] = (byte)str3[2];
 
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, _ad, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, payload));
         }
 
         public void SendCmd_ResetE2Error()
@@ -338,7 +338,7 @@ namespace SeldeVo.MPR30Eng
 
             payload[0] = 0x24; // debug command type
 
-            this.Send(WBMsg.Create(WBMsg.CMD.NET_DEV_DEBUG, _ad, payload));
+            this.Send(WBMsg.Create(WBMsg.CMD.DEBUG, _ad, payload));
 
         }
 

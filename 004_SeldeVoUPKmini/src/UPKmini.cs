@@ -140,9 +140,9 @@ namespace SeldeVo.UPKmini
         /// </summary>
         public UPKmini(ITransmitterDevice transmitter)
             : base(transmitter, 0,
-            new DeviceMemory(0x1900, 0x80, WDevice.MemType.PERM, 0x80, true),
-            new DeviceMemory(0x4400, 0x7000, WDevice.MemType.PERM, 0x200, true),
-            new DeviceMemory(0x10000, 0x14400, WDevice.MemType.PERM, 0x200, true))
+            new DeviceMemory(0x1900, 0x80, WDevice.MemType.IntFlash, 0x80, true),
+            new DeviceMemory(0x4400, 0x7000, WDevice.MemType.IntFlash, 0x200, true),
+            new DeviceMemory(0x10000, 0x14400, WDevice.MemType.IntFlash, 0x200, true))
         {
             if (_transmitter != null)
             {
@@ -178,31 +178,31 @@ namespace SeldeVo.UPKmini
                 // Forwarded messages (sub-command 6) are handled before the response code is
                 // checked, so a CRC error on them still reaches OnRxByMe's resend logic instead of
                 // being reported through OnError.
-                if ((msg.Command == WBMsg.CMD.CMD_ACT_OR_BYME) && (msg.SubCommand == WBMsg.SubCmd.SUB6))
+                if ((msg.Command == WBMsg.CMD.CMD_ACT_OR_BYME) && (msg.SubCommand == WBMsg.SubCmd.NET_RAW))
                 {
                     OnRxMsg(e);
                     OnRxByMe(e.Message);
                     return;
                 }
-                if (msg.ResponseCode == WBMsg.RespCode.NO_ERROR)
+                if (msg.ResponseCode == WBMsg.RespCode.OK)
                 {
                     switch (msg.Command)
                     {
-                        case WBMsg.CMD.CMD_READ:        // 0
-                        case WBMsg.CMD.CMD_WRITE:       // 1
-                        case WBMsg.CMD.CMD_CONFIG_RD:   // 2
-                        case WBMsg.CMD.CMD_CONFIG_WR:   // 3
-                        case WBMsg.CMD.CMD_PERMIT_WR:   // 4
-                        case WBMsg.CMD.CMD_LOCK_RD:     // 5
-                        case WBMsg.CMD.CMD_PING:        // 7
-                        case WBMsg.CMD.CMD_FACTORY_OP:  // 8
-                        case WBMsg.CMD.CMD_AES_SK:      // 14
-                        case WBMsg.CMD.CMD_ENCRYPT:     // 15
+                        case WBMsg.CMD.OPEN:            // 0 READ
+                        case WBMsg.CMD.CLOSE:           // 1 WRITE
+                        case WBMsg.CMD.ID:              // 2 CONFIG_RD
+                        case WBMsg.CMD.SERIAL:          // 3 CONFIG_WR
+                        case WBMsg.CMD.WHO:             // 4 PERMIT_WR
+                        case WBMsg.CMD.PASSWD:          // 5 LOCK_RD
+                        case WBMsg.CMD.BOOTVER:         // 7 PING
+                        case WBMsg.CMD.ECHO:            // 8 FACTORY_OP
+                        case WBMsg.CMD.EVENTS:          // 14 AES_SK
+                        case WBMsg.CMD.ERRORS:          // 15 ENCRYPT
                             base.RxMsg(sender, e);
                             break;
 
                         case WBMsg.CMD.CMD_ACT_OR_BYME:
-                            if (msg.SubCommand == WBMsg.SubCmd.SUB5)
+                            if (msg.SubCommand == WBMsg.SubCmd.NET_TIMEOUT)
                                 _irTimeout = BitConverter.ToUInt16(msg.Payload, 1);
                             break;
 
@@ -222,7 +222,7 @@ namespace SeldeVo.UPKmini
                             }
                             break;
 
-                        case WBMsg.CMD.CMD_FWURXD:
+                        case WBMsg.CMD.BOOTLOADER:
                             switch (msg.Payload[0x00])
                             {
                                 case 0x02:  // FW UPGRADE REQUEST FW DATA
@@ -300,7 +300,7 @@ namespace SeldeVo.UPKmini
             // The value goes out as two bytes after sub-command 5. They are reversed when the
             // device is little-endian, so the order sent depends on _endianess and not on the host
             // alone.
-            if (_endianess == Endianess.LITTLE_ENDIAN)
+            if (_endianess == Endianess.Little)
                 Array.Reverse(temp);
 
             p[0x00] = 0x05;
@@ -350,7 +350,7 @@ namespace SeldeVo.UPKmini
                 WBMsg msgIn = msg as WBMsg;
                 // On a CRC error the last message is resent here. Timeout is raised only when the
                 // resend cannot be made, so subscribers never see the retry.
-                if ((WBMsg.RespCode)msgIn.ResponseCode == WBMsg.RespCode.CRC_ERROR)
+                if ((WBMsg.RespCode)msgIn.ResponseCode == WBMsg.RespCode.INVALID_CRC)
                 {
                     if (!ResendLastMsg())
                         OnTimeout();    // In this way we avoid the handling of retries in the high level, the high level is more suitable for exceptions
@@ -427,7 +427,7 @@ namespace SeldeVo.UPKmini
 
         public CommMgr.Protocol Protocol
         {
-            get { return CommMgr.Protocol.UMHF; }
+            get { return CommMgr.Protocol.UPKmini; }
         }
         #endregion
     }

@@ -149,7 +149,7 @@ namespace SeldeVo.MCR42
 
             /// <summary>
             /// Needs at least 4 bytes: receiver count, group count, channel count and base type.
-            /// The READ_CONFIG handler checks PayloadSize before calling this.
+            /// The CONFIG handler checks PayloadSize before calling this.
             /// </summary>
             public void SetFromPayload(byte[] data)
             {
@@ -246,12 +246,12 @@ namespace SeldeVo.MCR42
             : base(transmitter, 0x00, 
                 new DeviceMemory[]
                     { 
-                        new DeviceMemory(0x00001900, 128, MemType.FLASH, 128, true ), // EEPROM
-                        new DeviceMemory(0x00005c00, 0x00007400, MemType.FLASH, 512, true ), // FLASH_IDS
-                        new DeviceMemory(0x00010000, 0x00035c00, MemType.FLASH, 512, true ), // FLASH_GEN_CH_MEM
-                        new DeviceMemory(MB_EXT_MEM_VAD, 0x01004000, MemType.EXT_FLASH, 64, false ), // EXT_MEM_MB
-                        new DeviceMemory(RX1_EXT_MEM_VAD, 0x02000100, MemType.EXT_FLASH, 8, false ), // EXT_MEM_RX1
-                        new DeviceMemory(RX2_EXT_MEM_VAD, 0x03000100, MemType.EXT_FLASH, 8, false ) // EXT_MEM_RX2
+                        new DeviceMemory(0x00001900, 128, MemType.IntFlash, 128, true ), // EEPROM
+                        new DeviceMemory(0x00005c00, 0x00007400, MemType.IntFlash, 512, true ), // FLASH_IDS
+                        new DeviceMemory(0x00010000, 0x00035c00, MemType.IntFlash, 512, true ), // FLASH_GEN_CH_MEM
+                        new DeviceMemory(MB_EXT_MEM_VAD, 0x01004000, MemType.ExtFlash, 64, false ), // EXT_MEM_MB
+                        new DeviceMemory(RX1_EXT_MEM_VAD, 0x02000100, MemType.ExtFlash, 8, false ), // EXT_MEM_RX1
+                        new DeviceMemory(RX2_EXT_MEM_VAD, 0x03000100, MemType.ExtFlash, 8, false ) // EXT_MEM_RX2
                     })
         {
             _rx = new MCR42Rx[2];
@@ -389,7 +389,7 @@ namespace SeldeVo.MCR42
         }
 
         /// <summary>
-        /// Queues all per-receiver reads. The READ_CONFIG response triggers this for each receiver
+        /// Queues all per-receiver reads. The CONFIG response triggers this for each receiver
         /// during a browse, and a preset LOAD response triggers it again afterwards.
         /// </summary>
         public void BrowseReceiver(RxAd ad)
@@ -636,7 +636,7 @@ namespace SeldeVo.MCR42
 
             base.OnActivity(0, 1, "Writing channels memory...");
 
-            // The counters are reset before sending. Each error reply to READ_WRITE_CH increments
+            // The counters are reset before sending. Each error reply to MEMCHANNEL increments
             // _nRecRespCount, and CheckForActivityCompleted ends the write when the two counts are
             // equal.
             _chMemWriting = true;
@@ -670,65 +670,65 @@ namespace SeldeVo.MCR42
         // Lettura configurazione base
         public void SendCmd_ReadConfig()
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_CONFIG));
+            Send(WBMsg.Create(WBMsg.CMD.CONFIG));
         }
 
         public void SendCmd_ReadRxPower()
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_RX_POWER));
+            Send(WBMsg.Create(WBMsg.CMD.RXPWR));
         }
 
         public void SendCmd_WriteRxPower(RxPowerMode sel)
         {
             Byte[] data = new Byte[1] { (Byte)sel };
-            Send(WBMsg.Create(WBMsg.CMD.READ_RX_POWER, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.RXPWR, data: data));
         }
 
         public void SendCmd_ReadDisplay()
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_DISPLAY));
+            Send(WBMsg.Create(WBMsg.CMD.DISPLAY));
         }
 
         public void SendCmd_WriteDisplay(Byte contrast, Byte timeout)
         {
             Byte[] data = new Byte[2] { contrast, timeout };
-            Send(WBMsg.Create(WBMsg.CMD.READ_DISPLAY, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DISPLAY, data: data));
         }
 
         public void SendCmd_ReadHpConfig()
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_HEADPHONE));
+            Send(WBMsg.Create(WBMsg.CMD.HPCONFIG));
         }
 
         public void SendCmd_WriteHpConfig(int vol, HpRxSel rxSel, HpSigSel sigSel)
         {
             Byte[] data = new Byte[3] { (Byte)vol, (Byte)rxSel, (Byte)sigSel };
-            Send(WBMsg.Create(WBMsg.CMD.READ_HEADPHONE, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.HPCONFIG, data: data));
         }
 
         public void SendCmd_ReadLineMode()
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_LINE_MODE));
+            Send(WBMsg.Create(WBMsg.CMD.LINE_MODE));
         }
 
         public void SendCmd_WriteLineMode(bool analog)
         {
             Byte[] data = new Byte[1] { Convert.ToByte(analog) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_LINE_MODE, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.LINE_MODE, data: data));
         }
 
         // Importa l'elenco dei nr abilitati
         public void SendCmd_ReadNrEnum()
         {
             Byte[] data = new Byte[1] { 0 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_NR, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.NRSYSTEM, data: data));
         }
 
         // Importa le informazioni del gruppo
         public void SendCmd_ReadGrHeader(int gr)
         {
             Byte[] data = new Byte[1] { ((Byte)gr) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_GR_HEADER, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.MEMGROUP, data: data));
         }
 
         // Scrive informazioni nome ,descrizione e stato locked e hidden di un gruppo
@@ -778,7 +778,7 @@ namespace SeldeVo.MCR42
                 }
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_GR_HEADER, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.MEMGROUP, data: data));
         }
 
         // Vecchia gestione scrittura lock e hidden, utilizzata in main form
@@ -791,7 +791,7 @@ namespace SeldeVo.MCR42
         public void SendCmd_ReadCh(int gr, int ch)
         {
             Byte[] data = new Byte[2] { (Byte)gr, (Byte)ch };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CH, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, data: data));
         }
 
         // Scrive informazioni su un canale
@@ -814,7 +814,7 @@ namespace SeldeVo.MCR42
             data[4] = (Byte)((int)(y >> 8) & 0xff);
             data[5] = (Byte)((int)(y >> 16) & 0xff);
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CH, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, data: data));
         }
 
         public void SendCmd_ReadChName(int ch)
@@ -862,7 +862,7 @@ namespace SeldeVo.MCR42
             data[9] = (Byte)(timeout & 0xff);
             data[10] = (Byte)((timeout >> 8) & 0xff);
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SCAN, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.SCAN, (Byte)ad, data));
         }
 
         public void SendCmd_StopRemoteScan(RxAd ad)
@@ -870,7 +870,7 @@ namespace SeldeVo.MCR42
             // The stop request uses the same 11-byte length as the start request, with every byte
             // left at zero.
             Byte[] data = new Byte[11];
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SCAN, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.SCAN, (Byte)ad, data));
 
             // The detector is restored only after the stop request has been queued, which keeps
             // the reverse order of the start sequence.
@@ -879,7 +879,7 @@ namespace SeldeVo.MCR42
 
         public void SendCmd_ReadStatus(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_STATUS, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.STATUS, (Byte)ad));
         }
 
         // Scrive il nome personalizzato del ricevitore (Invia comandi modificati -> rx_cmd.c)
@@ -895,35 +895,35 @@ namespace SeldeVo.MCR42
                 data[i] = (Byte)name[i];
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_NAME, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.NAME, (Byte)ad, data));
         }
 
         // Importa il nome del ricevitore selezionato (Invia comandi modificati -> rx_cmd.c)
         public void SendCmd_ReadName(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_NAME, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.NAME, (Byte)ad));
         }
 
         public void SendCmd_ReadRxConfig(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_RX_CONFIG, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.RXCONFIG, (Byte)ad));
         }
 
         public void SendCmd_ReadTuneCh(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_TUNECH, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.TUNECHANNEL, (Byte)ad));
         }
 
         public void SendCmd_WriteTuneCh(RxAd ad, int gr, int ch)
         {
             Byte[] data = new Byte[2] { (Byte)gr, (Byte)ch };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_TUNECH, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.TUNECHANNEL, (Byte)ad, data));
         }
 
         public void SendCmd_ReadSelectedNr(RxAd ad)
         {
             Byte[] data = new Byte[1] { 2 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_NR, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.NRSYSTEM, (Byte)ad, data));
         }
 
         /// <summary>
@@ -936,23 +936,23 @@ namespace SeldeVo.MCR42
             var nr = _availableNr[index];
             data[0] = 2; // 2==Nr selezionato corrente
             data[1] = (Byte)nr.NrIndex;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_NR, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.NRSYSTEM, (Byte)ad, data));
         }
 
         public void SendCmd_ReadSquelch(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SQUELCH, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.SQUELCH, (Byte)ad));
         }
 
         public void SendCmd_WriteSquelch(RxAd ad, int index)
         {
             Byte[] data = new Byte[1] { (Byte)index };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SQUELCH, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.SQUELCH, (Byte)ad, data));
         }
 
         public void SendCmd_ReadToneSquelch(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_TONE_SQUELCH, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.PILOT_TONE, (Byte)ad));
         }
 
         public void SendCmd_WriteToneSquelch(RxAd ad, MCR42Rx.TSQ tsq, MCR42Rx.TsqConfig config)
@@ -971,23 +971,23 @@ namespace SeldeVo.MCR42
                 data[2] = (byte)config.Byte1;
             }
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_TONE_SQUELCH, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.PILOT_TONE, (Byte)ad, data));
         }
 
         public void SendCmd_ReadSigInversion(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SIG_INVERSION, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.SIG_INVERSION, (Byte)ad));
         }
 
         public void SendCmd_WriteSigInversion(RxAd ad, bool invert)
         {
             Byte[] data = new Byte[1] { Convert.ToByte(invert) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_SIG_INVERSION, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.SIG_INVERSION, (Byte)ad, data));
         }
 
         public void SendCmd_ReadComLevel(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CPUT_LEVEL, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.COM_LEVEL, (Byte)ad));
         }
 
         public void SendCmd_WriteComLevel(RxAd ad, int dbu)
@@ -995,34 +995,34 @@ namespace SeldeVo.MCR42
             // Casting to sbyte keeps the two's-complement form. For example, -10 dBu is sent as
             // 0xF6.
             Byte[] data = new Byte[1] { (Byte)((sbyte)dbu) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CPUT_LEVEL, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.COM_LEVEL, (Byte)ad, data));
         }
 
         public void SendCmd_ReadLineLevel(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_LINE_LEVEL, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.LINE_LEVEL, (Byte)ad));
         }
 
         public void SendCmd_WriteLineLevel(RxAd ad, int dbu)
         {
             Byte[] data = new Byte[1] { (Byte)((sbyte)dbu) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_LINE_LEVEL, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.LINE_LEVEL, (Byte)ad, data));
         }
 
         public void SendCmd_ReadAes3Level(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_AES3_LEVEL, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.AES3_LEVEL, (Byte)ad));
         }
 
         public void SendCmd_WriteAes3Level(RxAd ad, int dbfs)
         {
             Byte[] data = new Byte[1] { (Byte)((sbyte)dbfs) };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_AES3_LEVEL, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.AES3_LEVEL, (Byte)ad, data));
         }
 
         public void SendCmd_ReadTuneFreq(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_FREQ, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.TUNEFREQUENCY, (Byte)ad));
         }
 
         public void SendCmd_WriteTuneFreq(RxAd ad, double freq)
@@ -1035,12 +1035,12 @@ namespace SeldeVo.MCR42
             data[0] = (Byte)((int)(y) & 0xff);
             data[1] = (Byte)((int)(y >> 8) & 0xff);
             data[2] = (Byte)((int)(y >> 16) & 0xff);
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_FREQ, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.TUNEFREQUENCY, (Byte)ad, data));
         }
 
         public void SendCmd_ReadCalTone(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CAL_TONE, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.CAL_TONE, (Byte)ad));
         }
 
         public void SendCmd_WriteCalTone(RxAd ad, bool on)
@@ -1051,18 +1051,18 @@ namespace SeldeVo.MCR42
                 data[0] = 0x07;
             else
                 data[0] = 0x00;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_CAL_TONE, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.CAL_TONE, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRssiDetector(RxAd ad)
         {
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_RSSI_DETECTOR, (Byte)ad));
+            Send(WBMsg.Create(WBMsg.CMD.DETECTOR, (Byte)ad));
         }
 
         public void SendCmd_WriteRssiDetector(RxAd ad, RssiDetector detector)
         {
             Byte[] data = new Byte[1] { (Byte)detector };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_RSSI_DETECTOR, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DETECTOR, (Byte)ad, data));
         }
 
         public void SendCmd_SavePreset(int index)
@@ -1070,19 +1070,19 @@ namespace SeldeVo.MCR42
             // The first byte of a preset request selects the operation: 0x00 saves, 0x01 loads,
             // and 0x02 reads or writes the name.
             Byte[] data = new Byte[2] { 0x00, (Byte)index };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_PRESET, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.PRESET, data: data));
         }
 
         public void SendCmd_LoadPreset(int index)
         {
             Byte[] data = new Byte[2] { 0x01, (Byte)index };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_PRESET, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.PRESET, data: data));
         }
 
         public void SendCmd_ReadPresetName(int index)
         {
             Byte[] data = new Byte[2] { 0x02, (Byte)index };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_PRESET, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.PRESET, data: data));
         }
 
         /// <summary>
@@ -1107,7 +1107,7 @@ namespace SeldeVo.MCR42
             {
                 data[2 + i] = (byte)name[i];
             }
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_PRESET, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.PRESET, data: data));
         }
 
         /// <summary>
@@ -1134,7 +1134,7 @@ namespace SeldeVo.MCR42
         public void SendCmd_ReadDebugID()
         {
             Byte[] data = new Byte[1] { 0x00 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_WriteDebugID(ID id)
@@ -1156,13 +1156,13 @@ namespace SeldeVo.MCR42
             data[1 + MODEL_SIZE + 1] = id.HWRev;
             data[1 + MODEL_SIZE + 2] = id.HWClass;
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_ReadDebugSerial()
         {
             Byte[] data = new Byte[1] { 0x01 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_WriteDebugSerial(string serial)
@@ -1180,13 +1180,13 @@ namespace SeldeVo.MCR42
             for (int i = size; i < SERIAL_SIZE; i++)
                 data[1 + i] = (Byte)' ';
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_ReadRfMemPll(RxAd ad)
         {
             Byte[] data = new Byte[1] { 0x03 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemPll(RxAd ad, PllSetup pllSetup)
@@ -1219,13 +1219,13 @@ namespace SeldeVo.MCR42
             data[9] = rDiv[0];
             data[10] = rDiv[1];
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadCodecGainMem(RxAd ad)
         {
             Byte[] data = new Byte[1] { 0x0D };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteCodecGainMem(RxAd ad, Byte gainA, Byte gainB)
@@ -1234,7 +1234,7 @@ namespace SeldeVo.MCR42
             data[0] = 0x0D;
             data[1] = gainA;
             data[2] = gainB;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteCodecGainCtrl(RxAd ad, Byte gainA, Byte gainB)
@@ -1243,7 +1243,7 @@ namespace SeldeVo.MCR42
             data[0] = 0x0E;
             data[1] = gainA;
             data[2] = gainB;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRfMemRssiDbuV(RxAd ad, int index)
@@ -1251,7 +1251,7 @@ namespace SeldeVo.MCR42
             Byte[] data = new Byte[2];
             data[0] = 0x0C;
             data[1] = (byte)index;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemRssiDbuV(RxAd ad, int index, sbyte dbUv)
@@ -1260,7 +1260,7 @@ namespace SeldeVo.MCR42
             data[0] = 0x0C;
             data[1] = (byte)index;
             data[2] = (byte)dbUv;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRfMemRssiAdc(RxAd ad, int index)
@@ -1268,7 +1268,7 @@ namespace SeldeVo.MCR42
             Byte[] data = new Byte[2];
             data[0] = 0x07;
             data[1] = (byte)index;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemRssiAdc(RxAd ad, int index, byte rxA, byte rxB)
@@ -1278,7 +1278,7 @@ namespace SeldeVo.MCR42
             data[1] = (byte)index;
             data[2] = rxA;
             data[3] = rxB;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRfMemFilterFreq(RxAd ad, int index)
@@ -1286,7 +1286,7 @@ namespace SeldeVo.MCR42
             Byte[] data = new Byte[2];
             data[0] = 0x04;
             data[1] = (byte)index;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemFilterFreq(RxAd ad, int index, short freq)
@@ -1298,7 +1298,7 @@ namespace SeldeVo.MCR42
             data[2] = val[0];
             data[3] = val[1];
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRfMemFilterDac(RxAd ad, int index)
@@ -1306,7 +1306,7 @@ namespace SeldeVo.MCR42
             Byte[] data = new Byte[2];
             data[0] = 0x05;
             data[1] = (byte)index;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemFilterDac(RxAd ad, int index, RfFilter.RfFilterDac dac)
@@ -1320,7 +1320,7 @@ namespace SeldeVo.MCR42
             data[4] = dac.DacRxB[0];
             data[5] = dac.DacRxB[1];
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteRfMemFilterDacCtrl(RxAd ad, RfFilter.RfFilterDac dac)
@@ -1334,25 +1334,25 @@ namespace SeldeVo.MCR42
             data[3] = dac.DacRxB[0];
             data[4] = dac.DacRxB[1];
 
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadRssiAdc(RxAd ad)
         {
             Byte[] data = new Byte[1] { 0x13 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_SwitchToDspDebugProtocol()
         {
             Byte[] data = new Byte[1] { 0x14 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_ReadTimerTick()
         {
             Byte[] data = new Byte[1] { 0x15 };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_ReadCopyAreaHeader(MemIdx memIdx)
@@ -1360,7 +1360,7 @@ namespace SeldeVo.MCR42
             Byte[] data = new Byte[2];
             data[0] = 0x16;
             data[1] = (Byte)memIdx;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_WriteDiversityCtrl(RxAd ad, bool autoDiversity, DiversitySel sel)
@@ -1369,14 +1369,14 @@ namespace SeldeVo.MCR42
             data[0] = 0x17;
             data[1] = autoDiversity ? (Byte)1 : (Byte)0;
             data[2] = (Byte)sel;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_ReadDiversityCtrl(RxAd ad)
         {
             Byte[] data = new Byte[1];
             data[0] = 0x17;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, (Byte)ad, data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, (Byte)ad, data));
         }
 
         public void SendCmd_WriteDebugRssiCalibration(Byte index, Byte rxMask)
@@ -1385,13 +1385,13 @@ namespace SeldeVo.MCR42
             data[0] = 0x08;
             data[1] = index;
             data[2] = rxMask;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_ReadNrEnBitMask()
         {
             Byte[] data = new Byte[1] { 0x0B };
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         public void SendCmd_WriteNrBitMask(Byte[] mask)
@@ -1409,7 +1409,7 @@ namespace SeldeVo.MCR42
             {
                 data[1 + i] = mask[i];
             }
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
         
         public void SendCmd_WriteDebugTopFeed(TopFeed.ID id, string name)
@@ -1431,14 +1431,14 @@ namespace SeldeVo.MCR42
             {
                 data[2 + i] = (Byte)' ';
             }
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG,data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG,data: data));
         }
 
         public void SendCmd_ReadDebugTopFeed()
         {
             Byte[] data = new Byte[1];
             data[0] = 0x33;
-            Send(WBMsg.Create(WBMsg.CMD.READ_WRITE_DEBUG, data: data));
+            Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
         }
 
         #region Override
@@ -1452,8 +1452,8 @@ namespace SeldeVo.MCR42
 
             if (BootloaderRunning==false)
             {
-                // READ_CONFIG goes first because its reply starts the per-receiver browse and
-                // READ_RX_POWER. The READ_RX_POWER reply is what ends the browse, so it must stay
+                // CONFIG goes first because its reply starts the per-receiver browse and
+                // RXPWR. The RXPWR reply is what ends the browse, so it must stay
                 // last in that chain.
                 SendCmd_ReadConfig();
                 SendCmd_ReadDisplay();
@@ -1474,7 +1474,7 @@ namespace SeldeVo.MCR42
                     SendCmd_ReadCopyAreaHeader(MemIdx.ExtMb);
                     SendCmd_ReadDiversityCtrl(RxAd.Rx1);
                     // The second receiver is queried only when the config reports two receivers.
-                    // This relies on the READ_CONFIG reply having arrived first.
+                    // This relies on the CONFIG reply having arrived first.
                     if (_config.RxNum == 2)
                     {
                         SendCmd_ReadDiversityCtrl(RxAd.Rx2);
@@ -1508,28 +1508,28 @@ namespace SeldeVo.MCR42
                 {
 
                     case WBMsg.CMD.OPEN:
-                    case WBMsg.CMD.CHECK:
+                    case WBMsg.CMD.WHO:
                     case WBMsg.CMD.CLOSE:
                     case WBMsg.CMD.UPGRADE_UPLOAD:
                     case WBMsg.CMD.UPGRADE_DOWNLOAD:
-                    case WBMsg.CMD.UPGRADE_CHECK:
-                    case WBMsg.CMD.UPGRADE_COMPLETE:
-                    case WBMsg.CMD.READ_WRITE_MODE:
-                    case WBMsg.CMD.READ_WRITE_PSW:
-                    case WBMsg.CMD.REBOOT_BOOT:
-                    case WBMsg.CMD.PING:
-                    case WBMsg.CMD.READ_ID:
-                    case WBMsg.CMD.INIT:
-                    case WBMsg.CMD.REFRESH:
+                    case WBMsg.CMD.BOOTVER:
+                    case WBMsg.CMD.APPVER:
+                    case WBMsg.CMD.ERRORS:
+                    case WBMsg.CMD.PASSWD:
+                    case WBMsg.CMD.RESET:
+                    case WBMsg.CMD.ECHO:
+                    case WBMsg.CMD.ID:
+                    case WBMsg.CMD.SERIAL:
+                    case WBMsg.CMD.EVENTS:
                         base.RxMsg(sender, e);
                         break;
 
-                    case WBMsg.CMD.CPLD_COMMAND:
+                    case WBMsg.CMD.BOOTLOADER:
                         switch (msg.SubCommand)
                         {
-                            case WBMsg.SubCmd.BEGIN:
-                            case WBMsg.SubCmd.EXCHANGE:
-                            case WBMsg.SubCmd.END:
+                            case WBMsg.SubCmd.BL_ERASE:
+                            case WBMsg.SubCmd.BL_READ:
+                            case WBMsg.SubCmd.BL_WRITE:
                                 if (_upgrader.Running)
                                 {
                                     _upgrader.RxMsg(msg);
@@ -1545,18 +1545,18 @@ namespace SeldeVo.MCR42
                         }
                         break;
                         
-                    case WBMsg.CMD.READ_STATUS:
+                    case WBMsg.CMD.STATUS:
 
                             _rx[rxIndex].RespCmd_Status(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_NAME:
+                    case WBMsg.CMD.NAME:
                             _rx[rxIndex].RespCmd_Name(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_CONFIG:
+                    case WBMsg.CMD.CONFIG:
                         // The browse continues only from this reply. Outside a browse, the reply
                         // just raises DataChanged.
                         if (msg.PayloadSize >= 4)
@@ -1579,12 +1579,12 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_RX_CONFIG:
+                    case WBMsg.CMD.RXCONFIG:
                             _rx[rxIndex].RespCmd_RxConfig(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_RX_POWER:
+                    case WBMsg.CMD.RXPWR:
                         // During a browse, this reply is the last one expected, so it completes
                         // the browse instead of raising DataChanged.
                         if (msg.PayloadSize == 1)
@@ -1601,27 +1601,27 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_TONE_SQUELCH:
+                    case WBMsg.CMD.PILOT_TONE:
                             _rx[rxIndex].RespCmd_ToneSquelch(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_TUNECH:
+                    case WBMsg.CMD.TUNECHANNEL:
                             _rx[rxIndex].RespCmd_TuneCh(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_CH:
+                    case WBMsg.CMD.MEMCHANNEL:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_GR_HEADER:
+                    case WBMsg.CMD.MEMGROUP:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_NR:
+                    case WBMsg.CMD.NRSYSTEM:
 
                         Byte cmdId = msg.Payload[0];
 
@@ -1671,22 +1671,22 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_SCAN:
+                    case WBMsg.CMD.SCAN:
                         _rx[msg.Header.Source].RespCmd_Scan(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_SQUELCH:
+                    case WBMsg.CMD.SQUELCH:
                             _rx[msg.Header.Source].RespCmd_Squelch(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_SIG_INVERSION:
+                    case WBMsg.CMD.SIG_INVERSION:
                             _rx[msg.Header.Source].RespCmd_SigInversion(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_LINE_MODE:
+                    case WBMsg.CMD.LINE_MODE:
                         if (msg.PayloadSize == 1)
                         {
                             _lineAnalog = !(msg.Payload[0] == 0);
@@ -1694,27 +1694,27 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_CPUT_LEVEL:
+                    case WBMsg.CMD.COM_LEVEL:
                             _rx[rxIndex].RespCmd_ComLevel(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_LINE_LEVEL:
+                    case WBMsg.CMD.LINE_LEVEL:
                             _rx[rxIndex].RespCmd_LineLevel(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_AES3_LEVEL:
+                    case WBMsg.CMD.AES3_LEVEL:
                             _rx[rxIndex].RespCmd_Aes3Level(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_RSSI_DETECTOR:
+                    case WBMsg.CMD.DETECTOR:
                             _rx[rxIndex].RespCmd_RssiDetector(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_DISPLAY:
+                    case WBMsg.CMD.DISPLAY:
                         if (msg.PayloadSize == 2)
                         {
                             _lcdContrast = msg.Payload[0];
@@ -1729,7 +1729,7 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_HEADPHONE:
+                    case WBMsg.CMD.HPCONFIG:
                         if (msg.PayloadSize == 3)
                         {
                             _hpVol = (sbyte)msg.Payload[0];
@@ -1743,23 +1743,23 @@ namespace SeldeVo.MCR42
                         }
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_FREQ:
+                    case WBMsg.CMD.TUNEFREQUENCY:
                             _rx[rxIndex].RespCmd_TuneFreq(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_CAL_TONE:
+                    case WBMsg.CMD.CAL_TONE:
                             _rx[rxIndex].RespCmd_CalTone(msg);
                         OnDataChanged(msg);
                         break;
                         
-                    case WBMsg.CMD.READ_WRITE_PRESET:
+                    case WBMsg.CMD.PRESET:
 
                         switch (msg.SubCommand)
                         {
-                            case WBMsg.SubCmd.EXECUTE:
+                            case WBMsg.SubCmd.PRESET_SAVE:
                                 break;
-                            case WBMsg.SubCmd.LOAD:
+                            case WBMsg.SubCmd.PRESET_LOAD:
 
                                 // After a preset has been loaded, all device and receiver settings
                                 // are read again, because the preset may have changed any of them.
@@ -1775,7 +1775,7 @@ namespace SeldeVo.MCR42
                                 }
                                 break;
 
-                            case WBMsg.SubCmd.READ:
+                            case WBMsg.SubCmd.PRESET_NAME:
 
                                 // 14 bytes means operation, preset index and 12 name bytes. The
                                 // name stops at the first zero byte.
@@ -1803,12 +1803,12 @@ namespace SeldeVo.MCR42
                         }
                         break;
                         
-                    case WBMsg.CMD.READ_WRITE_PRESCAN:
+                    case WBMsg.CMD.CH_MEM2:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_DEBUG:
+                    case WBMsg.CMD.DEBUG:
                             
                             if (msg.PayloadSize > 0)
                             {
@@ -2060,7 +2060,7 @@ namespace SeldeVo.MCR42
                     case WBMsg.CMD.ERROR:
                         break;
 
-                    case WBMsg.CMD.MEM_READ:
+                    case WBMsg.CMD.MEMORY_RAW_READ:
                         break;
 
                     case WBMsg.CMD.MEM_WRITE:
@@ -2077,16 +2077,16 @@ namespace SeldeVo.MCR42
             {
                     switch (msg.Command)
                 {
-                    case WBMsg.CMD.READ_WRITE_NR:
-                    case WBMsg.CMD.READ_WRITE_PRESET:
-                    case WBMsg.CMD.READ_WRITE_DEBUG:
+                    case WBMsg.CMD.NRSYSTEM:
+                    case WBMsg.CMD.PRESET:
+                    case WBMsg.CMD.DEBUG:
 
                             // The error report for these commands includes the sub-command byte,
                             // so the caller can tell which operation failed.
                             OnError(msg.Command, msg.Payload[0], msg.ResponseCode);
                         break;
 
-                    case WBMsg.CMD.READ_WRITE_CH:
+                    case WBMsg.CMD.MEMCHANNEL:
 
                         // Error replies to channel writes still count as responses, so a write
                         // with failures still reaches completion.
@@ -2199,7 +2199,7 @@ namespace SeldeVo.MCR42
 
         public void SavePresetToFile(string fname)
         {
-            Norberio.Common.File.NorberioDeviceConfigFile cfgFile = new Common.File.NorberioDeviceConfigFile();
+            Norberio.Common.File.NorberioDeviceConfigFile cfgFile = new Norberio.Common.File.NorberioDeviceConfigFile();
             cfgFile.SavePreset(fname, "MCR42", PresetNames);
         }
 
@@ -2209,7 +2209,7 @@ namespace SeldeVo.MCR42
         /// </summary>
         public void LoadPresetFile(string fname)
         {
-            Norberio.Common.File.NorberioDeviceConfigFile cfgFile = new Common.File.NorberioDeviceConfigFile();
+            Norberio.Common.File.NorberioDeviceConfigFile cfgFile = new Norberio.Common.File.NorberioDeviceConfigFile();
 
             var names = cfgFile.LoadPreset(fname, "MCR42", PRESET_NUM);
 

@@ -530,7 +530,7 @@ namespace SeldeVo.MCR42
                 for (int i = 0; i < _availableNr.Count; i++)
                 {
                     WDevice.Nr nr = _availableNr[i];
-                    if (nr.NrIndex == msg.Payload[1])
+                    if ((byte)nr.NrIndex == msg.Payload[1])
                     {
                         _nrIndex = nr.Index;
                         break;

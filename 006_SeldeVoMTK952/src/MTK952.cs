@@ -83,7 +83,7 @@ namespace SeldeVo.MTK952
             
             // The byte order must be set before ChMemWrRd is created, because it receives the
             // value at construction. PLL payload parsing also reads it later.
-            _endianess = Endianess.PowerPC;
+            _endianess = Endianess.Big;
 
             _chMem = new ChMem(_grCount, _chCount);
             _upgrader = new Netv2FwUpgrader(this);
@@ -111,7 +111,7 @@ namespace SeldeVo.MTK952
 
             try
             {
-                if (msg.ResponseCode == WBMsg.RespCode.ResponseOk)
+                if (msg.ResponseCode == WBMsg.RespCode.OK)
                 {
                     switch (msg.Command)
                     {
@@ -146,7 +146,7 @@ namespace SeldeVo.MTK952
 
                             break;
 
-                        case WBMsg.CMD.MEMORY_OPERATIONS_SET:
+                        case WBMsg.CMD.BOOTLOADER:
                             switch (msg.Payload[0])
                             {
                                 case 0x02:
@@ -169,15 +169,15 @@ namespace SeldeVo.MTK952
                             }
                             break;
 
-                        case WBMsg.CMD.READ_CH_MEM:
-                        case WBMsg.CMD.WRITE_CH_MEM:
+                        case WBMsg.CMD.MEMCHANNEL:
+                        case WBMsg.CMD.MEMGROUP:
                             // Channel memory replies go only to the read/write manager and never
                             // reach the base class.
                             _chMemWrManager.RxMsg(msg);
                             break;
 
-                        case WBMsg.CMD.SERVICE:
-                            // Checks the size before reading Payload[0] so that an empty SERVICE
+                        case WBMsg.CMD.DEBUG:
+                            // Checks the size before reading Payload[0] so that an empty DEBUG
                             // reply is ignored instead of throwing.
                             if (msg.PayloadSize > 0)
                                 switch (msg.Payload[0])
@@ -190,6 +190,10 @@ namespace SeldeVo.MTK952
                                 }
 
                             break;
+
+                        default:
+                            base.RxMsg(sender, e);
+                            break;
                     }
                 }
                 else // local error
@@ -197,12 +201,12 @@ namespace SeldeVo.MTK952
                     switch (msg.Command)
                     {
                         // Failed channel-memory reads raise no error event here.
-                        case WBMsg.CMD.READ_CH_MEM:
+                        case WBMsg.CMD.MEMCHANNEL:
                             break;
 
-                        case WBMsg.CMD.SERVICE:
+                        case WBMsg.CMD.DEBUG:
                         case WBMsg.CMD.WRITE_MEM:
-                        case WBMsg.CMD.READ_MEM:
+                        case WBMsg.CMD.MEMORY_RAW_READ:
                             // These commands report the sub-command from Payload[0]. An empty
                             // payload throws here and is caught below.
                             OnError(msg.Command, msg.Payload[0], msg.ResponseCode);
@@ -306,7 +310,7 @@ namespace SeldeVo.MTK952
         }
 
         /// <summary>
-        /// Stays null until a SERVICE reply with sub-command 0x03 arrives.
+        /// Stays null until a DEBUG reply with sub-command 0x03 arrives.
         /// </summary>
         public PllSetup PllSetup
         {

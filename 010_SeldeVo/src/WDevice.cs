@@ -72,7 +72,14 @@ namespace SeldeVo
             IntE2 = 2,
             ExtE2_Mb = 3,
             ExtE2_d1 = 4,
-            ExtE2_d2 = 5
+            ExtE2_d2 = 5,
+            FW = 6,
+            CH_MEM_FACTORY_00 = 7,
+            CH_MEM_PANASONIC_00 = 8,
+            CH_NAMES_EXP = 9,
+            Parameters = 10,
+            SoftwareAppData = 11,
+            INFO2 = 12
         }
         #endregion
 
@@ -86,7 +93,11 @@ namespace SeldeVo
             ExtFlash = 4,
             ExtRam = 5,
             ExtRom = 6,
-            ExtE2 = 7
+            ExtE2 = 7,
+            Flash = 8,
+            Flash4EraseSector = 9,
+            Serial = 10,
+            NorFlash = 11
         }
         #endregion
 
@@ -124,6 +135,19 @@ namespace SeldeVo
             A_75us		= 0x02,	// pre-emphasis with max. 22kHz dev.
             A_NR		= 0x0a,	// compressor, single-band
             A_ENR		= 0x0b,	// compressor, triple-band
+
+            // MCR42 expanders, in the analog codes left free above.
+            MU_36	= 0x03,
+            MU_38	= 0x04,
+            MU_40	= 0x05,
+            MU_42	= 0x06,
+            MU_28	= 0x07,
+            MU_30	= 0x08,
+            MU_36HI	= 0x09,
+            PIL_G7	= 0x0c,
+            PIL_G9	= 0x0d,
+            SONY_C	= 0x0e,
+            GEN	= 0x0f,
 
             // 1.0 set.
             D_DSP_FLAT	= 0x010,	// flat response
@@ -282,7 +306,7 @@ namespace SeldeVo
         /// The receive-buffer size depends on the protocol. It stays 0 for any protocol not listed
         /// in the switch below.
         /// </summary>
-        public WDevice(ITransmitterDevice transmitter, byte ad, DeviceMemory[] flashAddressRange)
+        public WDevice(ITransmitterDevice transmitter, byte ad, params DeviceMemory[] flashAddressRange)
         {
             _transmitter = transmitter;
             _ad = ad;
