@@ -14,5 +14,9 @@ namespace AlvoNix.Classes
         /// value is exact.
         /// </summary>
         public const double ONE_MHZ = 1000000F;
+        /// <summary>
+        /// TCP port of the MTK952 Ethernet interface; the address comes from the connection form.
+        /// </summary>
+        public const int MTK952_IP_PORT = 10001;
     }
 }

@@ -10,7 +10,7 @@ namespace AlvoNix.Classes
     /// </summary>
     public class Settings
     {
-        private BrarolioLib.AppSettings.AppSettings apMgr;
+        private Norberio.Common.Settings.AppSettings apMgr;
         private readonly string strFName;
         private readonly string strDir;
 
@@ -60,7 +60,7 @@ namespace AlvoNix.Classes
                     Directory.CreateDirectory(strDir);
                 }
 
-                apMgr = new BrarolioLib.AppSettings.AppSettings(strFName);
+                apMgr = new Norberio.Common.Settings.AppSettings(strFName);
 
                 LoadSettings();
                 // Reached only when the folder, the manager and the load all succeed; otherwise
@@ -198,7 +198,7 @@ namespace AlvoNix.Classes
             // Null only when the constructor failed before creating the manager.
             if (apMgr == null)
             {
-                apMgr = new BrarolioLib.AppSettings.AppSettings();
+                apMgr = new Norberio.Common.Settings.AppSettings();
             }
 
             // Clears every section first, so the saved file holds exactly these seven keys and no

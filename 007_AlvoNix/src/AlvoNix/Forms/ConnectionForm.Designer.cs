@@ -229,6 +229,7 @@ namespace AlvoNix.Forms
             this.txtIP.Size = new System.Drawing.Size(128, 18);
             this.txtIP.TabIndex = 2;
             this.txtIP.ToolTipText = "";
+            this.txtIP.TextChanged += new System.EventHandler(this.txtIP_TextChanged);
             // 
             // ConnectionForm
             // 

@@ -12,17 +12,17 @@ namespace AlvoNix.Forms
     {
         /// <summary>
         /// All port groups and OK start disabled. Checking a port radio in Load enables the
-        /// matching group, and OK is enabled only by a list refresh or the Ethernet handler.
+        /// matching group, and OK is enabled only by a list refresh or the Ethernet handlers.
         /// </summary>
         public ConnectionForm()
         {
             InitializeComponent();
-            _selDevice = WDevice.Device.Undefined;
+            _selDevice = WDevice.Device.Unknown;
             grbComSelection.Enabled = false;
             grbSiUSBSelection.Enabled = false;
             grbEthSelection.Enabled = false;
-            _port = CommPort.COM;
-            _protocol = Protocol.Hid;
+            _port = CommPort.Serial;
+            _protocol = Protocol.NETV2;
             btnOK.Enabled = false;
         }
 
@@ -48,9 +48,9 @@ namespace AlvoNix.Forms
             }
             
             //Port selection
-            if (_protocol == Protocol.Hid)
+            if (_protocol == Protocol.NETV2)
             {
-                // Hid maps to the serial radio and any other protocol to USB. Checking a radio
+                // NETV2 maps to the serial radio and any other protocol to USB. Checking a radio
                 // raises its CheckedChanged handler, which fills the matching list.
                 rbPortSelSerial.Checked = true;
             }
@@ -111,17 +111,17 @@ namespace AlvoNix.Forms
 
                 // If _comIndex is not listed or is first, IndexCom stays 0 and both branches
                 // select the first entry. ShowSelected false, from the Refresh button, always
-                // selects the first port.
+                // selects the first port. When no name gave an index the list stays empty.
                 if (ShowSelected && IndexCom > 0)
                 {
                     cmbComSelect.SelectedIndex = IndexCom;
                 }
-                else
+                else if (indexes.Count > 0)
                 {
                     cmbComSelect.SelectedIndex = 0;
                 }
-                // OK also needs a selected device.
-                btnOK.Enabled = cmbDeviceSelection.SelectedIndex >= 0;
+                // OK also needs a selected device and a listed port.
+                btnOK.Enabled = cmbDeviceSelection.SelectedIndex >= 0 && indexes.Count > 0;
             }
             else
             {
@@ -210,8 +210,8 @@ namespace AlvoNix.Forms
             grbComSelection.Enabled = true;
             grbSiUSBSelection.Enabled = false;
             grbEthSelection.Enabled = false;
-            _port = CommPort.COM;
-            _protocol = Protocol.Hid;
+            _port = CommPort.Serial;
+            _protocol = Protocol.NETV2;
             RefreshComPortList(true);
         }
 
@@ -220,7 +220,7 @@ namespace AlvoNix.Forms
             grbComSelection.Enabled = false;
             grbSiUSBSelection.Enabled = true;
             grbEthSelection.Enabled = false;
-            _port = CommPort.UPK300_USB;
+            _port = CommPort.USB;
             _protocol = Protocol.UPK300;
             RefreshUsbDevicesList();
         }
@@ -231,9 +231,18 @@ namespace AlvoNix.Forms
             grbSiUSBSelection.Enabled = false;
             grbEthSelection.Enabled = true;
             _port = CommPort.Ethernet;
-            _protocol = Protocol.Hid;
+            _protocol = Protocol.NETV2;
             // For Ethernet only a non-empty address enables OK; the device selection is not
             // checked here.
+            btnOK.Enabled = txtIP.Text != "";
+        }
+
+        /// <summary>
+        /// Typing an address after choosing Ethernet enables OK too; the box is disabled while
+        /// another port is chosen.
+        /// </summary>
+        private void txtIP_TextChanged(object sender, EventArgs e)
+        {
             btnOK.Enabled = txtIP.Text != "";
         }
 
@@ -243,7 +252,7 @@ namespace AlvoNix.Forms
             // Cancel. Ethernet needs no work here, as IP reads the text box directly.
             switch (_port)
             {
-                case CommPort.COM:
+                case CommPort.Serial:
                     if (cmbComSelect.Items.Count > 0)
                     {
                         String i = (string)cmbComSelect.SelectedItem;
@@ -256,7 +265,7 @@ namespace AlvoNix.Forms
                         this.DialogResult = DialogResult.Cancel;
                     }
                     break;
-                case CommPort.UPK300_USB:
+                case CommPort.USB:
                     if (cmbSiUSBSelect.Items.Count > 0)
                     {
                         _usbDeviceIndex = cmbSiUSBSelect.SelectedIndex;

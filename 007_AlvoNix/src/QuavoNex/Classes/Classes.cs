@@ -80,7 +80,7 @@ namespace QuavoNex.Classes
             switch (processor)
             {
             case "MSP430":
-                _processor  = WDevice.Processor.MSP430;
+                _processor  = WDevice.Processor.TI_MSP430FX5XX;
                 break;
             default:
                 _processor  = WDevice.Processor.Unknown;
