@@ -627,6 +627,13 @@ namespace Norberio.DevComm
 			Int32 dwBytesSent;
 			Int32 ret;
 
+			// Set before the write: a reply can be read and handled before the write returns.
+			_status = Status.Busy;
+			// Cleared on timeout or resend, so the USB read thread lets the next reply through
+			// without sending the next queued message.
+			_continueSend = true;
+			_lastSentMsg = msg;
+
 			switch (_commPort)
 			{
 				case CommPort.Serial:
@@ -654,11 +661,6 @@ namespace Norberio.DevComm
 					break;
 			}
 			
-			_status = Status.Busy;
-			// Cleared on timeout or resend, so the USB read thread lets the next reply through
-			// without sending the next queued message.
-			_continueSend = true;
-			_lastSentMsg = msg;
 			OnTxMsg(msg);
 		}
 

@@ -1364,6 +1364,17 @@ namespace SeldeVo
                 case NR.A_75us: name = "AN_75us"; break;
                 case NR.A_NR:   name = "AN_NR";   break;
                 case NR.A_ENR:  name = "AN_ENR";  break;
+                case NR.MU_36: name = "MU_36"; break;
+                case NR.MU_38: name = "MU_38"; break;
+                case NR.MU_40: name = "MU_40"; break;
+                case NR.MU_42: name = "MU_42"; break;
+                case NR.MU_28: name = "MU_28"; break;
+                case NR.MU_30: name = "MU_30"; break;
+                case NR.MU_36HI: name = "MU_36HI"; break;
+                case NR.PIL_G7: name = "PIL_G7"; break;
+                case NR.PIL_G9: name = "PIL_G9"; break;
+                case NR.SONY_C: name = "SONY_C"; break;
+                case NR.GEN: name = "GEN"; break;
                 
                 case NR.D_DSP_FLAT:   name = "DSP_FLAT";   break;
                 case NR.D_DSP_NONE:   name = "DSP_NONE";   break;
@@ -1414,6 +1425,17 @@ namespace SeldeVo
                 case "AN_75US": nr = NR.A_75us; break;
                 case "AN_NR": nr = NR.A_NR; break;
                 case "AN_ENR": nr = NR.A_ENR; break;
+                case "MU_36": nr = NR.MU_36; break;
+                case "MU_38": nr = NR.MU_38; break;
+                case "MU_40": nr = NR.MU_40; break;
+                case "MU_42": nr = NR.MU_42; break;
+                case "MU_28": nr = NR.MU_28; break;
+                case "MU_30": nr = NR.MU_30; break;
+                case "MU_36HI": nr = NR.MU_36HI; break;
+                case "PIL_G7": nr = NR.PIL_G7; break;
+                case "PIL_G9": nr = NR.PIL_G9; break;
+                case "SONY_C": nr = NR.SONY_C; break;
+                case "GEN": nr = NR.GEN; break;
 
                 case "DSP_FLAT": nr = NR.D_DSP_FLAT; break;
                 case "DSP_NONE": nr = NR.D_DSP_NONE; break;
