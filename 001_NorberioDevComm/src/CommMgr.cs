@@ -667,6 +667,9 @@ namespace Norberio.DevComm
 		Boolean _continueSend = false;
 		private void ContinueSend()
 		{
+			// Runs on the read thread; the lock keeps it from overlapping with SendMsg.
+			lock(this)
+			{
 			// Marks the link idle before taking the next message, so an empty queue leaves it
 			// idle.
 			_status = Status.Idle;
@@ -686,6 +689,7 @@ namespace Norberio.DevComm
 					_sendTry = 1;
 					Send(msg);
 				}
+			}
 			}
 		}
 

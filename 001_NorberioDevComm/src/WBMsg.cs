@@ -466,9 +466,8 @@ namespace Norberio.DevComm
     }
 
     /// <summary>
-    /// Rebuilds from raw bytes but then overwrites the received checksum with a recomputed one.
-    /// Validity is therefore checked by CreateFromSream through IsValid, and length must cover 7
-    /// plus the payload size.
+    /// Rebuilds from raw bytes, keeping the received checksum so that CreateFromSream can check it
+    /// through IsValid; length must cover 7 plus the payload size.
     /// </summary>
     public WBMsg(byte[] data, int length)
     {
@@ -484,8 +483,6 @@ namespace Norberio.DevComm
       _payload = new byte[_header.Size];
       for(int i = 0; i < _header.Size; i++)
         _payload[i] = _data[6 + i];
-      
-      _data[6 + _header.Size] = Checksum();
     }
     
 		/// <summary>

@@ -297,10 +297,9 @@ namespace SeldeVo.UPKmini
             // The payload is three bytes: sub-command 5, then the two timeout bytes.
             byte[] p = new byte[0x03];
             byte[] temp = BitConverter.GetBytes(ms);
-            // The value goes out as two bytes after sub-command 5. They are reversed when the
-            // device is little-endian, so the order sent depends on _endianess and not on the host
-            // alone.
-            if (_endianess == Endianess.Little)
+            // The value goes out as two bytes after sub-command 5, in the device's byte order as
+            // the reply is read: reversed only for a big-endian device.
+            if (_endianess == Endianess.Big)
                 Array.Reverse(temp);
 
             p[0x00] = 0x05;

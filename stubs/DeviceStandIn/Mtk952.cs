@@ -14,7 +14,7 @@ namespace DeviceStandIn
         static readonly Version PROD_VER = new Version(1, 4, 2), DSP_VER = new Version(1, 0, 3);
 
         public Mtk952()
-            : base("MTK952", 'A', 1, 0, "MT95200001", APP_VER, new Version(1, 1, 0),
+            : base("MTK952", 'A', 1, 0, "MT900001", APP_VER, new Version(1, 1, 0),
                 WDevice.NodeType.Transmitter, WDevice.Processor.Freescale_HC12A)
         {
             BigEndian = true;

@@ -19,7 +19,7 @@ namespace DeviceStandIn
         ushort _irTimeout = 500;
 
         public UpkMini(WbNode node)
-            : base("UPKmini", 'A', 1, 0, "UM00000001", PROD_VER, new Version(1, 0, 2),
+            : base("UPKmini", 'A', 1, 0, "UM000001", PROD_VER, new Version(1, 0, 2),
                 WDevice.NodeType.Generic, WDevice.Processor.TI_MSP430FX5XX)
         {
             _node = node;

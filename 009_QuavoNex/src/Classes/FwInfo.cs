@@ -23,10 +23,10 @@ namespace QuavoNex.Classes
 
 			switch (processor)
 			{
-				case "MSP430": _processor = WDevice.Processor.MSP430; break;
-				// Any processor name other than the exact, case-sensitive "MSP430" maps to NONE
+				case "MSP430": _processor = WDevice.Processor.TI_MSP430FX5XX; break;
+				// Any processor name other than the exact, case-sensitive "MSP430" maps to Unknown
 				// instead of failing.
-				default:	   _processor = WDevice.Processor.NONE;   break;
+				default:	   _processor = WDevice.Processor.Unknown;   break;
 			}
 
 			_descr = descr;

@@ -349,7 +349,7 @@ namespace QuavoNex.Forms
 
                         // Init channel data
                         frm.ChIndex = c;
-                        frm.ChFreq = string.Format("{0:F3}", Convert.ToDouble(dgvChMem.SelectedCells[0].Value));
+                        frm.ChFreq = string.Format("{0:F3}", Convert.ToDouble(dgvChMem.SelectedCells[0].Value as string));
 
                         frm.ChHidden.CheckState = _chMem.Groups[r].Channels[c].IsHidden ? CheckState.Checked : CheckState.Unchecked;
                         frm.ChLocked.CheckState = _chMem.Groups[r].Channels[c].IsLocked ? CheckState.Checked : CheckState.Unchecked;
@@ -386,7 +386,7 @@ namespace QuavoNex.Forms
                             // again.
                             if (frm.ChFreq != "-")       // Sometime excluding this if case make the software crash
                             {
-                                string txt = string.Format("{0:F3}", Convert.ToDouble(cell.Value));
+                                string txt = string.Format("{0:F3}", Convert.ToDouble(cell.Value as string));
 
                                 if (txt != frm.ChFreq)
                                 {
@@ -627,12 +627,12 @@ namespace QuavoNex.Forms
 
         /// <summary>
         /// Updates the flag in memory, tells the grid the cell changed, and recolours the cell. The
-        /// grid row is the group index plus _firstChMemRow.
+        /// grid row is the group index plus _firstChMemRow, the grid column the channel plus 4.
         /// </summary>
         private void SetChHidden(int gr, int ch, bool enabled)
         {
             _chMem.Groups[gr].Channels[ch].IsHidden = enabled;
-            CellChanged(_firstChMemRow + gr, ch);
+            CellChanged(_firstChMemRow + gr, 4 + ch);
             SetChMemCellColor(gr, ch);
         }
 
@@ -655,7 +655,7 @@ namespace QuavoNex.Forms
         private void SetChLocked(int gr, int ch, bool enabled)
         {
             _chMem.Groups[gr].Channels[ch].IsLocked = enabled;
-            CellChanged(_firstChMemRow + gr, ch);
+            CellChanged(_firstChMemRow + gr, 4 + ch);
             SetChMemCellColor(gr, ch);
         }
 
@@ -836,7 +836,7 @@ namespace QuavoNex.Forms
 
                                     SeldeVo.ChMem.Channel ch = _chMem.Groups[r].Channels[c];
 
-                                    double mHz = Math.Round(ch.Freq / 1e6, 3);
+                                    mHz = Math.Round(ch.Freq / 1e6, 3);
                                     _device.SendCmd_WriteCh(r, c, ch.Flags, mHz);
                                 }
                             }

@@ -13,6 +13,55 @@ namespace QuavoNex.Forms
 
 	public partial class MainForm : Form
 	{
+		#region Fields
+
+		private Settings _settings = null;
+
+		private MCR42Device _device = null;
+		private Boolean _mcr42Connected = false;
+		private Boolean _isChPrsNamesEnabled = false;
+		private Boolean _deviceChMemRead = false;
+		private Boolean _startUpgrade = false;
+		private FwUpgradePkg _fwUpgradePkg = null;
+		private String _chNamesWrFile;
+
+		private Status _status = Status.Idle;
+		private Boolean _closing = false;
+
+		/// <summary>
+		/// The memory the grid shows: _chMemWdf (read from _wdfFile) or the device's.
+		/// </summary>
+		private ChMem _chMem = null;
+		private ChMem _chMemWdf = null;
+		private ChMemView _chMemView = ChMemView.None;
+
+		private Thread _wdfFileThread = null;
+		private String _wdfFile = "";
+		private Boolean _wdfModified = false;
+
+		/// <summary>
+		/// The grid's rows: 0 channel names, 1 expanders, then one per group from _firstChMemRow.
+		/// Its columns: group name, description, hidden, locked, then one per channel.
+		/// </summary>
+		private DataTable _dataTable;
+		private readonly int _firstChMemRow = 2;
+		private Boolean _editing = false;
+		private GridContextMenu _gridCtxMenu = GridContextMenu.None;
+
+		private Color _chFreeColor = Color.White;
+		private Color _chHiddenColor = Color.DarkGray;
+		private Color _chLockedColor = Color.LightSalmon;
+		private Color _chSelectColor = Color.LightGreen;
+		private Color _chSelectedLockedColor = Color.YellowGreen;
+
+		/// <summary>
+		/// Raised on the WDF file thread as it starts and as it ends.
+		/// </summary>
+		private event EventHandler ThreadStart;
+		private event EventHandler ThreadEnd;
+
+		#endregion
+
 		#region Methods
 
 		/// <summary>
@@ -471,8 +520,8 @@ namespace QuavoNex.Forms
 
 							// The MHz text goes back to Hz, rounded so that e.g. 823.125 gives
 							// exactly 823125000 rather than a value one short from floating point
-							// error.
-							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value) * 1000000, 0);
+							// error. An empty cell gives 0, no frequency.
+							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value as String) * 1000000, 0);
 							chMemChannel.Freq = freq;
 						}
 						break;
@@ -882,6 +931,332 @@ namespace QuavoNex.Forms
 					}
 				}
 			}
+		}
+		#endregion
+
+		#region Helpers
+
+		private Boolean IsActivityEnabled()
+		{
+			return (_status == Status.Idle);
+		}
+
+		/// <summary>
+		/// Shows the progress bar for a background job of max steps and marks the job running.
+		/// </summary>
+		private void BkgActivityStart(Status status, int max)
+		{
+			_status = status;
+
+			tmrHidePb.Stop();
+			sbProgressBar.Maximum = max;
+			sbProgressBar.Value = 0;
+			sbProgressBar.Visible = true;
+
+			// Device jobs hold the status poll and the device panel until their done handler
+			// starts them again.
+			if ((status != Status.ReadingWdf) && (status != Status.WritingWdf))
+			{
+				tmrStatus.Stop();
+				EnablePanel(false);
+			}
+		}
+
+		private void OnMCR42_Activity(Object sender, ActivityEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				Invoke(new ActivityEventHandler(OnMCR42_Activity), sender, e);
+			}
+			else
+			{
+				// A percentage of -1 brings a message only.
+				if (e.Percentage >= 0)
+				{
+					sbProgressBar.Value = e.Percentage;
+				}
+
+				sbInfo.Text = e.Message;
+
+				if (sbProgressBar.Value == sbProgressBar.Maximum)
+				{
+					tmrHidePb.Start();
+				}
+			}
+		}
+
+		private void EnablePanel(Boolean enabled)
+		{
+			grbMCR42xInfo.Enabled = enabled;
+			mnuDevice.Enabled = enabled;
+			tsbReadChMem.Enabled = enabled;
+			tsbWrite.Enabled = enabled && (_chMem != null);
+		}
+
+		/// <summary>
+		/// What acts on the shown memory: writing it to the device or to a file, and clearing it.
+		/// </summary>
+		private void EnabledChannelsMemory(Boolean enabled)
+		{
+			mnuDeviceWriteChMem.Enabled = enabled;
+			tsbWrite.Enabled = enabled;
+			mnuChMemClear.Enabled = enabled;
+			mnuFileSaveAs.Enabled = enabled;
+			mnuFileSave.Enabled = enabled && _wdfModified;
+			tsbSave.Enabled = enabled && _wdfModified;
+		}
+
+		private void b(Object sender, EventArgs e)
+		{
+			if (ThreadStart != null)
+			{
+				ThreadStart(sender, e);
+			}
+		}
+
+		/// <summary>
+		/// ReadWdfFile and WriteWdfFile subscribe each time they start a thread, so both events
+		/// are emptied here and each thread ends once.
+		/// </summary>
+		private void c(Object sender, EventArgs e)
+		{
+			EventHandler threadEnd = ThreadEnd;
+
+			ThreadStart = null;
+			ThreadEnd = null;
+
+			if (threadEnd != null)
+			{
+				threadEnd(sender, e);
+			}
+		}
+		#endregion
+
+		#region Event handlers
+
+		private void MainForm_Load(object sender, EventArgs e)
+		{
+			_settings = new Settings();
+
+			StartPosition = FormStartPosition.Manual;
+			Location = _settings.MainFormLocation;
+			Size = _settings.MainFormSize;
+
+			if (_settings.MainFormMaximized)
+			{
+				WindowState = FormWindowState.Maximized;
+			}
+
+			_dataTable = new DataTable();
+			_dataTable.Columns.Add("Name", typeof(String));
+			_dataTable.Columns.Add("Description", typeof(String));
+			_dataTable.Columns.Add("Hidden", typeof(Boolean));
+			_dataTable.Columns.Add("Locked", typeof(Boolean));
+
+			for (int ch = 0; ch < 60; ch++)
+			{
+				_dataTable.Columns.Add(String.Format("CH{0:D2}", ch), typeof(String));
+			}
+
+			for (int row = 0; row < _firstChMemRow + 40; row++)
+			{
+				_dataTable.Rows.Add(_dataTable.NewRow());
+			}
+
+			dgvChMem.DataSource = _dataTable;
+
+			// Sorting would move the groups off their rows. Group fields and the name rows are
+			// edited through the context menu dialogs only.
+			foreach (DataGridViewColumn column in dgvChMem.Columns)
+			{
+				column.SortMode = DataGridViewColumnSortMode.NotSortable;
+				column.ReadOnly = (column.Index < 4);
+				column.Width = (column.Index == 1) ? 120 : 55;
+			}
+
+			dgvChMem.Rows[0].ReadOnly = true;
+			dgvChMem.Rows[1].ReadOnly = true;
+			dgvChMem.Rows[0].HeaderCell.Value = "Name";
+			dgvChMem.Rows[1].HeaderCell.Value = "Exp";
+
+			for (int gr = 0; gr < 40; gr++)
+			{
+				dgvChMem.Rows[_firstChMemRow + gr].HeaderCell.Value = String.Format("GR{0:D2}", gr);
+			}
+
+			ResetChMemView();
+			EnabledChannelsMemory(false);
+		}
+
+		private void MainForm_Resize(object sender, EventArgs e)
+		{
+			// The size kept is the normal window's, the one a maximized window returns to.
+			if ((_settings != null) && (WindowState == FormWindowState.Normal))
+			{
+				_settings.MainFormSize = Size;
+			}
+		}
+
+		private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			// A file thread is waited for: MainForm_ThreadEnd closes the window when it ends.
+			if (_wdfFileThread != null)
+			{
+				_closing = true;
+				e.Cancel = true;
+				return;
+			}
+
+			_settings.MainFormMaximized = (WindowState == FormWindowState.Maximized);
+
+			if (WindowState == FormWindowState.Normal)
+			{
+				_settings.MainFormLocation = Location;
+			}
+
+			_settings.Save();
+		}
+
+		private void openToolStripMenuItem_Click(object sender, EventArgs e)
+		{
+			ReadWdfFile();
+		}
+
+		private void tsbOpen_Click(object sender, EventArgs e)
+		{
+			ReadWdfFile();
+		}
+
+		private void mnuFileSaveAs_Click(object sender, EventArgs e)
+		{
+			WriteWdfFile(null);
+		}
+
+		private void mnuFileSave_Click(object sender, EventArgs e)
+		{
+			WriteWdfFile(_wdfFile);
+		}
+
+		private void tsbSave_Click(object sender, EventArgs e)
+		{
+			WriteWdfFile(_wdfFile);
+		}
+
+		private void mnuFileExit_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+
+		private void mnuChMemViewWdf_Click(object sender, EventArgs e)
+		{
+			if (_chMemWdf != null)
+			{
+				SelectChMemView(ChMemView.Wdf);
+			}
+		}
+
+		private void tsbMemViewWdf_Click(object sender, EventArgs e)
+		{
+			mnuChMemViewWdf_Click(sender, e);
+		}
+
+		private void mnuChMemViewDevice_Click(object sender, EventArgs e)
+		{
+			if (_deviceChMemRead)
+			{
+				SelectChMemView(ChMemView.Device);
+			}
+		}
+
+		private void tsbMemViewDevice_Click(object sender, EventArgs e)
+		{
+			mnuChMemViewDevice_Click(sender, e);
+		}
+
+		private void mnuChMemClear_Click(object sender, EventArgs e)
+		{
+			if (IsActivityEnabled())
+			{
+				SelectChMemView(ChMemView.None);
+
+				_wdfModified = false;
+				EnabledChannelsMemory(false);
+			}
+		}
+
+		private void mnuHelpAbout_Click(object sender, EventArgs e)
+		{
+			AboutForm frm = new AboutForm();
+			frm.ShowDialog(this);
+		}
+
+		private void tmpHidePb_Tick(object sender, EventArgs e)
+		{
+			tmrHidePb.Stop();
+			sbProgressBar.Visible = false;
+		}
+		#endregion
+
+		#region Device handlers
+
+		private void btnConnect_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void tmrStatus_Tick(object sender, EventArgs e)
+		{
+		}
+
+		private void tmrIrActivity_Tick(object sender, EventArgs e)
+		{
+		}
+
+		private void btnResetDevice_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void mnuDeviceReset_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void SendReset(bool toBootloader)
+		{
+		}
+
+		private void btnRx1Name_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void btnRx2Name_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void mnuDeviceReadChMem_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void tsbReadChMem_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void mnuWriteReadChMem_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void tsbWriteChMem_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void mnuWriteChannelsNamesExp_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void tsbWriteChNamesExp_Click(object sender, EventArgs e)
+		{
+		}
+
+		private void FwUpgradeStart()
+		{
 		}
 		#endregion
 	}
