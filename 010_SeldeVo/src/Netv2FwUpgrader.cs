@@ -100,6 +100,15 @@ namespace SeldeVo
     {
       _erasingBlocks = 0;
       _pktIdx = 0;
+      // All blocks are counted before the first is sent, as its answer can come back while this
+      // method still sends.
+      for (int i = 0; i < _device.Memories.Length; i++)
+      {
+        if (_device.Memories[i].EraseForUpgrade)
+        {
+          _erasingBlocks += (_device.Memories[i].Size + _device.Memories[i].ErasSectorSize - 1) / _device.Memories[i].ErasSectorSize;
+        }
+      }
       for (int i = 0; i < _device.Memories.Length; i++)
       {
         if (_device.Memories[i].EraseForUpgrade)
@@ -113,7 +122,6 @@ namespace SeldeVo
             _device.SendCmd_EraseMemory(baseAd, sectorSizeToErase);
             baseAd += sectorSizeToErase;
             sizeToErase -= sectorSizeToErase;
-            _erasingBlocks++;
           }
         }
       }
@@ -366,9 +374,8 @@ namespace SeldeVo
         if (diff >= 0)
         {
           diff++;
-          // The overflow counts escaped bytes, and escaping can double a byte, so the excess is
-          // doubled before splitting.
-          diff *= 2; // diff in raw data (without escaping chars) become diff*2
+          // The overflow already counts escaped bytes, and each data byte cut takes at least one
+          // byte off the packet, so cutting diff bytes is enough.
           BreakLongRecord(record, _pktIdx, diff);
         }
 
@@ -406,6 +413,8 @@ namespace SeldeVo
 
     private void OnDone(ActivityResultCode result, string msg)
     {
+      // Bootloader answers after the end are no longer the upgrader's.
+      _status = Status.Idle;
       if (Done != null)
       {
         Done(_device, new ActivityDoneEventArgs(result, msg));

@@ -1246,7 +1246,7 @@ namespace SeldeVo
 
         /// <summary>
         /// Returns the framed packet size minus the device receive buffer. A positive result is the
-        /// number of bytes over the limit. For example, 10 unescaped bytes on Communication give 8
+        /// number of bytes over the limit. For example, 10 unescaped bytes on NETV2 give 8
         /// + 6 + 10 - 64 = -40.
         /// </summary>
         internal int ExcedsDeviceRxBuffer(byte[] data, CommMgr.Protocol protocol)
@@ -1288,20 +1288,8 @@ namespace SeldeVo
                 case CommMgr.Protocol.UPK300:
                     packetSize = 7;	// calculate header and crc size
                     packetSize += 6;	// command, size and crc bytes
-                    for (int i = 0; i < data.Length; i++)
-                    {
-                        switch (data[i])
-                        {
-                            case 0x7d:
-                            case 0xc0:
-                            case 0xc1:
-                            case  0xFF:
-                                packetSize += 1;
-                                break;
-                        }                        
-                    
-                        packetSize += 1;
-                    }
+                    packetSize += 4;	// USB packet start, command, size and end bytes
+                    packetSize += data.Length;	// Upk300Pkt escapes no byte
                 break;
             }            
 

@@ -1,14 +1,18 @@
 namespace QuavoNex.Forms
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Data;
 	using System.Drawing;
 	using System.Windows.Forms;
 	using System.ComponentModel;
 	using System.Threading;
 
+	using Norberio.DevComm;
 	using SeldeVo;
 	using SeldeVo.MCR42;
+	using SeldeVo.UPK300;
+	using SeldeVo.UPKmini;
 	using QuavoNex.Classes;
 
 	public partial class MainForm : Form
@@ -17,10 +21,17 @@ namespace QuavoNex.Forms
 
 		private Settings _settings = null;
 
+		private CommMgr _commMgr = null;
+		private ConnDev _connDev = ConnDev.None;
 		private MCR42Device _device = null;
 		private Boolean _mcr42Connected = false;
 		private Boolean _isChPrsNamesEnabled = false;
 		private Boolean _deviceChMemRead = false;
+
+		/// <summary>
+		/// The cell each receiver was last shown tuned to: X the channel, Y the group.
+		/// </summary>
+		private Point[] _rxTuned = new Point[2];
 		private Boolean _startUpgrade = false;
 		private FwUpgradePkg _fwUpgradePkg = null;
 		private String _chNamesWrFile;
@@ -220,7 +231,8 @@ namespace QuavoNex.Forms
 
 				_wdfModified = false;
 
-				mnuFileSaveAs.Enabled = true;
+				// A file that could not be read leaves no memory to save.
+				mnuFileSaveAs.Enabled = (_chMem != null);
 				mnuFileSave.Enabled = _wdfModified;
 				tsbSave.Enabled = _wdfModified;
 				
@@ -998,6 +1010,8 @@ namespace QuavoNex.Forms
 		/// </summary>
 		private void EnabledChannelsMemory(Boolean enabled)
 		{
+			enabled = enabled && (_chMem != null);
+
 			mnuDeviceWriteChMem.Enabled = enabled;
 			tsbWrite.Enabled = enabled;
 			mnuChMemClear.Enabled = enabled;
@@ -1201,62 +1215,419 @@ namespace QuavoNex.Forms
 
 		private void btnConnect_Click(object sender, EventArgs e)
 		{
+			// Pressed again, the button disconnects.
+			if (_connDev != ConnDev.None)
+			{
+				tmrStatus.Stop();
+				_commMgr.Close();
+
+				if (_chMemView == ChMemView.Device)
+				{
+					SelectChMemView(ChMemView.None);
+				}
+
+				_device = null;
+				_connDev = ConnDev.None;
+				_mcr42Connected = false;
+				_isChPrsNamesEnabled = false;
+				_deviceChMemRead = false;
+
+				btnConnect.Text = "Connect";
+				pbUpkConnected.Image = imlLed.Images[(int)Global.Led.OFF];
+
+				return;
+			}
+
+			ITransmitterDevice transmitter;
+			_commMgr = new CommMgr();
+
+			try
+			{
+				String[] siUsbDevices = _commMgr.FindSiUSBDevices();
+
+				if ((siUsbDevices != null) && (siUsbDevices.Length > 0))
+				{
+					_commMgr.Open(CommMgr.CommPort.USB);
+
+					UPK300Device upk300 = new UPK300Device(_commMgr);
+					upk300.DataChanged += new UPK300Device.DataChangedEventHandler(OnUPK300_DataChanged);
+					upk300.SendCmd_ReadID();
+
+					transmitter = upk300;
+					_connDev = ConnDev.UPK300;
+				}
+				else
+				{
+					// Without a UPK300 the first UPKmini found on a COM port relays to the device.
+					List<Int16> ports = UPKmini.FindUPKminConnected();
+
+					if (ports.Count == 0)
+					{
+						throw new Exception("No UPK300 or UPKmini interface found.");
+					}
+
+					_commMgr.ComIndex = ports[0];
+					_commMgr.Open(CommMgr.CommPort.UPKmini);
+
+					NETv2Sender netv2Sender = new NETv2Sender(_commMgr);
+					UPKmini upkMini = new UPKmini(netv2Sender);
+					upkMini.DataChanged += new WBMsgResponseEventHandler(OnUPKmini_DataChanged);
+					// UPKmini has no request of its own for its version.
+					netv2Sender.SendByMe(WBMsg.Create(WBMsg.CMD.CMD_VERSION));
+
+					transmitter = upkMini;
+					_connDev = ConnDev.UPKmini;
+				}
+			}
+			catch (Exception xc)
+			{
+				MessageBox.Show(this, xc.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+				return;
+			}
+
+			transmitter.TxMsg += new WBMsgEventHandler(OnTransmitter_TxMsg);
+			transmitter.RxMsg += new WBMsgEventHandler(OnTransmitter_RxMsg);
+			transmitter.Timeout += new EventHandler(OnTransmitter_Timeout);
+
+			_device = new MCR42Device(transmitter);
+			_device.BrowseCompleted += new EventHandler(OnMCR42_BrowseCompleted);
+			_device.DataChanged += new WBMsgResponseEventHandler(OnMCR42_DataChanged);
+			_device.Activity += new ActivityEventHandler(OnMCR42_Activity);
+			_device.BrowseDevice("");
+
+			grbUpkIf.Text = _connDev.ToString() + " Interface";
+			btnConnect.Text = "Disconnect";
+			pbUpkConnected.Image = imlLed.Images[(int)Global.Led.Green];
 		}
 
+		/// <summary>
+		/// Device and transmitter events come on the link's threads, some while it holds its lock,
+		/// so they reach the window through BeginInvoke; those of a device since disconnected are
+		/// dropped.
+		/// </summary>
+		private void OnMCR42_BrowseCompleted(Object sender, EventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new EventHandler(OnMCR42_BrowseCompleted), sender, e);
+			}
+			else if (sender == _device)
+			{
+				lblModelValue.Text = _device.DeviceID.Model.Trim();
+				lblOptionValue.Text = _device.DeviceID.Option.ToString();
+				lblHwRevValue.Text = _device.DeviceID.HWRev.ToString();
+				lblSerialValue.Text = _device.Serial.Trim();
+				lblAppVerValue.Text = "v" + _device.AppVer;
+				lblBootVerValue.Text = "v" + _device.BootVer;
+				lblModeValue.Text = _device.BootloaderRunning ? "Bootloader" : "Application";
+				lblReceiversValue.Text = _device.DeviceConfig.RxNum.ToString();
+				txtRx1Name.Text = _device.RX[0].Name;
+				txtRx2Name.Text = _device.RX[1].Name;
+				txtPrs1Name.Text = _device.PresetNames[0];
+				txtPrs2Name.Text = _device.PresetNames[1];
+				txtPrs3Name.Text = _device.PresetNames[2];
+
+				_mcr42Connected = true;
+				// Channel and preset names came with firmware v3.0-rc4.
+				_isChPrsNamesEnabled = (_device.AppVer >= new Version(3, 0, 4));
+
+				EnabledPreset(true);
+				EnablePanel(true);
+
+				if (!_device.BootloaderRunning)
+				{
+					tmrStatus.Start();
+				}
+
+				if (_startUpgrade && _device.BootloaderRunning)
+				{
+					_startUpgrade = false;
+					FwUpgradeStart();
+				}
+			}
+		}
+
+		private void OnMCR42_DataChanged(Object sender, WBMsgResponseEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new WBMsgResponseEventHandler(OnMCR42_DataChanged), sender, e);
+			}
+			else if (sender == _device)
+			{
+				if (e.Command == WBMsg.CMD.TUNECHANNEL)
+				{
+					Point tuned = new Point(_device.RX[e.Address].Channel, _device.RX[e.Address].Group);
+
+					((e.Address == 0) ? lblRx1GrValue : lblRx2GrValue).Text = tuned.Y.ToString("D2");
+					((e.Address == 0) ? lblRx1ChValue : lblRx2ChValue).Text = tuned.X.ToString("D2");
+
+					// The cell the receiver left loses its selected colour, the one it is on gets it.
+					SetChMemCellColor(_rxTuned[e.Address].Y, _rxTuned[e.Address].X);
+					SetChMemCellColor(tuned.Y, tuned.X);
+					_rxTuned[e.Address] = tuned;
+				}
+				else if ((_status == Status.ReadingDevCells) || (_status == Status.WritingDevCells))
+				{
+					// The device answers a cell read or write with what it holds, which goes into
+					// the grid and, through CellChanged, into the memory shown.
+					switch (e.Command)
+					{
+						case WBMsg.CMD.MEMGROUP:
+							ChMem.Group gr = _device.ChMem.Groups[e.Payload[0]];
+							DataGridViewCellCollection cells = dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells;
+
+							cells[0].Value = gr.Name;
+							cells[1].Value = gr.Descr;
+							cells[2].Value = gr.IsHidden;
+							cells[3].Value = gr.IsLocked;
+
+							break;
+
+						case WBMsg.CMD.MEMCHANNEL:
+							ChMem.Channel ch = _device.ChMem.Groups[e.Payload[0]].Channels[e.Payload[1]];
+
+							dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells[4 + e.Payload[1]].Value = String.Format("{0:F3}", Math.Round((double)ch.Freq / 1000000, 3));
+							SetChHidden(e.Payload[0], e.Payload[1], ch.IsHidden);
+							SetChLocked(e.Payload[0], e.Payload[1], ch.IsLocked);
+
+							break;
+
+						case WBMsg.CMD.CH_MEM2:
+							ChMem.ChNameExp chNameExp = _device.ChMem.ChNamesExp[e.Payload[1]];
+
+							dgvChMem.Rows[0].Cells[4 + chNameExp.Channel].Value = chNameExp.Name;
+							dgvChMem.Rows[1].Cells[4 + chNameExp.Channel].Value = chNameExp.ExpanderName;
+
+							break;
+
+						default:
+							return;
+					}
+
+					// One progress step per reply; BkgActivityStart set as many as were asked for.
+					sbProgressBar.Value++;
+
+					if (sbProgressBar.Value == sbProgressBar.Maximum)
+					{
+						_status = Status.Idle;
+						tmrHidePb.Start();
+						tmrStatus.Start();
+						EnablePanel(true);
+					}
+				}
+			}
+		}
+
+		private void OnUPK300_DataChanged(Object sender, UPK300Device.DataChangedEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new UPK300Device.DataChangedEventHandler(OnUPK300_DataChanged), sender, e);
+			}
+			else
+			{
+				lblUpkFwVerValue.Text = "v" + ((UPK300Device)sender).DeviceID.Ver;
+			}
+		}
+
+		private void OnUPKmini_DataChanged(Object sender, WBMsgResponseEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new WBMsgResponseEventHandler(OnUPKmini_DataChanged), sender, e);
+			}
+			else if (e.Command == WBMsg.CMD.CMD_VERSION)
+			{
+				lblUpkFwVerValue.Text = "v" + ((UPKmini)sender).AppVer;
+			}
+		}
+
+		private void OnTransmitter_TxMsg(Object sender, MsgEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new WBMsgEventHandler(OnTransmitter_TxMsg), sender, e);
+			}
+			else
+			{
+				// The IR LED stays lit for one tmrIrActivity period after the last message sent.
+				pbUpkIrActivity.Image = imlLed.Images[(int)Global.Led.Green];
+				tmrIrActivity.Stop();
+				tmrIrActivity.Start();
+			}
+		}
+
+		private void OnTransmitter_RxMsg(Object sender, MsgEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new WBMsgEventHandler(OnTransmitter_RxMsg), sender, e);
+			}
+			else
+			{
+				pbUpkCommError.Image = imlLed.Images[(int)Global.Led.OFF];
+			}
+		}
+
+		private void OnTransmitter_Timeout(Object sender, EventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new EventHandler(OnTransmitter_Timeout), sender, e);
+			}
+			else
+			{
+				pbUpkCommError.Image = imlLed.Images[(int)Global.Led.Red];
+			}
+		}
+
+		/// <summary>
+		/// Polls each receiver's tuned channel, which OnMCR42_DataChanged shows, and its status.
+		/// </summary>
 		private void tmrStatus_Tick(object sender, EventArgs e)
 		{
+			for (int rx = 0; rx < _device.DeviceConfig.RxNum; rx++)
+			{
+				_device.SendCmd_ReadTuneCh((MCR42Device.RxAd)rx);
+				_device.SendCmd_ReadStatus((MCR42Device.RxAd)rx);
+			}
 		}
 
 		private void tmrIrActivity_Tick(object sender, EventArgs e)
 		{
+			tmrIrActivity.Stop();
+			pbUpkIrActivity.Image = imlLed.Images[(int)Global.Led.OFF];
 		}
 
 		private void btnResetDevice_Click(object sender, EventArgs e)
 		{
+			if (_device != null)
+			{
+				SendReset(false);
+			}
 		}
 
 		private void mnuDeviceReset_Click(object sender, EventArgs e)
 		{
+			btnResetDevice_Click(sender, e);
 		}
 
+		/// <summary>
+		/// Resets the device, into its bootloader when toBootloader is set, and browses it again:
+		/// OnMCR42_BrowseCompleted refills the panel in the mode the device restarted in.
+		/// </summary>
 		private void SendReset(bool toBootloader)
 		{
+			tmrStatus.Stop();
+			_mcr42Connected = false;
+
+			_device.SendCmd_Reset(toBootloader);
+			_device.ResetData();
+			_device.BrowseDevice("");
 		}
 
 		private void btnRx1Name_Click(object sender, EventArgs e)
 		{
+			if (_device != null)
+			{
+				_device.SendCmd_WriteName(MCR42Device.RxAd.Rx1, txtRx1Name.Text);
+			}
 		}
 
 		private void btnRx2Name_Click(object sender, EventArgs e)
 		{
+			if (_device != null)
+			{
+				_device.SendCmd_WriteName(MCR42Device.RxAd.Rx2, txtRx2Name.Text);
+			}
 		}
 
 		private void mnuDeviceReadChMem_Click(object sender, EventArgs e)
 		{
+			ReadDeviceChMem();
 		}
 
 		private void tsbReadChMem_Click(object sender, EventArgs e)
 		{
+			ReadDeviceChMem();
 		}
 
 		private void mnuWriteReadChMem_Click(object sender, EventArgs e)
 		{
+			WriteDeviceChMem();
 		}
 
 		private void tsbWriteChMem_Click(object sender, EventArgs e)
 		{
+			WriteDeviceChMem();
 		}
 
 		private void mnuWriteChannelsNamesExp_Click(object sender, EventArgs e)
 		{
+			WriteDeviceChNameExp();
 		}
 
 		private void tsbWriteChNamesExp_Click(object sender, EventArgs e)
 		{
+			WriteDeviceChNameExp();
 		}
 
+		/// <summary>
+		/// Writes the package's firmware, left in the work folder by Open, through the bootloader
+		/// the device now runs, reading each record back; the progress comes through
+		/// OnMCR42_Activity, the end through FwUpgradeDoneHandler.
+		/// </summary>
 		private void FwUpgradeStart()
 		{
+			IUpgradable upgradable = (IUpgradable)_device;
+
+			EnableFwUpgradePanel(false);
+			BkgActivityStart(Status.Upgrading, 100);
+
+			upgradable.Done += new ActivityDoneEventHandler(FwUpgradeDoneHandler);
+
+			try
+			{
+				upgradable.FwUpgrade(System.IO.Path.Combine(Settings.WorkDir, _fwUpgradePkg.PkgInfo.FwFile), WDevice.WrMemFile.SRec, true);
+			}
+			catch (Exception xc)
+			{
+				// A firmware file that does not load ends the upgrade before anything is sent.
+				FwUpgradeDoneHandler(_device, new ActivityDoneEventArgs(ActivityResultCode.WrVerifyFailed, xc.Message + "\n" + xc.InnerException.Message));
+			}
+		}
+
+		private void FwUpgradeDoneHandler(Object sender, ActivityDoneEventArgs e)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new ActivityDoneEventHandler(FwUpgradeDoneHandler), sender, e);
+			}
+			else
+			{
+				((IUpgradable)sender).Done -= new ActivityDoneEventHandler(FwUpgradeDoneHandler);
+
+				// The device stays in its bootloader, so the status poll is not started again.
+				_status = Status.Idle;
+				tmrHidePb.Start();
+				EnablePanel(true);
+
+				if (e.Succes)
+				{
+					MessageBox.Show(this, "FW upgrade completed.", Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				}
+				else
+				{
+					MessageBox.Show(this, "FW upgrade failed.\n" + e.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+
+				// A new upgrade starts from Select... again.
+				_fwUpgradePkg.RemoveAllFiles();
+				ResetFwUpgrade();
+				EnableFwUpgradePanel(true);
+			}
 		}
 		#endregion
 	}
