@@ -14,10 +14,6 @@ using SeldeVo.MCR42;
 using SeldeVo.UPK300;
 using Xunit;
 
-// The window tests answer the dialogs and message boxes they open by looking them up among the
-// process's open forms, which is only safe with one window test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests
 {
     // QuavoNex's device jobs (issue 5) against the device stand-in playing a UPK300 with an MCR42
@@ -31,6 +27,14 @@ namespace Tests
         const int WAIT_MS = 90000;
 
         readonly StandIn _dev = new StandIn("upk300", udp: true);
+
+        // Counts the tests, so that a dialog answer a failed test left waiting is dropped.
+        static int _test;
+
+        public QuavoNexDeviceTests()
+        {
+            _test++;
+        }
 
         public void Dispose()
         {
@@ -68,8 +72,14 @@ namespace Tests
         static void OnDialog(Func<Form, bool> match, Action<Form> act)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            int test = _test;
             timer.Tick += (s, e) =>
             {
+                if (test != _test)
+                {
+                    timer.Dispose();
+                    return;
+                }
                 Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
                 if (dlg == null) return;
                 timer.Dispose();
@@ -80,6 +90,10 @@ namespace Tests
 
         static void AnswerFileDialog(string path)
         {
+            // Mono's dialog starts in the folder it remembers (~/.mono/mwf_config, shared by every
+            // run) and refuses every answer when that folder is gone, so it starts in the file's own.
+            typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue")
+                .Invoke(null, new object[] { "FileDialog", "LastFolder", Path.GetDirectoryName(path) });
             OnDialog(f => f.Text == "Open" || f.Text == "Save As", f =>
             {
                 f.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
@@ -91,7 +105,7 @@ namespace Tests
         static Func<string> OnMessageBox()
         {
             string text = null;
-            OnDialog(f => f.GetType().Name == "MessageBoxForm", f =>
+            OnDialog(f => f.GetType().Name == "MessageBoxForm" && f.Text == QuavoNex.Classes.Global.MSG_BOX_TITLE, f =>
             {
                 text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
                 f.Close();
@@ -107,6 +121,12 @@ namespace Tests
         static void Press(MainForm form, string button)
         {
             Get<Button>(form, button).PerformClick();
+        }
+
+        // The page with the .wdc file buttons, whose buttons act only while it shows.
+        static void ShowPresetsPage(MainForm form)
+        {
+            Get<TabControl>(form, "tabs").SelectedTab = Get<TabPage>(form, "tpPresets");
         }
 
         static MainForm Connect()
@@ -494,6 +514,7 @@ namespace Tests
                 Press(form, "btnWritePrs3Name");
                 WaitFor(() => dev.PresetNames.SequenceEqual(new[] { "Drums", "Choir", "Brass" }));
 
+                ShowPresetsPage(form);
                 AnswerFileDialog(wdc);
                 Func<string> saved = OnMessageBox();
                 Press(form, "btnSavePrsNames");
@@ -523,6 +544,7 @@ namespace Tests
             MainForm form = Connect();
             try
             {
+                ShowPresetsPage(form);
                 AnswerFileDialog(wdc);
                 Func<string> saved = OnMessageBox();
                 Press(form, "btnSaveChNames");

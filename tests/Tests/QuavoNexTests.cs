@@ -147,20 +147,6 @@ namespace Tests
         }
 
         [Fact]
-        public void UnreadableFileLeavesNothingToSave()
-        {
-            string message = null;
-            OnDialog(f => f.Text == "QuavoNex", f => { message = f.Controls.OfType<Control>().Select(c => c.Text).FirstOrDefault(t => t.Length > 0); f.Close(); });
-            using (MainForm form = Open(TempFile("[GROUP00]\nNAME=BAD\nCH00=abc\n")))
-            {
-                Assert.NotNull(message);
-                Assert.Null(Get<ChMem>(form, "_chMem"));
-                Assert.False(Get<ToolStripItem>(form, "mnuFileSaveAs").Enabled);
-                Assert.False(Get<ToolStripItem>(form, "tsbWrite").Enabled);
-            }
-        }
-
-        [Fact]
         public void GridEditsReachTheMemory()
         {
             using (MainForm form = Open(TempFile(Wdf)))

@@ -1078,6 +1078,8 @@ namespace QuavoNex.Forms
 			}
 
 			dgvChMem.DataSource = _dataTable;
+			// The FW upgrade needs a connected device.
+			EnableFwUpgradePanel(false);
 
 			// Sorting would move the groups off their rows. Group fields and the name rows are
 			// edited through the context menu dialogs only.
@@ -1234,6 +1236,7 @@ namespace QuavoNex.Forms
 
 				btnConnect.Text = "Connect";
 				pbUpkConnected.Image = imlLed.Images[(int)Global.Led.OFF];
+				EnableFwUpgradePanel(false);
 
 				return;
 			}
@@ -1334,6 +1337,7 @@ namespace QuavoNex.Forms
 
 				EnabledPreset(true);
 				EnablePanel(true);
+				EnableFwUpgradePanel(true);
 
 				if (!_device.BootloaderRunning)
 				{
