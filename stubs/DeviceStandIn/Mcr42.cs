@@ -36,19 +36,7 @@ namespace DeviceStandIn
         {
             foreach (byte nr in NR_CODES) _nrEnum[1 + nr / 8] |= (byte)(1 << (nr % 8));
 
-            for (int gr = 0; gr < GR_COUNT; gr++)
-            {
-                _grHeader[gr] = new byte[42];
-                _grHeader[gr][0] = (byte)gr;
-                _grHeader[gr][1] = 0x03;    // flags clear when set: bit 0 hidden, bit 1 locked
-                Encoding.ASCII.GetBytes(string.Format("GROUP{0:D2}", gr + 1).PadRight(8), 0, 8, _grHeader[gr], 2);
-
-                for (int ch = 0; ch < CH_COUNT; ch++)
-                {
-                    int f = (MIN_MHZ * 1000 + gr * 5000 + ch * 75) * 4;    // kHz to 250 Hz units
-                    _ch[gr, ch] = new byte[] { (byte)gr, (byte)ch, 0x03, (byte)f, (byte)(f >> 8), (byte)(f >> 16) };
-                }
-            }
+            InitChMem(_grHeader, _ch, MIN_MHZ);
 
             for (int ch = 0; ch < CH_COUNT; ch++)
             {
@@ -102,6 +90,27 @@ namespace DeviceStandIn
         protected override bool HasAddress(byte ad)
         {
             return ad < RX_NUM;
+        }
+
+        /// <summary>
+        /// Fills a channel memory as a new device holds it: groups GROUP01.., visible and unlocked,
+        /// channels from minMhz up. Mpr30 shares it.
+        /// </summary>
+        internal static void InitChMem(byte[][] grHeader, byte[,][] chMem, int minMhz)
+        {
+            for (int gr = 0; gr < grHeader.Length; gr++)
+            {
+                grHeader[gr] = new byte[42];
+                grHeader[gr][0] = (byte)gr;
+                grHeader[gr][1] = 0x03;    // flags clear when set: bit 0 hidden, bit 1 locked
+                Encoding.ASCII.GetBytes(string.Format("GROUP{0:D2}", gr + 1).PadRight(8), 0, 8, grHeader[gr], 2);
+
+                for (int ch = 0; ch < chMem.GetLength(1); ch++)
+                {
+                    int f = (minMhz * 1000 + gr * 5000 + ch * 75) * 4;    // kHz to 250 Hz units
+                    chMem[gr, ch] = new byte[] { (byte)gr, (byte)ch, 0x03, (byte)f, (byte)(f >> 8), (byte)(f >> 16) };
+                }
+            }
         }
 
         protected override WBMsg AnswerApp(WBMsg req)
