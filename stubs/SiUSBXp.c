@@ -1,8 +1,9 @@
 /* Stand-in for SiUSBXp.dll (Silicon Labs USBXpress, the USB link to the UPK300), with the entry
  * points Norberio.DevComm.CommMgr imports. Built as libSiUSBXp.so, which Mono loads for
- * [DllImport("SiUSBXp.dll")]. There is one device: a UDP link to 127.0.0.1:<port>, the port
- * taken from the environment variable SIUSBXP_PORT (47300 if unset). Each SI_Write is sent as
- * one datagram and each datagram that comes back is returned by one SI_Read. */
+ * [DllImport("SiUSBXp.dll")]. There is one device while the device stand-in holds its UDP port
+ * 127.0.0.1:<port>, the port taken from the environment variable SIUSBXP_PORT (47300 if unset).
+ * Each SI_Write is sent as one datagram and each datagram that comes back is returned by one
+ * SI_Read. */
 #include <errno.h>
 #include <netinet/in.h>
 #include <arpa/inet.h>
@@ -36,12 +37,27 @@ static int port(void)
     return s && *s ? atoi(s) : 47300;
 }
 
+/* 127.0.0.1:p */
+static struct sockaddr_in loopback(int p)
+{
+    struct sockaddr_in a;
+    memset(&a, 0, sizeof a);
+    a.sin_family = AF_INET;
+    a.sin_addr.s_addr = htonl(INADDR_LOOPBACK);
+    a.sin_port = htons(p);
+    return a;
+}
+
 /* Handle is the socket descriptor plus one, so it is never 0. */
 #define FD(h) ((int)(h) - 1)
 
+/* The device is there while the stand-in holds its port: binding that port then fails. */
 int SI_GetNumDevices(int *num)
 {
-    *num = 1;
+    struct sockaddr_in a = loopback(port());
+    int fd = socket(AF_INET, SOCK_DGRAM, 0);
+    *num = fd >= 0 && bind(fd, (struct sockaddr *)&a, sizeof a) < 0 && errno == EADDRINUSE;
+    if (fd >= 0) close(fd);
     return SI_SUCCESS;
 }
 
@@ -56,13 +72,10 @@ int SI_GetProductString(int dev, char *str, int flags)
 
 int SI_Open(int dev, unsigned int *handle)
 {
-    struct sockaddr_in a;
+    struct sockaddr_in a = loopback(0);
     int fd;
     if (dev != 0) return SI_DEVICE_NOT_FOUND;
     fd = socket(AF_INET, SOCK_DGRAM, 0);
-    memset(&a, 0, sizeof a);
-    a.sin_family = AF_INET;
-    a.sin_addr.s_addr = htonl(INADDR_LOOPBACK);
     if (fd < 0 || bind(fd, (struct sockaddr *)&a, sizeof a) < 0) {
         if (fd >= 0) close(fd);
         return SI_DEVICE_NOT_FOUND;
@@ -78,11 +91,7 @@ int SI_Close(unsigned int h)
 
 int SI_Write(unsigned int h, const unsigned char *buf, int len, int *written, int overlapped)
 {
-    struct sockaddr_in a;
-    memset(&a, 0, sizeof a);
-    a.sin_family = AF_INET;
-    a.sin_addr.s_addr = htonl(INADDR_LOOPBACK);
-    a.sin_port = htons(port());
+    struct sockaddr_in a = loopback(port());
     *written = 0;
     if (sendto(FD(h), buf, len, 0, (struct sockaddr *)&a, sizeof a) != len)
         return errno == EBADF ? SI_INVALID_HANDLE : SI_WRITE_ERROR;

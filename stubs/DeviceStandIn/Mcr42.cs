@@ -94,9 +94,10 @@ namespace DeviceStandIn
 
         /// <summary>
         /// Fills a channel memory as a new device holds it: groups GROUP01.., visible and unlocked,
-        /// channels from minMhz up. Mpr30 shares it.
+        /// channels from minMhz up, frequencies little-endian or, for bigEndian, most significant
+        /// byte first. Mpr30 and Mtk952 share it.
         /// </summary>
-        internal static void InitChMem(byte[][] grHeader, byte[,][] chMem, int minMhz)
+        internal static void InitChMem(byte[][] grHeader, byte[,][] chMem, int minMhz, bool bigEndian = false)
         {
             for (int gr = 0; gr < grHeader.Length; gr++)
             {
@@ -109,8 +110,28 @@ namespace DeviceStandIn
                 {
                     int f = (minMhz * 1000 + gr * 5000 + ch * 75) * 4;    // kHz to 250 Hz units
                     chMem[gr, ch] = new byte[] { (byte)gr, (byte)ch, 0x03, (byte)f, (byte)(f >> 8), (byte)(f >> 16) };
+                    if (bigEndian) Array.Reverse(chMem[gr, ch], 3, 3);
                 }
             }
+        }
+
+        /// <summary>
+        /// MEMGROUP or MEMCHANNEL as SeldeVo.ChMemWrRd reads and writes them: a payload past the
+        /// group (and channel) is a write, held and answered as a read is. Mpr30 and Mtk952 share it.
+        /// </summary>
+        internal static WBMsg AnswerChMem(WBMsg req, byte[][] grHeader, byte[,][] chMem)
+        {
+            byte[] p = req.Payload;
+
+            if (req.Command == WBMsg.CMD.MEMGROUP)
+            {
+                if (p.Length > 1) grHeader[p[0]] = Padded(p, 42);
+                return Reply(req, grHeader[p[0]]);
+            }
+
+            byte[] channel = chMem[p[0], p[1]];
+            if (p.Length > 2) Array.Copy(p, 2, channel, 2, 4);
+            return Reply(req, channel);
         }
 
         protected override WBMsg AnswerApp(WBMsg req)
@@ -121,13 +142,8 @@ namespace DeviceStandIn
             switch (req.Command)
             {
                 case WBMsg.CMD.MEMGROUP:
-                    if (p.Length > 1) _grHeader[p[0]] = Padded(p, 42);
-                    return Reply(req, _grHeader[p[0]]);
-
                 case WBMsg.CMD.MEMCHANNEL:
-                    byte[] channel = _ch[p[0], p[1]];
-                    if (p.Length > 2) Array.Copy(p, 2, channel, 2, 4);
-                    return Reply(req, channel);
+                    return AnswerChMem(req, _grHeader, _ch);
 
                 case WBMsg.CMD.CH_MEM2:
                     if (p[0] != 0) break;

@@ -131,6 +131,44 @@ namespace Tests
         }
 
         [Fact]
+        public void ChannelMemoryWrittenThenReadBack()
+        {
+            ChMem written = new ChMem(MTK952.GR_COUNT, MTK952.CH_COUNT);
+            written.Groups[3].SetFromFile("STAGE", "", "", "Main stage");
+            written.Groups[3].Channels[7].Freq = 606125000;
+            written.Groups[39].SetFromFile("BACK", "", "", "");
+            written.Groups[39].Channels[59].Freq = 823500000;
+
+            using (StandIn dev = new StandIn("mtk952"))
+            {
+                CommMgr comm = new CommMgr();
+                try
+                {
+                    NETv2Sender sender;
+                    IChMemManager device = Connect(comm, dev.Port, out sender);
+                    ActivityDoneEventArgs wrDone = null, rdDone = null;
+                    device.WrDone += (s, e) => wrDone = e;
+                    device.RdDone += (s, e) => rdDone = e;
+
+                    device.WriteChMem(written, false, false);
+                    Assert.True(WaitFor(() => wrDone != null));
+                    device.ReadChMem(false);
+                    Assert.True(WaitFor(() => rdDone != null));
+                    Assert.True(rdDone.Succes);
+                    Assert.Equal(new[] { "GROUP01", "STAGE", "BACK" }, new[] { 0, 3, 39 }.Select(g => device.ChMem.Groups[g].Name.Trim()));
+                    Assert.Equal("Main stage", device.ChMem.Groups[3].Descr);
+                    // Frequencies come most significant byte first; channels not written keep the device's own.
+                    Assert.Equal(new[] { 606125000, 823500000, (470000 + 75) * 1000 },
+                        new[] { device.ChMem.Groups[3].Channels[7], device.ChMem.Groups[39].Channels[59], device.ChMem.Groups[0].Channels[1] }.Select(c => c.Freq));
+                }
+                finally
+                {
+                    comm.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void FwUpgradeRefusedOrWrittenByPackageRules()
         {
             byte[] fw = { 0x12, 0x34, 0x56, 0x78, 0x9A, 0xBC, 0xDE, 0xF0, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };

@@ -299,6 +299,7 @@ namespace Tests
             try
             {
                 ReadDevice(form);
+                Assert.True(Get<ToolStripItem>(form, "mnuDeviceWriteChMem").Enabled);
                 DataGridView grid = Get<DataGridView>(form, "dgvChMem");
                 Assert.Equal("GROUP03", grid.Rows[2 + 2].Cells[0].Value);
                 Assert.Equal("480.375", grid.Rows[2 + 2].Cells[4 + 5].Value);
@@ -450,6 +451,17 @@ namespace Tests
                 Assert.Equal(485500000, mem.Groups[5].Channels[3].Freq);
                 Assert.True(mem.Groups[5].Channels[3].IsLocked && mem.Groups[5].Channels[4].IsLocked);
                 Assert.Equal(Color.LightSalmon, grid.Rows[ch4.Y].Cells[ch4.X].Style.BackColor);
+
+                // The current cell, whose editor a right click opens under Mono: the device's value stands.
+                grid.Rows[ch3.Y].Cells[ch3.X].Value = "486.000";
+                grid.CurrentCell = grid.Rows[ch3.Y].Cells[ch3.X];
+                grid.BeginEdit(true);
+                RightClick(form, ch3);
+                Click(form, "mnuGridChMemReadFromDevice");
+                WaitFor(() => Idle(form));
+                grid.CurrentCell = grid.Rows[ch4.Y].Cells[ch4.X];
+                Assert.Equal("485.500", grid.Rows[ch3.Y].Cells[ch3.X].Value);
+                Assert.Equal(485500000, mem.Groups[5].Channels[3].Freq);
 
                 // Group 7's header.
                 grid.Rows[2 + 7].Cells[0].Value = "NEWGRP";

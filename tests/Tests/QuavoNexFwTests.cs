@@ -115,9 +115,13 @@ namespace Tests
                 zip.Save();
             }
 
+            string notZip = Path.GetTempFileName();
+            File.WriteAllText(notZip, "not a zip");
+
             FwUpgradePkg pkg = new FwUpgradePkg();
             try
             {
+                Assert.Contains("extracting", Assert.ThrowsAny<SystemException>(() => pkg.Open(notZip)).Message);
                 Assert.Contains("corrupted", Assert.ThrowsAny<SystemException>(() => pkg.Open(badHash)).Message);
                 Assert.Contains("more than four", Assert.ThrowsAny<SystemException>(() => pkg.Open(missing)).Message);
                 Assert.Contains("extracting", Assert.ThrowsAny<SystemException>(() => pkg.Open(badPassword)).Message);
@@ -128,6 +132,7 @@ namespace Tests
                 File.Delete(badHash);
                 File.Delete(missing);
                 File.Delete(badPassword);
+                File.Delete(notZip);
             }
         }
 

@@ -837,6 +837,8 @@ namespace QuavoNex.Forms
 			{
 				if (e.Button == MouseButtons.Right)
 				{
+					// An open cell editor would write its old text back over the menu action's value.
+					dgvChMem.EndEdit();
 					DataGridView.HitTestInfo i = dgvChMem.HitTest(e.X, e.Y);
 
 					GridContextMenu gridContextMenu = GridContextMenu.None;
@@ -1002,7 +1004,7 @@ namespace QuavoNex.Forms
 			grbMCR42xInfo.Enabled = enabled;
 			mnuDevice.Enabled = enabled;
 			tsbReadChMem.Enabled = enabled;
-			tsbWrite.Enabled = enabled && (_chMem != null);
+			mnuDeviceWriteChMem.Enabled = tsbWrite.Enabled = enabled && (_chMem != null);
 		}
 
 		/// <summary>

@@ -77,7 +77,17 @@ namespace QuavoNex.Classes
             this.RemoveAllFiles();
 
             // extraggo il file
-            using (ZipFile zip = ZipFile.Read(fileName))
+            ZipFile zip;
+            try
+            {
+                zip = ZipFile.Read(fileName);
+            }
+            catch (ZipException)
+            {
+                throw new SystemException("Error occurred extracting data from upgrade packet file.");
+            }
+
+            using (zip)
             {
                 // set password
                 zip.Password = _PakPassword;
