@@ -155,14 +155,14 @@ namespace Norberio.DevComm
 		private Int32 _siUsbDevIndex = 0;
 		private Protocol _protocol = Protocol.NETV2;
 		/// <summary>
-		/// Static, so every CommMgr instance shares one USB handle; zero means no device is open
-		/// and IsOpen relies on that.
+		/// USB handle of this instance; zero means no device is open and IsOpen relies on that.
 		/// </summary>
-		private static UInt32 _hSiUSBDevice = 0;
+		private UInt32 _hSiUSBDevice = 0;
 		private Socket _socket = null;
 
 		private Status _status = Status.Idle;
 		private System.Timers.Timer _timer = null;
+		private int _respTimeout = 2000;
 
 		private System.Threading.Thread readSerialThread;
 		private System.Threading.Thread readSiUSBThread;
@@ -187,8 +187,6 @@ namespace Norberio.DevComm
 		public CommMgr()
 		{
 			_msgQueue = new MsgQueue();
-			// Resetting the shared handle here also makes any other instance think its USB device
-			// is closed.
 			_hSiUSBDevice = 0;
 			
 			// create and configure the timer
@@ -261,6 +259,9 @@ namespace Norberio.DevComm
 						_serial.DiscardOutBuffer();
 
 						readSerialThread = new System.Threading.Thread(SerialReadThread);
+						// Background so a running read loop does not keep the process alive on
+						// exit.
+						readSerialThread.IsBackground = true;
 						readSerialThread.Start();
 
 						ret = true;
@@ -269,7 +270,7 @@ namespace Norberio.DevComm
 					break;
 
 				case CommPort.USB:
-					// On success the driver writes the handle into the shared static field; on
+					// On success the driver writes the handle into this instance's field; on
 					// failure it is forced back to 0 so IsOpen stays false.
 					Int32 ReturnCode = SLUSBXpressDLL.SI_Open(_siUsbDevIndex, ref _hSiUSBDevice);
 					if (ReturnCode == CommMgr.SLUSBXpressDLL.SI_SUCCESS)
@@ -348,8 +349,8 @@ namespace Norberio.DevComm
 			int ReturnCode;
 			
 			// IsOpen checks the interface stored by the last Open, so Close acts on that
-			// interface.
-			if (IsOpen==true)
+			// interface; a socket whose peer has dropped the connection is closed too.
+			if ((IsOpen==true) || ((_commPort == CommPort.Ethernet) && (_socket != null)))
 			{
 				_msgQueue.Flush();			// flush the messages queue
 				_lastSentMsg = null;
@@ -430,14 +431,14 @@ namespace Norberio.DevComm
                             {
                                 _socket.Shutdown(SocketShutdown.Both);
                                 _socket.Disconnect(true);
-                                _socket.Close();
-                                _socket.Dispose();
-                                _socket = null;
-
-                                // OnClosed also clears the TxMsg, RxMsg and Timeout subscribers,
-                                // so callers must subscribe again after reopening.
-                                OnClosed();
                             }
+                            _socket.Close();
+                            _socket.Dispose();
+                            _socket = null;
+
+                            // OnClosed also clears the TxMsg, RxMsg and Timeout subscribers,
+                            // so callers must subscribe again after reopening.
+                            OnClosed();
                         }
                         break;
                 }
@@ -464,8 +465,8 @@ namespace Norberio.DevComm
 					break;
 
 				case CommPort.Ethernet:
-					// For Ethernet a flush drops the connection instead of clearing buffers.
-					_socket.Disconnect(true);
+					// The receive chain keeps running; only the queue and the last message are
+					// cleared.
 					break;
 			}
 		}
@@ -563,8 +564,8 @@ namespace Norberio.DevComm
 		/// </summary>
 		public int RespTimeout
 		{
-			get { return (int)_timer.Interval; }
-			set { _timer.Interval = value; }
+			get { return _respTimeout; }
+			set { _respTimeout = value; if (value > 0) _timer.Interval = value; }
 		}
 
 		/// <summary>
@@ -695,6 +696,9 @@ namespace Norberio.DevComm
 
 		public Boolean ResendLastMsg()
 		{
+			// Runs on the read threads too; the lock keeps it from overlapping with SendMsg.
+			lock(this)
+			{
 			_status = Status.Idle;
 
 			// With the default of 3 tries, the first send and two resends are allowed before this
@@ -713,6 +717,7 @@ namespace Norberio.DevComm
 			else
 			{
 				return false;
+			}
 			}
 		}
 		/// <summary>
@@ -750,8 +755,8 @@ namespace Norberio.DevComm
 		{
 			lock(this)
 			{
-				// A zero interval turns response timeouts off.
-				if (_timer.Interval > 0)
+				// A zero timeout turns response timeouts off.
+				if (_respTimeout > 0)
 				{
 					_timer.Start();
 				}
@@ -789,7 +794,7 @@ namespace Norberio.DevComm
 						LogTxRx(false, "COM", str);
 
 						// The decoder moves pos forward, so one read can yield several messages;
-						// UPK300 does not move pos, so this loop runs only for NETV2 or UPKmini.
+						// UPK300 is not decoded on a serial port and its bytes are dropped.
 						for (pos = 0; pos < nbOfByteToRead; )
 						{
 							msg = null;
@@ -800,6 +805,7 @@ namespace Norberio.DevComm
 									msg = netv2.Decode(buffer, nbOfByteToRead, ref pos);
 									break;
 								case Protocol.UPK300:
+									pos = nbOfByteToRead;
 									break;
 							}
 
@@ -948,20 +954,23 @@ namespace Norberio.DevComm
 					}
 					LogTxRx(false, "ETH", str);
 
-					// Decoding starts at the buffer start each time, and only one message per
+					// Decoding starts at the buffer start each time; every message in the
 					// receive is passed on.
-					state.start = 0;
-					msg = state.netv2.Decode(state.buffer, readBytes, ref state.start);
-
-					if (msg != null)
+					for (state.start = 0; state.start < readBytes; )
 					{
-						OnRxMsg(msg);
-						ContinueSend();
+						msg = state.netv2.Decode(state.buffer, readBytes, ref state.start);
+
+						if (msg != null)
+						{
+							OnRxMsg(msg);
+							ContinueSend();
+						}
 					}
+					// Continue receiving; a receive of zero bytes means the peer closed the
+					// connection, which ends the chain.
+					client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
+						new AsyncCallback(ReceiveCallback), state);
 				}
-				// Continue receiving.	
-				client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
-					new AsyncCallback(ReceiveCallback), state);
             }
             catch (Exception e)
             {
@@ -1011,10 +1020,9 @@ namespace Norberio.DevComm
 					SilabsDevs = new string[NumDevices];
 					for(int i=0; i<NumDevices; i++)
 					{
-						// The StringBuilder is reused, so a failed call leaves the previous serial
-						// number in this entry.
+						// A failed call leaves this entry empty.
 						ReturnCode = CommMgr.SLUSBXpressDLL.SI_GetProductString(i, sb, CommMgr.SLUSBXpressDLL.SI_RETURN_SERIAL_NUMBER);
-						SilabsDevs[i] = sb.ToString();
+						SilabsDevs[i] = (ReturnCode == CommMgr.SLUSBXpressDLL.SI_SUCCESS) ? sb.ToString() : "";
 					}
 				}
 			}

@@ -537,9 +537,9 @@ namespace Norberio.DevComm
     {
       byte sum = 0;
       
-      // XOR of all bytes except the final checksum byte. Size comes from the header, so it matches
-      // the data only when length equals 7 plus the payload size.
-      for(int i = 0, byteCount = this.Size - 1; i < byteCount; i++)
+      // XOR of all bytes except the final checksum byte. The count comes from the header, so it
+      // matches the data only when length equals 7 plus the payload size.
+      for(int i = 0, byteCount = WBMsgHeader.SIZE + 1 + _header.Size; i < byteCount; i++)
         sum ^= _data[i];
         
       return sum;
@@ -575,7 +575,7 @@ namespace Norberio.DevComm
     
     public int PayloadSize
     {
-      get { return _payload.Length;}
+      get { return (_payload != null) ? _payload.Length : 0;}
     }
     
     public RespCode ResponseCode
@@ -588,8 +588,7 @@ namespace Norberio.DevComm
     { 
       get 
       { 
-	      // An empty payload array is not null, so reading index 0 here throws.
-	      if (_payload != null)
+	      if ((_payload != null) && (_payload.Length > 0))
 		      return (SubCmd)_payload[0];
 	      else
           return SubCmd.UNDEF; 

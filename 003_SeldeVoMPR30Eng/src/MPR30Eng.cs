@@ -227,6 +227,7 @@ namespace SeldeVo.MPR30Eng
                     case WBMsg.CMD.MEMGROUP:
                         // Write-frame errors are left to the channel memory manager and raise no
                         // device error here.
+                        this._chMemWrManager.RxMsg(msg);
                         break;
 
                     default:

@@ -148,9 +148,9 @@ namespace SeldeVo.UPK300
             break;
 
           case CMD.IRSPEED_R:
-            // The raw byte is stored as received, not multiplied back by 100, so it is in the
-            // device's units rather than the milliseconds that SendCmd_WriteIrTimeout takes.
-            _irTimeoutMS = m.Data[2];
+            // The device counts in 100 ms steps, as SendCmd_WriteIrTimeout sends them.
+            _irTimeoutMS = m.Data[2] * 100;
+            OnDataChanged(CMD.IRSPEED_R);
             break;
 
           case CMD.IR:

@@ -131,6 +131,50 @@ namespace Tests
         }
 
         [Fact]
+        public void RepliesTogetherAreAllTakenAndADroppedDeviceConnectsAgain()
+        {
+            CommMgr comm = new CommMgr();
+            try
+            {
+                // Two replies that arrive in one receive.
+                System.Net.Sockets.TcpListener peer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                peer.Start();
+                int got = 0;
+                comm.IP = "127.0.0.1";
+                comm.IpPort = ((System.Net.IPEndPoint)peer.LocalEndpoint).Port;
+                comm.Open(CommMgr.CommPort.Ethernet);
+                comm.RxMsg += (s, e) => { if (((WBMsg)e.Message).SubCommand == WBMsg.SubCmd.UNDEF) Interlocked.Increment(ref got); };
+                WBMsg empty = WBMsg.Create(WBMsg.CMD.ID);
+                Assert.Equal(0, empty.PayloadSize);
+                byte[] reply = NETv2Pkt.Encode(empty).Data;
+                using (System.Net.Sockets.Socket link = peer.AcceptSocket())
+                {
+                    link.Send(reply.Concat(reply).ToArray());
+                    Assert.True(WaitFor(() => got == 2));
+                }
+                peer.Stop();
+
+                // The device goes away; after Disconnect the user connects again.
+                Assert.True(WaitFor(() =>
+                {
+                    try { comm.SendMsg(WBMsg.Create(WBMsg.CMD.ID)); } catch { }
+                    return !comm.IsOpen;
+                }));
+                comm.Close();
+                using (StandIn dev = new StandIn("mtk952"))
+                {
+                    NETv2Sender sender;
+                    MTK952 device = Connect(comm, dev.Port, out sender);
+                    Assert.True(WaitFor(() => device.DspVersion != null));
+                }
+            }
+            finally
+            {
+                comm.Close();
+            }
+        }
+
+        [Fact]
         public void ChannelMemoryWrittenThenReadBack()
         {
             ChMem written = new ChMem(MTK952.GR_COUNT, MTK952.CH_COUNT);

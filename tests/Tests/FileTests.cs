@@ -49,6 +49,14 @@ namespace Tests
             Assert.True(read.Groups[2].Channels[0].IsLocked);
             Assert.Equal("Vocal", read.ChNamesExp[1].Name);
             Assert.Single(read.ChNamesExp);
+
+            // The same IniFile written again after a close starts with its section header again.
+            IniFile ini = new IniFile(file);
+            ini.IniAppendValue("GROUP01", "NAME", "A");
+            ini.IniClose();
+            ini.IniAppendValue("GROUP01", "NAME", "B");
+            ini.IniClose();
+            Assert.Equal("B", ini.IniReadValue("GROUP01", "NAME"));
         }
 
         [Fact]

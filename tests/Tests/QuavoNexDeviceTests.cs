@@ -261,6 +261,29 @@ namespace Tests
         }
 
         [Fact]
+        public void UpkIrTimeoutWrittenThenReadBackWhileAnotherManagerIsMade()
+        {
+            CommMgr comm = new CommMgr();
+            comm.Open(CommMgr.CommPort.USB);
+            try
+            {
+                UPK300Device upk = new UPK300Device(comm);
+                // Another manager, as the next Connect makes, leaves this one's device open.
+                new CommMgr();
+                ManualResetEvent read = new ManualResetEvent(false);
+                upk.RxMsg += (s, e) => { if (e.Message.Data[1] == (byte)UPK300Device.CMD.IRSPEED_R) read.Set(); };
+                upk.SendCmd_WriteIrTimeout(800);
+                upk.SendCmd_ReadIrTimeout();
+                Assert.True(read.WaitOne(WAIT_MS));
+                Assert.Equal(800, upk.IRTimeoutMS);
+            }
+            finally
+            {
+                comm.Close();
+            }
+        }
+
+        [Fact]
         public void ConnectShowsTheDeviceAndFollowsItsTunedChannel()
         {
             MainForm form = Connect();

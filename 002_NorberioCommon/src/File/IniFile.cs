@@ -56,7 +56,9 @@ namespace Norberio.Common.File
 
             public void IniOpen(bool append)
             {
-                // With append false the file is truncated, so existing content is replaced.
+                // With append false the file is truncated, so existing content is replaced; the
+                // next IniAppendValue writes its section header again.
+                currentSection = "";
                 iniWriter = new StreamWriter(path, append);
             }
             public void IniClose()
