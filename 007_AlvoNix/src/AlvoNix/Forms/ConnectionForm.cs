@@ -50,13 +50,14 @@ namespace AlvoNix.Forms
             //Port selection
             if (_protocol == Protocol.NETV2)
             {
-                // NETV2 maps to the serial radio and any other protocol to USB. Checking a radio
-                // raises its CheckedChanged handler, which fills the matching list.
+                // NETV2 maps to the serial radio and any other protocol to USB, or to Ethernet
+                // where the device disabled USB above. Checking a radio raises its CheckedChanged
+                // handler, which fills the matching list.
                 rbPortSelSerial.Checked = true;
             }
             else
             {
-                rbPortSelUSB.Checked = true;
+                (rbPortSelUSB.Enabled ? rbPortSelUSB : rbPortSelEth).Checked = true;
             }
         }
 

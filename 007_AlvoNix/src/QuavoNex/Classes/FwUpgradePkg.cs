@@ -217,7 +217,7 @@ namespace QuavoNex.Classes
             {
                 file = w;
 
-                if (Path.GetExtension(file) != ".s19")
+                if (Path.GetExtension(file).ToLower() != ".s19")
                 {
                     File.Delete(file);
                 }
@@ -248,16 +248,17 @@ namespace QuavoNex.Classes
             byte[] bf;
 
             // leggo i dati da inf_file
-            sr = new StreamReader(md5File);
+            using (sr = new StreamReader(md5File))
+            {
+                split = sr.ReadLine().Split(splitChar, 2);
 
-            split = sr.ReadLine().Split(splitChar, 2);
-
-            strMd5Hash = split[0].Trim().ToLower();
-            fileName = Path.Combine(
-                Path.GetDirectoryName(md5File),
-                split[1]);
-            //
-            sr.Close();
+                strMd5Hash = split[0].Trim().ToLower();
+                fileName = Path.Combine(
+                    Path.GetDirectoryName(md5File),
+                    split[1]);
+                //
+                sr.Close();
+            }
 
             // verifico che il file esiste
             if (!File.Exists(fileName))
@@ -381,6 +382,11 @@ namespace QuavoNex.Classes
                             default:
                                 break;
                         }
+                    }
+
+                    if (!(bPackageInfoOk && bFwInfioOk && bTagetsOk))
+                    {
+                        throw new SystemException("Error: xml file contains invalid nodes number");
                     }
                 }
                 else
