@@ -659,10 +659,13 @@ namespace SeldeVo
 
             for (int i = 0; i < this.ChNum; i++)
             {
+                // A channel with no name gets no entry.
+                if (!ChNamesExp.ContainsKey(i))
+                {
+                    continue;
+                }
                 el = doc.CreateElement("Name");
                 el.SetAttribute("Index", i.ToString());
-                // A name is needed for every index below ChNum. The indexer throws if an index has
-                // no ChNameExp.
                 el.SetAttribute("Name", ChNamesExp[i].Name.Trim());
                 el.SetAttribute("Expander", ChNamesExp[i].ExpanderName);
                 nameEl.AppendChild(el);
@@ -905,9 +908,8 @@ namespace SeldeVo
 
         public void AddChNameExp(int index, ChNameExp chNameExp)
         {
-            // The index must be below the number of names already present, so this replaces an
-            // entry and never adds one.
-            if (index < ChNamesExp.Count)
+            // The index must be a channel of this memory; its entry is added or replaced.
+            if (index < ChNum)
             {
                 this.ChNamesExp[index] = chNameExp;
             }

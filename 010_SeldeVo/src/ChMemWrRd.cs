@@ -139,8 +139,7 @@ namespace SeldeVo
                 // Rounded to a whole number before the step test so that floating-point residue
                 // does not fail an exact multiple; for example, with a 25000 Hz step, 2450000000
                 // passes and 2450012500 fails.
-                double f = freqMhz * 1000000.0;
-                f = Math.Round(f, 0);
+                double f = Math.Round(freqMhz, 0);
                 if ((f % _pllStepHz) != 0)
                 {
                   freqOk = false;
@@ -285,8 +284,6 @@ namespace SeldeVo
                 string txt = "Reading channels memory...";
                 _nRecRespCount ++;
                 _device.OnActivity(_nRecRespCount, _nSentCmdCount, txt);
-                // Completion is detected only here, in the CH handler. When the last expected
-                // response is a group header, no completion event is raised from that handler.
                 if (_nRecRespCount == _nSentCmdCount)
                 {
                   _status = Status.Idle;
@@ -360,6 +357,21 @@ namespace SeldeVo
                 }
                 txt += "channels memory...";
                 _device.OnActivity(_nRecRespCount, _nSentCmdCount, txt);
+                // A group with no channels sent ends the activity on its header.
+                if (_nRecRespCount == _nSentCmdCount)
+                {
+                  Status done = _status;
+                  _status = Status.Idle;
+                  _device.OnActivity(1, 1, "Channels memory " + (done == Status.Reading ? "read." : "written."));
+                  if (done == Status.Reading)
+                  {
+                    OnAllChMemRead(ActivityResultCode.Success, "");
+                  }
+                  else
+                  {
+                    OnAllChMemWritten(ActivityResultCode.Success, "");
+                  }
+                }
               }
             }
           }
@@ -407,7 +419,11 @@ namespace SeldeVo
                     }
                     _device.OnActivity(1, 1, msg1);
 
-                    if (_status == Status.Reading)
+                    // Idle is set before the event handlers run, so one of them may start a new
+                    // read or write.
+                    Status done = _status;
+                    _status = Status.Idle;
+                    if (done == Status.Reading)
                     {
                       OnAllChMemRead(ActivityResultCode.Success, "");
                     }
@@ -415,9 +431,6 @@ namespace SeldeVo
                     {
                       OnAllChMemWritten(ActivityResultCode.Success, "");
                     }
-                    // Idle is set only after the event handlers return, so Running is still true
-                    // while they run.
-                    _status = Status.Idle;
                   }
                   else
                   {

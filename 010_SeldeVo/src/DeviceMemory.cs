@@ -31,8 +31,8 @@ namespace SeldeVo
 		}
 		public bool IsInRange(int ad)
 		{
-			// With size 0 the end address itself counts as in range.
-			return IsInRange(ad, 0);
+			// A single address is a block of one byte, so the end address itself is outside.
+			return IsInRange(ad, 1);
 		}
 
 		public int BaseAd

@@ -201,7 +201,11 @@ namespace SeldeVo
                     // Start programming
                     _pktIdx = 0;
                     _wrMemAdH = 0;
-                    LoadAndWriteNextRecord();
+                    if (!LoadAndWriteNextRecord())
+                    {
+                      OnActivity(1, 1, "Write memory completed");
+                      OnDone(ActivityResultCode.Success);
+                    }
                   }
                 }
                 break;

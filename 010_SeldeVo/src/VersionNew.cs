@@ -97,9 +97,9 @@ namespace SeldeVo
 			{
 				int num;
 				int i = 0;
-				// Fields are parsed as hex, so "1.10" yields 1 and 16; a field starting with a
-				// non-digit stores that character's code. More than four fields overflow the array
-				// and throw.
+				// Fields are parsed as decimal, as CreateString prints them, so "1.10" yields 1 and
+				// 10; a field starting with a non-digit stores that character's code. More than four
+				// fields overflow the array and throw.
 				foreach (string s in str.Split('.', '-'))
 				{
 					string str2 = s;
@@ -111,7 +111,7 @@ namespace SeldeVo
 					// exception.
 					if (str2[0] >= '0' && str2[0] <= '9')
 					{
-						num = Convert.ToInt32(str2, 16);
+						num = Convert.ToInt32(str2, 10);
 					}
 					else
 					{

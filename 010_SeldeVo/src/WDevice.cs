@@ -1241,7 +1241,7 @@ namespace SeldeVo
         }
         internal bool IsInRange(int ad)
         {
-            return IsInRange(ad, 0);
+            return IsInRange(ad, 1);
         }
 
         /// <summary>

@@ -160,6 +160,13 @@ namespace Tests
                     // Frequencies come most significant byte first; channels not written keep the device's own.
                     Assert.Equal(new[] { 606125000, 823500000, (470000 + 75) * 1000 },
                         new[] { device.ChMem.Groups[3].Channels[7], device.ChMem.Groups[39].Channels[59], device.ChMem.Groups[0].Channels[1] }.Select(c => c.Freq));
+
+                    // A write that ends on a group header, with no channel after it, completes too.
+                    ChMem header = new ChMem(MTK952.GR_COUNT, MTK952.CH_COUNT);
+                    header.Groups[39].SetFromFile("LAST", "", "", "");
+                    wrDone = null;
+                    device.WriteChMem(header, false, false);
+                    Assert.True(WaitFor(() => wrDone != null));
                 }
                 finally
                 {
@@ -220,6 +227,12 @@ namespace Tests
                     device.SendCmd_ReadMemory(0x004000, fw.Length);
                     Assert.True(WaitFor(() => read != null));
                     Assert.Equal(fw, read.Payload.Skip(1).ToArray());
+
+                    // A file with no data inside the device memories is done once erased.
+                    File.WriteAllText(Path.Combine(Settings.WorkDir, "outside.s19"), UpfPackage.S19(0x100000, fw));
+                    done = null;
+                    ((IUpgradable)device).FwUpgrade(Path.Combine(Settings.WorkDir, "outside.s19"), WDevice.WrMemFile.SRec, true);
+                    Assert.True(WaitFor(() => done != null));
                 }
                 finally
                 {

@@ -75,15 +75,16 @@ namespace Tests
         [Fact]
         public void ChannelNamesFileRoundTrip()
         {
-            ChMem mem = new ChMem(1, 2);
+            ChMem mem = new ChMem(1, 3);
             mem.ChNamesExp.Add(0, NameExp(0, "Gtr"));
             mem.ChNamesExp.Add(1, NameExp(1, "Bass"));
             string file = TempFile(".wdc");
             mem.SaveChNamesFile(file, "MCR42");
 
-            ChMem read = new ChMem(1, 2);
+            ChMem read = new ChMem(1, 3);
             read.LoadChNamesFile(file, "MCR42");
             Assert.Equal("Bass", read.ChNamesExp[1].Name);
+            Assert.Equal(2, read.ChNamesExp.Count);
         }
 
         [Fact]
