@@ -100,20 +100,21 @@ namespace SeldeVo
       _status = Status.Writing;
 
       // Counters are reset before sending so that responses left over from an earlier run do not
-      // reach the new total.
+      // reach the new total. Each command is counted before it is sent, so that its reply is never
+      // counted first.
       _nSentCmdCount = 0;
       _nRecRespCount = 0;
       for (int iGr = 0; iGr < _grCount; iGr++)
       {
         if (chMem.Groups[iGr].IsRead)
         {
+          _nSentCmdCount ++;
           _device.SendCmd_WriteGrHeader(_ad, 
                                         iGr, 
                                         chMem.Groups[iGr].IsLocked, 
                                         chMem.Groups[iGr].IsHidden, 
                                         chMem.Groups[iGr].Name, 
                                         chMem.Groups[iGr].Descr);
-          _nSentCmdCount ++;
         }
 
         for (int iCh = 0; iCh < _chCount; iCh++)
@@ -152,8 +153,8 @@ namespace SeldeVo
               // Divided by 1e6 and rounded to 3 decimals; for example, 2450000000 is sent as
               // 2450.0.
               double val = Math.Round((freqMhz / 1000000), 3);
-              _device.SendCmd_WriteCh(_ad, iGr, iCh, chMem.Groups[iGr].Channels[iCh].Flags, val);
               _nSentCmdCount ++;
+              _device.SendCmd_WriteCh(_ad, iGr, iCh, chMem.Groups[iGr].Channels[iCh].Flags, val);
             }
           }
         }
@@ -165,8 +166,8 @@ namespace SeldeVo
         // Write channel names in expander
         foreach (ChMem.ChNameExp chName in chMem.ChNamesExp.Values)
         {
-          _device.SendCmd_WriteChName(_ad, chName.Channel, chName.Name, chName.Expander);
           _nSentCmdCount ++;
+          _device.SendCmd_WriteChName(_ad, chName.Channel, chName.Name, chName.Expander);
           _chNamesAccess = true;
         }
       }
@@ -191,12 +192,12 @@ namespace SeldeVo
       _status = Status.Reading;
       for (int iGr = 0; iGr < _grCount; iGr++)
       {
-        _device.SendCmd_ReadGrHeader(_ad, iGr);
         _nSentCmdCount ++;
+        _device.SendCmd_ReadGrHeader(_ad, iGr);
         for (int iCh = 0; iCh < _chCount; iCh++)
         {
-          _device.SendCmd_ReadCh(_ad, iGr, iCh);
           _nSentCmdCount ++;
+          _device.SendCmd_ReadCh(_ad, iGr, iCh);
         }
       }
       
@@ -206,8 +207,8 @@ namespace SeldeVo
         this.ChMem.ChNamesExp.Clear();
         for (int iCh = 0; iCh < _chCount; iCh++)
         {
-          _device.SendCmd_ReadChName(_ad, iCh);
           _nSentCmdCount ++;
+          _device.SendCmd_ReadChName(_ad, iCh);
         }
         _chNamesAccess = true;
       }
@@ -226,8 +227,8 @@ namespace SeldeVo
       this.ChMem.ChNamesExp.Clear();
       for (int iCh = 0; iCh < _chCount; iCh++)
       {
-        _device.SendCmd_ReadChName(_ad, iCh);
         _nSentCmdCount ++;
+        _device.SendCmd_ReadChName(_ad, iCh);
       }
       _chNamesAccess = true;
 
@@ -243,8 +244,8 @@ namespace SeldeVo
       // Write channel names in expander
       foreach (ChMem.ChNameExp chName in chNamesExp.Values)
       {
-        _device.SendCmd_WriteChName(_ad, chName.Channel, chName.Name, chName.Expander);
         _nSentCmdCount ++;
+        _device.SendCmd_WriteChName(_ad, chName.Channel, chName.Name, chName.Expander);
       }
       _chNamesAccess = true;
 
