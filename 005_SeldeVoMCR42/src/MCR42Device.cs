@@ -502,7 +502,7 @@ namespace SeldeVo.MCR42
 
             if (_config.RxNum == 2)
             {
-                min = Math.Min(_rx[0].RxConfig.MinFreqMHz, _rx[1].RxConfig.MinFreqMHz);
+                min = Math.Max(_rx[0].RxConfig.MinFreqMHz, _rx[1].RxConfig.MinFreqMHz);
                 max = Math.Min(_rx[0].RxConfig.MaxFreqMHz, _rx[1].RxConfig.MaxFreqMHz);
             }
             else
@@ -636,11 +636,13 @@ namespace SeldeVo.MCR42
 
             base.OnActivity(0, 1, "Writing channels memory...");
 
-            // The counters are reset before sending. Each error reply to MEMCHANNEL increments
-            // _nRecRespCount, and CheckForActivityCompleted ends the write when the two counts are
-            // equal.
+            // The counters are reset before sending. Each reply to MEMGROUP or MEMCHANNEL, error
+            // replies to MEMCHANNEL included, increments _nRecRespCount, and
+            // CheckForActivityCompleted ends the write when the two counts are equal. The sent
+            // count stays one ahead until the last command is queued, so replies that come in
+            // meanwhile cannot end the write early.
             _chMemWriting = true;
-            _nSentCmdCount = 0;
+            _nSentCmdCount = 1;
             _nRecRespCount = 0;
 
             // Invia comandi di scrittura canali che ci sono nel file
@@ -663,6 +665,8 @@ namespace SeldeVo.MCR42
                     }
                 }
             }
+            _nSentCmdCount--;
+            CheckForActivityCompleted();
         }
 
         // ------------------------ Comandi area funzioni -------------------------------
@@ -850,9 +854,9 @@ namespace SeldeVo.MCR42
             data[4] = (Byte)((freq_250Hz >> 8) & 0xff);
             data[5] = (Byte)((freq_250Hz >> 16) & 0xff);
 
-            // The step is divided by FREQ_BASE_UNIT_HZ and rounded, then packed into three
-            // little-endian bytes like the frequencies above.
-            freq_250Hz = (Int32)Math.Round(step / FREQ_BASE_UNIT_HZ, 0);
+            // The step goes from kHz to Hz, is divided by FREQ_BASE_UNIT_HZ and rounded, then
+            // packed into three little-endian bytes like the frequencies above.
+            freq_250Hz = (Int32)Math.Round(step * 1e3 / FREQ_BASE_UNIT_HZ, 0);
             data[6] = (Byte)((freq_250Hz) & 0xff);
             data[7] = (Byte)((freq_250Hz >> 8) & 0xff);
             data[8] = (Byte)((freq_250Hz >> 16) & 0xff);
@@ -1614,11 +1618,21 @@ namespace SeldeVo.MCR42
                     case WBMsg.CMD.MEMCHANNEL:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
+                        if (_chMemWriting)
+                        {
+                            _nRecRespCount += 1;
+                            CheckForActivityCompleted();
+                        }
                         break;
 
                     case WBMsg.CMD.MEMGROUP:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
+                        if (_chMemWriting)
+                        {
+                            _nRecRespCount += 1;
+                            CheckForActivityCompleted();
+                        }
                         break;
 
                     case WBMsg.CMD.NRSYSTEM:
@@ -2116,15 +2130,19 @@ namespace SeldeVo.MCR42
 
         /// <summary>
         /// Fires only when the received count equals the sent count exactly, and it clears
-        /// _chMemWriting so completion is reported once.
+        /// _chMemWriting so completion is reported once, whether the reply thread or the
+        /// sending thread gets here last.
         /// </summary>
         void CheckForActivityCompleted()
         {
-            if (_nRecRespCount == _nSentCmdCount)
+            lock (this)
             {
-                _chMemWriting = false;
-                OnActivity(1, 1, "Channels memory written.");
-                OnAllChMemWritten();
+                if (_chMemWriting && (_nRecRespCount == _nSentCmdCount))
+                {
+                    _chMemWriting = false;
+                    OnActivity(1, 1, "Channels memory written.");
+                    OnAllChMemWritten();
+                }
             }
         }
 

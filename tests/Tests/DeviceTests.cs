@@ -33,7 +33,8 @@ namespace Tests
                 CommMgr comm = new CommMgr();
                 try
                 {
-                    MCR42Device mcr = new MCR42Device(new UPKmini(Connect(comm, dev.Port)));
+                    NETv2Sender sender = Connect(comm, dev.Port);
+                    MCR42Device mcr = new MCR42Device(new UPKmini(sender));
                     ManualResetEvent browsed = new ManualResetEvent(false);
                     mcr.BrowseCompleted += (s, e) => browsed.Set();
 
@@ -44,6 +45,29 @@ namespace Tests
                     Assert.Equal(new Version(3, 1, 0), mcr.AppVer);
                     Assert.Equal(new Version(1, 2, 0), mcr.BootVer);
                     Assert.False(mcr.BootloaderRunning);
+
+                    // A scan in 25 kHz steps asks for steps of 100 x 250 Hz.
+                    WBMsg scan = null;
+                    ManualResetEvent sent = new ManualResetEvent(false);
+                    sender.TxMsg += (s, e) =>
+                    {
+                        WBMsg m = new NETv2Pkt().Decode(e.Message.Data, e.Message.Size), inner = new WBMsg(m.Payload.Skip(1).ToArray(), m.PayloadSize - 1);
+                        if (inner.Command == WBMsg.CMD.SCAN) { scan = inner; sent.Set(); }
+                    };
+                    mcr.SendCmd_StartRemoteScan(MCR42Device.RxAd.Rx1, 470, 790, 25, 1000);
+                    Assert.True(sent.WaitOne(WAIT_MS));
+                    Assert.Equal(new byte[] { 100, 0, 0 }, scan.Payload.Skip(6).Take(3));
+
+                    // A file written to receivers from 470 and, as read now, 480 MHz: 475 MHz is left out.
+                    mcr.RxMsg(null, new MsgEventArgs(new WBMsg(new WBMsgHeader(1, 0, 0, 6, 0), WBMsg.CMD.RXCONFIG, new byte[] { 0xE0, 0x01, 0x16, 0x03, 0xA8, 0x61 })));
+                    ManualResetEvent written = new ManualResetEvent(false);
+                    mcr.AllChMemWritten += (s, e) => written.Set();
+                    string wdf = System.IO.Path.GetTempFileName();
+                    System.IO.File.WriteAllText(wdf, "[GROUP00]\nNAME=STAGE\nCH00=475000\nCH01=606125\n");
+                    mcr.WriteChMemFromWDF(wdf);
+                    Assert.True(written.WaitOne(WAIT_MS));
+                    Assert.Equal(606125000, mcr.ChMem.Groups[0].Channels[1].Freq);
+                    Assert.False(mcr.ChMem.Groups[0].Channels[0].IsRead);
                 }
                 finally
                 {

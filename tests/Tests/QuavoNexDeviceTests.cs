@@ -38,6 +38,7 @@ namespace Tests
 
         public void Dispose()
         {
+            _test++;
             _dev.Dispose();
         }
 
@@ -365,13 +366,15 @@ namespace Tests
         public void WriteNamesOnlyLeavesTheChannelsAsTheyWere()
         {
             MainForm form = Connect();
-            Func<string> done;
             try
             {
+                // Ends without the full write's turn-off box, and the device memory stays unread.
                 OpenWdf(form, Wdf);
-                done = OnMessageBox();
+                Func<string> done = OnMessageBox();
                 Click(form, "mnuWriteChannelsNamesExp");
-                WaitFor(() => done() != null);
+                WaitFor(() => Idle(form));
+                Assert.Null(done());
+                Assert.False(Get<bool>(form, "_deviceChMemRead"));
             }
             finally
             {

@@ -239,6 +239,14 @@ namespace Tests
                 Assert.Equal(865975000, read.Groups[1].Channels[59].Freq);
                 Assert.Equal(new[] { "LEAD", "BASS" }, read.ChNamesExp.Values.Select(n => n.Name));
 
+                // A file that cannot be written gives an error box, and the window goes on.
+                string error = null;
+                OnDialog(f => f.GetType().Name == "MessageBoxForm", f => { error = f.Text; f.Close(); });
+                AnswerFileDialog("/proc/none.wdf");
+                Click(form, "mnuFileSaveAs");
+                WaitFileThread(form);
+                Assert.Equal(QuavoNex.Classes.Global.MSG_BOX_TITLE, error);
+
                 Click(form, "mnuChMemClear");
                 Assert.Equal("", grid.Rows[2].Cells[0].Value);
                 Assert.Equal(DBNull.Value, grid.Rows[2].Cells[4].Value);

@@ -11,7 +11,7 @@ namespace QuavoNex.Components
 	{
 		private Color _Color1;
 		private Color _Color2;
-		private float _fShadingCenter;
+		private float _fShadingCenter = .5f;
 		private ImageList _imlImages = null;
 
 		private System.ComponentModel.IContainer components = null;
@@ -51,6 +51,7 @@ namespace QuavoNex.Components
 				// both edges. For example, 0.5 puts Color2 at the horizontal middle.
 				MyBrush.SetBlendTriangularShape(_fShadingCenter);
 				g.FillRectangle(MyBrush, ClientRectangle);
+				MyBrush.Dispose();
 			}
 			else
 			{

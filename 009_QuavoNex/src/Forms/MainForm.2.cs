@@ -459,7 +459,7 @@ namespace QuavoNex.Forms
                                     double f = Math.Round(Convert.ToDouble(frm.ChFreq), 3);
                                     // The frequency is converted back to integer Hz to compare
                                     // with ch.Freq. For example, 606.125 gives 606125000.
-                                    newFreq = (int)(1e6 * f);
+                                    newFreq = (int)Math.Round(1e6 * f);
                                     if (_chMem.Groups[r].Channels[c].Freq != newFreq)
                                     {
                                         cell.Value = string.Format("{0:F3}", f);
@@ -484,6 +484,7 @@ namespace QuavoNex.Forms
                             }
                         }
                     }
+                    frm.Dispose();
                     break;
 
                 case GridContextMenu.EditNameExp:
@@ -547,6 +548,7 @@ namespace QuavoNex.Forms
                         DataGridViewCellStyle style = dgvChMem.Rows[1].Cells[4 + iCh].Style;
                         style.ForeColor = SystemColors.ControlText;
                     }
+                    frmNe.Dispose();
                     break;
 
                 case GridContextMenu.EditGr:
@@ -574,6 +576,7 @@ namespace QuavoNex.Forms
                             AcceptGroupChanges(frmGr);
                         }
                     }
+                    frmGr.Dispose();
                     break;
             }
         }
@@ -727,8 +730,7 @@ namespace QuavoNex.Forms
                         // device.
                         if (_device.IsNrEnabled(_chMem.ChNamesExp[c].Expander))
                         {
-                            // This progress uses the Reading status even though it is a write.
-                            BkgActivityStart(Status.ReadingDevCells, 1);
+                            BkgActivityStart(Status.WritingDevCells, 1);
                             _device.SendCmd_WriteChName(c, _chMem.ChNamesExp[c].Name, _chMem.ChNamesExp[c].Expander);
 
                             // Deselect all cells
@@ -969,6 +971,7 @@ namespace QuavoNex.Forms
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
+                saveFile.Dispose();
             }
             else
             {

@@ -1503,7 +1503,7 @@ namespace QuavoNex.Forms
             // lblReceiversValue
             // 
             this.lblReceiversValue.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblReceiversValue.Location = new System.Drawing.Point(99, 189);
+            this.lblReceiversValue.Location = new System.Drawing.Point(99, 164);
             this.lblReceiversValue.Name = "lblReceiversValue";
             this.lblReceiversValue.Size = new System.Drawing.Size(71, 13);
             this.lblReceiversValue.TabIndex = 15;

@@ -272,7 +272,8 @@ namespace QuavoNex.Forms
 			}
 			catch (System.SystemException e)
 			{
-				MessageBox.Show(this, e.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				// The box is shown on the UI thread that owns the form.
+				Invoke(new MethodInvoker(delegate { MessageBox.Show(this, e.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error); }));
 			}
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
@@ -286,9 +287,16 @@ namespace QuavoNex.Forms
 
 			ChMem.Activity += new ActivityEventHandler(OnMCR42_Activity);
 			
-			_chMem.SaveToWDF(_wdfFile);
+			try
+			{
+				_chMem.SaveToWDF(_wdfFile);
 
-			_wdfModified = false;
+				_wdfModified = false;
+			}
+			catch (System.SystemException e)
+			{
+				Invoke(new MethodInvoker(delegate { MessageBox.Show(this, e.Message, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+			}
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
 
@@ -793,9 +801,7 @@ namespace QuavoNex.Forms
 
 					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
-					// This uses the WritingDevChMem status, so its completion takes the same
-					// branch as a full memory write.
-					BkgActivityStart(Status.WritingDevChMem, 100);
+					BkgActivityStart(Status.WritingDevChNameExpMem, 100);
 					iChMmeManager.WriteChChNamesExp(_chMem.ChNamesExp);
 				}		
 			}
