@@ -1616,15 +1616,6 @@ namespace SeldeVo.MCR42
                         break;
 
                     case WBMsg.CMD.MEMCHANNEL:
-                        _chMemWrManager.RxMsg(msg);
-                        OnDataChanged(msg);
-                        if (_chMemWriting)
-                        {
-                            _nRecRespCount += 1;
-                            CheckForActivityCompleted();
-                        }
-                        break;
-
                     case WBMsg.CMD.MEMGROUP:
                         _chMemWrManager.RxMsg(msg);
                         OnDataChanged(msg);
