@@ -133,7 +133,7 @@ namespace AlvoNix.Classes
             {
                 // SettingsFolderName already begins with the LocalApplicationData path, so
                 // Path.Combine returns it unchanged and the first argument has no effect.
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), SettingsFolderName).ToString();
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), SettingsFolderName);
             }
         }
 

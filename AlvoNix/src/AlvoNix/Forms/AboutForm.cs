@@ -42,7 +42,7 @@ namespace AlvoNix.Forms
         {
             // application version
             this.Text = "About " + Assembly.GetExecutingAssembly().GetName().Name;
-            lblAppVersionValue.Text = "v. " + Application.ProductVersion.ToString();
+            lblAppVersionValue.Text = "v. " + Application.ProductVersion;
 
             // list of assemblies
             ListViewItem lviAsm;
