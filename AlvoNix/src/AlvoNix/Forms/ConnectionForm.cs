@@ -256,10 +256,10 @@ namespace AlvoNix.Forms
                 case CommPort.Serial:
                     if (cmbComSelect.Items.Count > 0)
                     {
-                        String i = (string)cmbComSelect.SelectedItem;
+                        String portName = (string)cmbComSelect.SelectedItem;
                         // For example, "COM7" becomes 7, returned to the caller through ComIndex.
-                        i = i.Replace("COM", "");
-                        _comIndex = Convert.ToInt16(i);
+                        portName = portName.Replace("COM", "");
+                        _comIndex = Convert.ToInt16(portName);
                     }
                     else
                     {
