@@ -10,10 +10,9 @@ namespace AlvoNix.Classes
         /// </summary>
         public const string MSG_BOX_TITLE = "Rack Tx Manager (MTK952) Service";
         /// <summary>
-        /// Float literal widened to double; 1,000,000 is exactly representable in both, so the
-        /// value is exact.
+        /// One megahertz, in Hz.
         /// </summary>
-        public const double ONE_MHZ = 1000000F;
+        public const double ONE_MHZ = 1000000.0;
         /// <summary>
         /// TCP port of the MTK952 Ethernet interface; the address comes from the connection form.
         /// </summary>
