@@ -16,9 +16,9 @@ namespace QuavoNex.Classes
     public class FwUpgradePkg
     {
         private const string XML_ROOT = "UPGRADE_FW_PACKAGE";
-        private const string XML_NODE_1 = "PACKAGE_INFO";
-        private const string XML_NODE_2 = "FIRMWARE_INFO";
-        private const string XML_NODE_3 = "TARGETS_LIST";
+        private const string XML_PKG_INFO = "PACKAGE_INFO";
+        private const string XML_FW_INFO = "FIRMWARE_INFO";
+        private const string XML_TARGETS_LIST = "TARGETS_LIST";
         //
         private const string XML_PKG_INFO_REV = "PK_REV";
         private const string XML_PKG_INFO_DATE = "PK_DATE";
@@ -300,8 +300,8 @@ namespace QuavoNex.Classes
         private void ReadXml(string fileName)
         {
             bool bPackageInfoOk = false;
-            bool bFwInfioOk = false;
-            bool bTagetsOk = false;
+            bool bFwInfoOk = false;
+            bool bTargetsOk = false;
 
             XmlDocument xmlFile = new XmlDocument();
 
@@ -323,7 +323,7 @@ namespace QuavoNex.Classes
                     {
                         switch (node_1.Name)
                         {
-                            case XML_NODE_1:
+                            case XML_PKG_INFO:
                                 if (!bPackageInfoOk)
                                 {
                                     bPackageInfoOk = true;
@@ -338,10 +338,10 @@ namespace QuavoNex.Classes
                                 }
 
                                 break;
-                            case XML_NODE_2:
-                                if (!bFwInfioOk)
+                            case XML_FW_INFO:
+                                if (!bFwInfoOk)
                                 {
-                                    bFwInfioOk = true;
+                                    bFwInfoOk = true;
 
                                     // leggo FW Info
                                     this.ReadFwInfo(node_1);
@@ -353,10 +353,10 @@ namespace QuavoNex.Classes
                                 }
 
                                 break;
-                            case XML_NODE_3:
-                                if (!bTagetsOk)
+                            case XML_TARGETS_LIST:
+                                if (!bTargetsOk)
                                 {
-                                    bTagetsOk = true;
+                                    bTargetsOk = true;
 
                                     // leggo target rules
                                     foreach (XmlNode node_2 in node_1.ChildNodes)
@@ -384,7 +384,7 @@ namespace QuavoNex.Classes
                         }
                     }
 
-                    if (!(bPackageInfoOk && bFwInfioOk && bTagetsOk))
+                    if (!(bPackageInfoOk && bFwInfoOk && bTargetsOk))
                     {
                         throw new SystemException("Error: xml file contains invalid nodes number");
                     }
@@ -497,34 +497,34 @@ namespace QuavoNex.Classes
             if (pkgRev == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_PKG_INFO_REV, XML_NODE_1));
+                    XML_PKG_INFO_REV, XML_PKG_INFO));
             }
 
             //
             if (fwFile == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_PKG_INFO_FW_FILE, XML_NODE_1));
+                    XML_PKG_INFO_FW_FILE, XML_PKG_INFO));
             }
 
             //
             if (fwHash == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_PKG_INFO_FW_HASH, XML_NODE_1));
+                    XML_PKG_INFO_FW_HASH, XML_PKG_INFO));
             }
 
             if (xmlFile == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_PKG_INFO_XML_FILE, XML_NODE_1));
+                    XML_PKG_INFO_XML_FILE, XML_PKG_INFO));
             }
 
             //
             if (xmlHash == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_PKG_INFO_XML_HASH, XML_NODE_1));
+                    XML_PKG_INFO_XML_HASH, XML_PKG_INFO));
             }
 
             // imposto info
@@ -602,21 +602,21 @@ namespace QuavoNex.Classes
             if (fwVer == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_FW_INFO_VER, XML_NODE_2));
+                    XML_FW_INFO_VER, XML_FW_INFO));
             }
 
             //
             if (fwProcessor == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_FW_INFO_PROCESSOR, XML_NODE_2));
+                    XML_FW_INFO_PROCESSOR, XML_FW_INFO));
             }
 
             //
             if (fwDescription == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_FW_INFO_FW_DESCRIPTION, XML_NODE_2));
+                    XML_FW_INFO_FW_DESCRIPTION, XML_FW_INFO));
             }
 
             // imposto info
@@ -711,7 +711,7 @@ namespace QuavoNex.Classes
             if (model == "")
             {
                 throw new SystemException(String.Format("Error: node '{0}' not defined in '{1}' tag.",
-                    XML_TR_MODEL, XML_NODE_3));
+                    XML_TR_MODEL, XML_TARGETS_LIST));
             }
 
             this._alTargetRules.Add(new TargetRule(model, options,
