@@ -32,7 +32,7 @@ namespace Norberio.DevComm
     /// size must be at least payload length plus 3, because the start, the command and EOP surround
     /// the payload.
     /// </summary>
-    public Upk300Pkt(byte size, byte cmd, byte[] payload) : this( (int)size)
+    public Upk300Pkt(byte size, byte cmd, byte[] payload) : this(size)
     {
       _data[0] = START_PACKET;
       _data[1] = cmd;
@@ -45,8 +45,8 @@ namespace Norberio.DevComm
     }
 
     /// <summary>
-    /// Layout is START, IR, length, the message bytes, then EOP. The array is allocated with size+4
-    /// but only size+4 bytes are written, so the last byte is the EOP at 3+size. For a 7-byte
+    /// Layout is START, IR, length, the message bytes, then EOP. The array holds size+4 bytes, so
+    /// the last byte is the EOP at 3+size. For a 7-byte
     /// message that is 11 bytes.
     /// </summary>
     public static Upk300Pkt Encode(WBMsg msg)
@@ -73,7 +73,7 @@ namespace Norberio.DevComm
 			// otherwise null is returned.
 			if(size > 4)
 			{
-				if(data[0] == START_PACKET && data[1] == 0x3D)
+				if(data[0] == START_PACKET && data[1] == (byte)CMD.IR)
 				{
 					int wbMsgSize = data[2];
 					
