@@ -621,8 +621,6 @@ namespace Norberio.DevComm
 		/// <param name="msg">UPK300 Packet to send</param>
 		private void Send(Msg msg)
 		{
-			String time = DateTime.Now.ToLongTimeString();
-
 			// Start timer before sending
 			StartTimer();
 			Int32 dwBytesSent;
@@ -639,7 +637,7 @@ namespace Norberio.DevComm
 			{
 				case CommPort.Serial:
 				case CommPort.UPKmini:
-					_serial.Write(msg.Data, 0, (Int32)msg.Size);
+					_serial.Write(msg.Data, 0, msg.Size);
 					LogTxRx(true, "COM", msg.ToString());
 					break;
 				case CommPort.USB:
@@ -657,7 +655,7 @@ namespace Norberio.DevComm
 					}
 					break;
 				case CommPort.Ethernet:
-					_socket.Send(msg.Data, 0, (Int32)msg.Size, SocketFlags.None);
+					_socket.Send(msg.Data, 0, msg.Size, SocketFlags.None);
 					LogTxRx(true, "ETH", msg.ToString());
 					break;
 			}
@@ -1007,7 +1005,7 @@ namespace Norberio.DevComm
 		public string[] FindSiUSBDevices()
 		{
 			int NumDevices = 0;
-			StringBuilder sb = new StringBuilder(256);
+			StringBuilder sb = new StringBuilder(SLUSBXpressDLL.SI_MAX_DEVICE_STRLEN);
 			string [] SilabsDevs = null;
 
 			try
