@@ -123,7 +123,7 @@ namespace Norberio.DevComm
               
               case WP_EOF:
                 // complete packet
-                msg = WBMsg.CreateFromSream(_rxData, _rxIdx);
+                msg = WBMsg.CreateFromStream(_rxData, _rxIdx);
                 
                 // Returns to idle on every EOF, valid or not, so the next frame needs its own BOF.
                 _decStatus = DecodeStatus.IDLE;

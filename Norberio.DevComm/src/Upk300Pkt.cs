@@ -86,7 +86,7 @@ namespace Norberio.DevComm
 					  for(int i = 0; i < wbMsgSize; i++)
 						  stream[i] = data[3+i];
 					  
-					  wbMsg = WBMsg.CreateFromSream(stream, wbMsgSize);
+					  wbMsg = WBMsg.CreateFromStream(stream, wbMsgSize);
 					}
 				}
 			}

@@ -466,7 +466,7 @@ namespace Norberio.DevComm
     }
 
     /// <summary>
-    /// Rebuilds from raw bytes, keeping the received checksum so that CreateFromSream can check it
+    /// Rebuilds from raw bytes, keeping the received checksum so that CreateFromStream can check it
     /// through IsValid; length must cover 7 plus the payload size.
     /// </summary>
     public WBMsg(byte[] data, int length)
@@ -516,7 +516,7 @@ namespace Norberio.DevComm
     /// Rejects streams shorter than the 7-byte minimum or shorter than the header's stated payload
     /// requires, before any indexing, and returns null instead of throwing.
     /// </summary>
-    public static WBMsg CreateFromSream(byte[] stream, int length)
+    public static WBMsg CreateFromStream(byte[] stream, int length)
 		{
 			if(length < WBMsgHeader.SIZE + 2 || length > stream.Length)
 				return null;

@@ -44,7 +44,7 @@ namespace DeviceStandIn
 
                     byte[] inner = new byte[p.Length - 1];
                     Array.Copy(p, 1, inner, 0, inner.Length);
-                    WBMsg msg = WBMsg.CreateFromSream(inner, inner.Length);
+                    WBMsg msg = WBMsg.CreateFromStream(inner, inner.Length);
                     if (msg == null) return Error(req, WBMsg.RespCode.INVALID_CRC);
 
                     WBMsg answer = _node.Answer(msg);
