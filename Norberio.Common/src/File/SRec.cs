@@ -40,7 +40,7 @@ namespace Norberio.Common.File
             }
             else
             {
-                throw new Exception(String.Format("File: {0} doesn\'t exist.", fileName));
+                throw new Exception(String.Format("File: {0} doesn't exist.", fileName));
             }
         }
 
@@ -50,14 +50,14 @@ namespace Norberio.Common.File
             
             try
             {
-                string str;
+                string line;
                 Record record;
                 for (int index = 0; index < this.Records.Count; ++index)
                 {
                     // Assumes every stored record is an SRec.Record; a record of another kind
                     // would fail here.
                     record = this.Records[index] as Record;
-                    str = record.RecordType.ToString();
+                    line = record.RecordType.ToString();
                     switch (record.RecordType)
                     {
                         case Record.Type.S0:
@@ -66,26 +66,26 @@ namespace Norberio.Common.File
                         case Record.Type.S9:
                             // Byte count covers address, data and checksum: with 16 data bytes and
                             // a 2-byte address it is 16 + 2 + 1 = 19, written 13.
-                            str += string.Format("{0:X2}{1:X4}", record.DataLen + 2 + 1, record.LoadOffset);
+                            line += string.Format("{0:X2}{1:X4}", record.DataLen + 2 + 1, record.LoadOffset);
                             break;
                         case Record.Type.S2:
                         case Record.Type.S8:
-                            str += string.Format("{0:X2}{1:X6}", record.DataLen + 3 + 1, record.LoadOffset);
+                            line += string.Format("{0:X2}{1:X6}", record.DataLen + 3 + 1, record.LoadOffset);
                             break;
                         case Record.Type.S3:
                         case Record.Type.S7:
-                            str += string.Format("{0:X2}{1:X8}", record.DataLen + 4 + 1, record.LoadOffset);
+                            line += string.Format("{0:X2}{1:X8}", record.DataLen + 4 + 1, record.LoadOffset);
                             break;
                     }
                     if (record.Data != null)
                     {
                         for (int i = 0; i < record.Data.Length; ++i)
                         {
-                            str += string.Format("{0:X2}", record.Data[i]);
+                            line += string.Format("{0:X2}", record.Data[i]);
                         }
                     }
-                    str += string.Format("{0:X2}", record.Checksum);
-                    streamWriter.WriteLine(str);
+                    line += string.Format("{0:X2}", record.Checksum);
+                    streamWriter.WriteLine(line);
                 }
             }
             catch (Exception ex)
@@ -128,7 +128,7 @@ namespace Norberio.Common.File
             public static Record Create(string line)
             {
                 line = line.Trim();
-                string str;
+                string errorMessage;
                 // An empty or blank line throws IndexOutOfRange here, outside the try block.
                 if (line[0] == 'S')
                 {
@@ -192,22 +192,22 @@ namespace Norberio.Common.File
                             record._checksum = readChecksum;
                             return record;
                         }
-                        str = "Invalid checksum on line:\n";
-                        str = str + line + "\n";
-                        str += string.Format("Calculated value: {0:X2}.", calculatedChecksum);
+                        errorMessage = "Invalid checksum on line:\n";
+                        errorMessage = errorMessage + line + "\n";
+                        errorMessage += string.Format("Calculated value: {0:X2}.", calculatedChecksum);
                     }
                     catch (Exception ex)
                     {
-                        str = "An error occured parsing srec file line:\n";
-                        str = str + line + "\n\n";
-                        str = str + "Error: " + ex.Message;
+                        errorMessage = "An error occured parsing srec file line:\n";
+                        errorMessage = errorMessage + line + "\n\n";
+                        errorMessage = errorMessage + "Error: " + ex.Message;
                     }
                 }
                 else
                 {
-                    str = "Line doesn't start with \'S\' character.";
+                    errorMessage = "Line doesn't start with 'S' character.";
                 }
-                throw new Exception(str);
+                throw new Exception(errorMessage);
             }
 
             /// <summary>
@@ -222,8 +222,8 @@ namespace Norberio.Common.File
                 this._checksum = this.CalculateChecksum();
                 // Reads DataLen after InitSplit has shortened it, so the new record begins at the
                 // first moved byte.
-                uint num = this.LoadOffset + this.DataLen;
-                return new Record((byte)remSize, num, this._type, data);
+                uint newOffset = this.LoadOffset + this.DataLen;
+                return new Record((byte)remSize, newOffset, this._type, data);
             }
 
             private static int AddressLength(Record.Type type)
@@ -246,19 +246,18 @@ namespace Norberio.Common.File
                 // Ones' complement of the low byte of the sum of count, address and data bytes;
                 // for a sum of 0x1234 the low byte 0x34 gives 0xCB.
                 int val = this._len;
-                int index1;
+                int i;
                 // All four bytes of the offset are summed; the bytes above the address width are
                 // zero, so the sum is unchanged.
                 byte[] bytes = BitConverter.GetBytes(this._loadOffset);
-                for (index1 = 0; index1 < bytes.Length; ++index1)
-                    val += bytes[index1];
+                for (i = 0; i < bytes.Length; ++i)
+                    val += bytes[i];
                 if (this._data != null)
                 {
-                    for (index1 = 0; index1 < this._data.Length; ++index1)
-                        val += this._data[index1];
+                    for (i = 0; i < this._data.Length; ++i)
+                        val += this._data[i];
                 }
-                int result = -(byte)(val & 255) - 1;
-                return (byte)result;
+                return (byte)(-(val & 255) - 1);
             }
 
             public void UpdateChecksum()
