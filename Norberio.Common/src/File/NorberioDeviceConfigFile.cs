@@ -23,17 +23,17 @@ namespace Norberio.Common.File
 
         static NorberioDeviceConfigFile()
         {
-            Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // The resource name must match the embedded schema's namespace-qualified name; if it
             // does not, the stream is null and the type fails to initialize.
-            Stream file = thisExe.GetManifestResourceStream("Norberio.Common.File.NorberioDeviceConfig.xsd");
-            Schema = XmlSchema.Read(file, myDelegateHandler);
+            Stream file = assembly.GetManifestResourceStream("Norberio.Common.File.NorberioDeviceConfig.xsd");
+            Schema = XmlSchema.Read(file, IgnoreSchemaReadEvent);
         }
 
         /// <summary>
         /// Ignores schema-read warnings and errors so that reading goes on.
         /// </summary>
-        private static void myDelegateHandler(object sender, ValidationEventArgs e) { }
+        private static void IgnoreSchemaReadEvent(object sender, ValidationEventArgs e) { }
 
         public void SavePreset(string fname, string id, string[] presetNames)
         {
@@ -94,7 +94,7 @@ namespace Norberio.Common.File
                 XmlDocument document = new XmlDocument();
                 // Stops the document from resolving external entities or DTDs while it loads.
                 document.XmlResolver = null;
-                int count;
+                int index;
                 document.Load(fname);
                 XmlNode norberio = document.SelectSingleNode("Norberio");
                 XmlNode device = norberio.SelectSingleNode("Device");
@@ -110,13 +110,13 @@ namespace Norberio.Common.File
                     // null in the result.
                     foreach (XmlNode node in presets.ChildNodes)
                     {
-                        count = Convert.ToInt32(node.Attributes["Index"].InnerText);
-                        if (count < num)
+                        index = Convert.ToInt32(node.Attributes["Index"].InnerText);
+                        if (index < num)
                         {
-                            names[count] = node.Attributes["Name"].InnerText;
+                            names[index] = node.Attributes["Name"].InnerText;
                         }
                         else
-                            throw new SystemException(string.Format("Invalid preset index ({0}).", count));
+                            throw new SystemException(string.Format("Invalid preset index ({0}).", index));
                     }
                 }
                 else
