@@ -41,7 +41,6 @@ namespace Norberio.Common.File
             if (presetNames.Length == 0) throw new SystemException("Prset name array is empty");
 
             XmlDocument document = new XmlDocument();
-            int num = presetNames.Length;
 
             // Write down the XML declaration
             XmlDeclaration xmldecl = document.CreateXmlDeclaration("1.0", Encoding.UTF8.WebName, null);
@@ -50,33 +49,33 @@ namespace Norberio.Common.File
             document.AppendChild(xmldecl);
 
             // Node: Norberio
-            XmlElement node0 = document.CreateElement("Norberio");
-            node0.SetAttribute("ver", "1.0");
+            XmlElement norberio = document.CreateElement("Norberio");
+            norberio.SetAttribute("ver", "1.0");
             // Local-time stamp in the current culture's format, for information only; loading
             // never reads it.
-            node0.SetAttribute("Creation", DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString());
-            document.AppendChild(node0);
+            norberio.SetAttribute("Creation", DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString());
+            document.AppendChild(norberio);
 
             // Node: Device
-            XmlElement node1 = document.CreateElement("Device");
-            node1.SetAttribute("ID", id);
-            node1.SetAttribute("ver", "1.0");
-            node0.AppendChild(node1);
+            XmlElement device = document.CreateElement("Device");
+            device.SetAttribute("ID", id);
+            device.SetAttribute("ver", "1.0");
+            norberio.AppendChild(device);
 
             // Node: Presets
-            XmlElement node2 = document.CreateElement("Presets");
+            XmlElement presets = document.CreateElement("Presets");
             // Loading requires this count to equal the number of presets the caller expects.
-            node2.SetAttribute("User", presetNames.Length.ToString());
-            node1.AppendChild(node2);
+            presets.SetAttribute("User", presetNames.Length.ToString());
+            device.AppendChild(presets);
 
             // Node: Preset
-            for(int i = 0; i < num; i++)
+            for(int i = 0; i < presetNames.Length; i++)
             {
-                XmlElement node3 = document.CreateElement("Preset");
+                XmlElement preset = document.CreateElement("Preset");
                 // Index is zero-based and sets each name's position when the file is loaded.
-                node3.SetAttribute("Index", i.ToString());
-                node3.SetAttribute("Name", presetNames[i]);
-                node2.AppendChild(node3);
+                preset.SetAttribute("Index", i.ToString());
+                preset.SetAttribute("Name", presetNames[i]);
+                presets.AppendChild(preset);
             }
 
             document.Save(fname);
