@@ -48,7 +48,7 @@ namespace Norberio.Common.File
                 StringBuilder builder = new StringBuilder(255);
 
                 // A missing section or key yields the empty default.
-                int bytesReturned = GetPrivateProfileString(Section,Key,"",builder,255,path);
+                GetPrivateProfileString(Section,Key,"",builder,255,path);
 
                 return builder.ToString();
             }
