@@ -798,7 +798,7 @@ namespace QuavoNex.Forms
             // tmrHidePb
             // 
             this.tmrHidePb.Interval = 500;
-            this.tmrHidePb.Tick += new System.EventHandler(this.tmpHidePb_Tick);
+            this.tmrHidePb.Tick += new System.EventHandler(this.tmrHidePb_Tick);
             // 
             // tmrIrActivity
             // 

@@ -254,7 +254,7 @@ namespace QuavoNex.Forms
 
 		private void WdfReadThread()
 		{
-			b(this, EventArgs.Empty);
+			OnThreadStart(this, EventArgs.Empty);
 
 			if (_chMemWdf != null)
 			{
@@ -278,12 +278,12 @@ namespace QuavoNex.Forms
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
 
-			c(this, EventArgs.Empty);
+			OnThreadEnd(this, EventArgs.Empty);
 		}
 
 		private void WdfWriteThread()
 		{
-			b(this, EventArgs.Empty);
+			OnThreadStart(this, EventArgs.Empty);
 
 			ChMem.Activity += new ActivityEventHandler(OnMCR42_Activity);
 			
@@ -300,7 +300,7 @@ namespace QuavoNex.Forms
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
 
-			c(this, EventArgs.Empty);
+			OnThreadEnd(this, EventArgs.Empty);
 		}
 
 		private void LoadChMemTable()
@@ -1028,7 +1028,7 @@ namespace QuavoNex.Forms
 			tsbSave.Enabled = enabled && _wdfModified;
 		}
 
-		private void b(Object sender, EventArgs e)
+		private void OnThreadStart(Object sender, EventArgs e)
 		{
 			if (ThreadStart != null)
 			{
@@ -1040,7 +1040,7 @@ namespace QuavoNex.Forms
 		/// ReadWdfFile and WriteWdfFile subscribe each time they start a thread, so both events
 		/// are emptied here and each thread ends once.
 		/// </summary>
-		private void c(Object sender, EventArgs e)
+		private void OnThreadEnd(Object sender, EventArgs e)
 		{
 			EventHandler threadEnd = ThreadEnd;
 
@@ -1214,7 +1214,7 @@ namespace QuavoNex.Forms
 			frm.ShowDialog(this);
 		}
 
-		private void tmpHidePb_Tick(object sender, EventArgs e)
+		private void tmrHidePb_Tick(object sender, EventArgs e)
 		{
 			tmrHidePb.Stop();
 			sbProgressBar.Visible = false;
