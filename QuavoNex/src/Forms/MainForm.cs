@@ -676,8 +676,8 @@ namespace QuavoNex.Forms
 						break;
 				}
 
-				IChMemManager iChMmeManager = _device as IChMemManager;
-				iChMmeManager.WrDone -= new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+				IChMemManager iChMemManager = _device as IChMemManager;
+				iChMemManager.WrDone -= new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 			}
 		}
 
@@ -781,12 +781,12 @@ namespace QuavoNex.Forms
 						}
 					}
 
-					IChMemManager iChMmeManager = _device as IChMemManager;
+					IChMemManager iChMemManager = _device as IChMemManager;
 
-					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+					iChMemManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
 					BkgActivityStart(Status.WritingDevChMem, 100);
-					iChMmeManager.WriteChMem(_chMem, false, _isChPrsNamesEnabled);
+					iChMemManager.WriteChMem(_chMem, false, _isChPrsNamesEnabled);
 				}
 			}
 		}
@@ -797,12 +797,12 @@ namespace QuavoNex.Forms
 			{
 				if (CheckNameExp())
 				{
-					IChMemManager iChMmeManager = _device as IChMemManager;
+					IChMemManager iChMemManager = _device as IChMemManager;
 
-					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+					iChMemManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
 					BkgActivityStart(Status.WritingDevChNameExpMem, 100);
-					iChMmeManager.WriteChChNamesExp(_chMem.ChNamesExp);
+					iChMemManager.WriteChChNamesExp(_chMem.ChNamesExp);
 				}		
 			}
 		}
