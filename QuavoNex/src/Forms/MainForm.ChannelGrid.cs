@@ -908,7 +908,7 @@ namespace QuavoNex.Forms
 
                             // A whole-group read asks for channels 0–59, one command each, after
                             // the header.
-                            for (int i = 0; i < 60; i++)
+                            for (int i = 0; i < SeldeVo.MCR42.MCR42Device.CH_COUNT; i++)
                             {
                                 _device.SendCmd_ReadCh(r, i);
                             }

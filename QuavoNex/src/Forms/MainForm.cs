@@ -268,7 +268,7 @@ namespace QuavoNex.Forms
 			try
 			{
 				// 40 groups by 60 channels, the same grid size ResetChMemView clears.
-				_chMemWdf = ChMem.ReadFromWDF (_wdfFile, 40, 60);
+				_chMemWdf = ChMem.ReadFromWDF (_wdfFile, MCR42Device.GR_COUNT, MCR42Device.CH_COUNT);
 			}
 			catch (System.SystemException e)
 			{
@@ -454,7 +454,7 @@ namespace QuavoNex.Forms
 		{
 			dgvChMem.SuspendLayout();
 
-			for (int ch = 0; ch < 60; ch++)
+			for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 			{
 				_dataTable.Rows[0][4 + ch] = "";
 				_dataTable.Rows[1][4 + ch] = "";
@@ -462,7 +462,7 @@ namespace QuavoNex.Forms
 
 			DataRow row;
 
-			for (int gr = 0; gr < 40; gr++)
+			for (int gr = 0; gr < MCR42Device.GR_COUNT; gr++)
 			{
 				row = _dataTable.Rows[_firstChMemRow + gr];
 				row[1]  = "";
@@ -473,7 +473,7 @@ namespace QuavoNex.Forms
 				dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = Color.White;
 				dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = Color.White;
 
-				for (int ch = 0; ch < 60; ch++)
+				for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 				{
 					row[4 + ch] = DBNull.Value;
 
@@ -1075,12 +1075,12 @@ namespace QuavoNex.Forms
 			_dataTable.Columns.Add("Hidden", typeof(Boolean));
 			_dataTable.Columns.Add("Locked", typeof(Boolean));
 
-			for (int ch = 0; ch < 60; ch++)
+			for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 			{
 				_dataTable.Columns.Add(String.Format("CH{0:D2}", ch), typeof(String));
 			}
 
-			for (int row = 0; row < _firstChMemRow + 40; row++)
+			for (int row = 0; row < _firstChMemRow + MCR42Device.GR_COUNT; row++)
 			{
 				_dataTable.Rows.Add(_dataTable.NewRow());
 			}
@@ -1103,7 +1103,7 @@ namespace QuavoNex.Forms
 			dgvChMem.Rows[0].HeaderCell.Value = "Name";
 			dgvChMem.Rows[1].HeaderCell.Value = "Exp";
 
-			for (int gr = 0; gr < 40; gr++)
+			for (int gr = 0; gr < MCR42Device.GR_COUNT; gr++)
 			{
 				dgvChMem.Rows[_firstChMemRow + gr].HeaderCell.Value = String.Format("GR{0:D2}", gr);
 			}
