@@ -87,7 +87,7 @@ namespace QuavoNex.Forms
 				// because the remainder is 0.
 				if (_pllStep != 0)
 				{
-					int f = (int)Math.Round(_freq * 1000000);
+					int f = (int)Math.Round(_freq * Global.ONE_MHZ);
 					if (f % _pllStep != 0)
 					{
 						msg = String.Format("Frequency must be multiple of PLL step: {0} Hz", _pllStep);

@@ -172,7 +172,7 @@ namespace QuavoNex.Forms
                         SeldeVo.ChMem.Channel ch = _chMem.Groups[r].Channels[c];
 
                         // ch.Freq is in Hz. For example, 606125000 Hz is shown as "606.125" MHz.
-                        double freq_MHz = (float)ch.Freq / 1e6;
+                        double freq_MHz = (float)ch.Freq / QuavoNex.Classes.Global.ONE_MHZ;
                         string freq_MHz_str = string.Format("{0:F3}", freq_MHz);
 
                         str = string.Format("GR = {0:D2}: {1};\n", r, _chMem.Groups[r].Descr);
@@ -267,7 +267,7 @@ namespace QuavoNex.Forms
                             // floating-point residue doesn't break it. For example, 606.125 gives
                             // 606125000 Hz; with a 25000 Hz step the remainder is 0 and the value
                             // passes.
-                            double hz = f * 1e6;
+                            double hz = f * QuavoNex.Classes.Global.ONE_MHZ;
                             hz = Math.Round(hz, 0);
                             if( (hz % _device.RX[0].RxConfig.PllStepHz) != 0)
                             {
@@ -459,7 +459,7 @@ namespace QuavoNex.Forms
                                     double f = Math.Round(Convert.ToDouble(frm.ChFreq), 3);
                                     // The frequency is converted back to integer Hz to compare
                                     // with ch.Freq. For example, 606.125 gives 606125000.
-                                    newFreq = (int)Math.Round(1e6 * f);
+                                    newFreq = (int)Math.Round(QuavoNex.Classes.Global.ONE_MHZ * f);
                                     if (_chMem.Groups[r].Channels[c].Freq != newFreq)
                                     {
                                         cell.Value = string.Format("{0:F3}", f);
@@ -712,7 +712,7 @@ namespace QuavoNex.Forms
 
                                 SeldeVo.ChMem.Channel ch = _chMem.Groups[r].Channels[c];
 
-                                mHz = Math.Round(ch.Freq / 1e6, 3);
+                                mHz = Math.Round(ch.Freq / QuavoNex.Classes.Global.ONE_MHZ, 3);
 
                                 _device.SendCmd_WriteCh(r, c, ch.Flags, mHz);
                             }
@@ -838,7 +838,7 @@ namespace QuavoNex.Forms
 
                                     SeldeVo.ChMem.Channel ch = _chMem.Groups[r].Channels[c];
 
-                                    mHz = Math.Round(ch.Freq / 1e6, 3);
+                                    mHz = Math.Round(ch.Freq / QuavoNex.Classes.Global.ONE_MHZ, 3);
                                     _device.SendCmd_WriteCh(r, c, ch.Flags, mHz);
                                 }
                             }

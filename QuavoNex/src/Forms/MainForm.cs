@@ -359,7 +359,7 @@ namespace QuavoNex.Forms
 						// Frequencies are stored in Hz and shown in MHz with three decimals, e.g.
 						// 823125000 becomes "823.125". Zero means no frequency and shows as an
 						// empty cell.
-						row[4 + ch] = String.Format("{0:F3}", Math.Round((double)mgr.Channels[ch].Freq / 1000000, 3));
+						row[4 + ch] = String.Format("{0:F3}", Math.Round(mgr.Channels[ch].Freq / Global.ONE_MHZ, 3));
 					}
 					else
 					{
@@ -541,7 +541,7 @@ namespace QuavoNex.Forms
 							// The MHz text goes back to Hz, rounded so that e.g. 823.125 gives
 							// exactly 823125000 rather than a value one short from floating point
 							// error. An empty cell gives 0, no frequency.
-							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value as String) * 1000000, 0);
+							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value as String) * Global.ONE_MHZ, 0);
 							chMemChannel.Freq = freq;
 						}
 						break;
@@ -1400,7 +1400,7 @@ namespace QuavoNex.Forms
 						case WBMsg.CMD.MEMCHANNEL:
 							ChMem.Channel ch = _device.ChMem.Groups[e.Payload[0]].Channels[e.Payload[1]];
 
-							dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells[4 + e.Payload[1]].Value = String.Format("{0:F3}", Math.Round((double)ch.Freq / 1000000, 3));
+							dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells[4 + e.Payload[1]].Value = String.Format("{0:F3}", Math.Round(ch.Freq / Global.ONE_MHZ, 3));
 							SetChHidden(e.Payload[0], e.Payload[1], ch.IsHidden);
 							SetChLocked(e.Payload[0], e.Payload[1], ch.IsLocked);
 
