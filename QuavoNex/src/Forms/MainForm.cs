@@ -330,7 +330,7 @@ namespace QuavoNex.Forms
 
 				// Expander 255 is the value CheckNameExp reports as unknown, so it is shown in red
 				// here.
-				if ((int)chNameExp.Expander == 255)
+				if (chNameExp.Expander == WDevice.NR.UNAVAILABLE)
 				{
 					dgvChMem.Rows[1].Cells[4 + chNameExp.Channel].Style.ForeColor = Color.Red;
 				}
@@ -817,7 +817,7 @@ namespace QuavoNex.Forms
 				{
 					// An expander the device does not enable is rejected; 255 gets the unknown
 					// expander message instead.
-					if ((int)chNameExp.Expander != 255)
+					if (chNameExp.Expander != WDevice.NR.UNAVAILABLE)
 					{
 						details = String.Format("CH{0:D2} contains not enabled expander on this device: '{1}'.", chNameExp.Channel, chNameExp.ExpanderName);
 						MessageBox.Show(this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
