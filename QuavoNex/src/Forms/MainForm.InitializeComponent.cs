@@ -293,7 +293,7 @@ namespace QuavoNex.Forms
             this.allToolStripMenuItem.Name = "allToolStripMenuItem";
             this.allToolStripMenuItem.Size = new System.Drawing.Size(160, 22);
             this.allToolStripMenuItem.Text = "All";
-            this.allToolStripMenuItem.Click += new System.EventHandler(this.mnuWriteReadChMem_Click);
+            this.allToolStripMenuItem.Click += new System.EventHandler(this.mnuWriteChMem_Click);
             // 
             // mnuWriteChannelsNamesExp
             // 

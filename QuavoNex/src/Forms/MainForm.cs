@@ -1566,7 +1566,7 @@ namespace QuavoNex.Forms
 			ReadDeviceChMem();
 		}
 
-		private void mnuWriteReadChMem_Click(object sender, EventArgs e)
+		private void mnuWriteChMem_Click(object sender, EventArgs e)
 		{
 			WriteDeviceChMem();
 		}
