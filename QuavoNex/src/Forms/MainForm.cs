@@ -254,7 +254,7 @@ namespace QuavoNex.Forms
 
 		private void WdfReadThread()
 		{
-			b(this, EventArgs.Empty);
+			OnThreadStart(this, EventArgs.Empty);
 
 			if (_chMemWdf != null)
 			{
@@ -268,7 +268,7 @@ namespace QuavoNex.Forms
 			try
 			{
 				// 40 groups by 60 channels, the same grid size ResetChMemView clears.
-				_chMemWdf = ChMem.ReadFromWDF (_wdfFile, 40, 60);
+				_chMemWdf = ChMem.ReadFromWDF (_wdfFile, MCR42Device.GR_COUNT, MCR42Device.CH_COUNT);
 			}
 			catch (System.SystemException e)
 			{
@@ -278,12 +278,12 @@ namespace QuavoNex.Forms
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
 
-			c(this, EventArgs.Empty);
+			OnThreadEnd(this, EventArgs.Empty);
 		}
 
 		private void WdfWriteThread()
 		{
-			b(this, EventArgs.Empty);
+			OnThreadStart(this, EventArgs.Empty);
 
 			ChMem.Activity += new ActivityEventHandler(OnMCR42_Activity);
 			
@@ -300,7 +300,7 @@ namespace QuavoNex.Forms
 
 			ChMem.Activity -= new ActivityEventHandler(OnMCR42_Activity);
 
-			c(this, EventArgs.Empty);
+			OnThreadEnd(this, EventArgs.Empty);
 		}
 
 		private void LoadChMemTable()
@@ -330,7 +330,7 @@ namespace QuavoNex.Forms
 
 				// Expander 255 is the value CheckNameExp reports as unknown, so it is shown in red
 				// here.
-				if ((int)chNameExp.Expander == 255)
+				if (chNameExp.Expander == WDevice.NR.UNAVAILABLE)
 				{
 					dgvChMem.Rows[1].Cells[4 + chNameExp.Channel].Style.ForeColor = Color.Red;
 				}
@@ -359,7 +359,7 @@ namespace QuavoNex.Forms
 						// Frequencies are stored in Hz and shown in MHz with three decimals, e.g.
 						// 823125000 becomes "823.125". Zero means no frequency and shows as an
 						// empty cell.
-						row[4 + ch] = String.Format("{0:F3}", Math.Round((double)mgr.Channels[ch].Freq / 1000000, 3));
+						row[4 + ch] = String.Format("{0:F3}", Math.Round(mgr.Channels[ch].Freq / Global.ONE_MHZ, 3));
 					}
 					else
 					{
@@ -454,7 +454,7 @@ namespace QuavoNex.Forms
 		{
 			dgvChMem.SuspendLayout();
 
-			for (int ch = 0; ch < 60; ch++)
+			for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 			{
 				_dataTable.Rows[0][4 + ch] = "";
 				_dataTable.Rows[1][4 + ch] = "";
@@ -462,7 +462,7 @@ namespace QuavoNex.Forms
 
 			DataRow row;
 
-			for (int gr = 0; gr < 40; gr++)
+			for (int gr = 0; gr < MCR42Device.GR_COUNT; gr++)
 			{
 				row = _dataTable.Rows[_firstChMemRow + gr];
 				row[1]  = "";
@@ -473,7 +473,7 @@ namespace QuavoNex.Forms
 				dgvChMem.Rows[_firstChMemRow + gr].Cells[0].Style.BackColor = Color.White;
 				dgvChMem.Rows[_firstChMemRow + gr].Cells[1].Style.BackColor = Color.White;
 
-				for (int ch = 0; ch < 60; ch++)
+				for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 				{
 					row[4 + ch] = DBNull.Value;
 
@@ -541,7 +541,7 @@ namespace QuavoNex.Forms
 							// The MHz text goes back to Hz, rounded so that e.g. 823.125 gives
 							// exactly 823125000 rather than a value one short from floating point
 							// error. An empty cell gives 0, no frequency.
-							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value as String) * 1000000, 0);
+							int freq = (int)Math.Round(Convert.ToDouble(dgvChMem.Rows[rowIndex].Cells[colIndex].Value as String) * Global.ONE_MHZ, 0);
 							chMemChannel.Freq = freq;
 						}
 						break;
@@ -676,8 +676,8 @@ namespace QuavoNex.Forms
 						break;
 				}
 
-				IChMemManager iChMmeManager = _device as IChMemManager;
-				iChMmeManager.WrDone -= new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+				IChMemManager iChMemManager = _device as IChMemManager;
+				iChMemManager.WrDone -= new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 			}
 		}
 
@@ -781,12 +781,12 @@ namespace QuavoNex.Forms
 						}
 					}
 
-					IChMemManager iChMmeManager = _device as IChMemManager;
+					IChMemManager iChMemManager = _device as IChMemManager;
 
-					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+					iChMemManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
 					BkgActivityStart(Status.WritingDevChMem, 100);
-					iChMmeManager.WriteChMem(_chMem, false, _isChPrsNamesEnabled);
+					iChMemManager.WriteChMem(_chMem, false, _isChPrsNamesEnabled);
 				}
 			}
 		}
@@ -797,12 +797,12 @@ namespace QuavoNex.Forms
 			{
 				if (CheckNameExp())
 				{
-					IChMemManager iChMmeManager = _device as IChMemManager;
+					IChMemManager iChMemManager = _device as IChMemManager;
 
-					iChMmeManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
+					iChMemManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
 					BkgActivityStart(Status.WritingDevChNameExpMem, 100);
-					iChMmeManager.WriteChChNamesExp(_chMem.ChNamesExp);
+					iChMemManager.WriteChChNamesExp(_chMem.ChNamesExp);
 				}		
 			}
 		}
@@ -817,7 +817,7 @@ namespace QuavoNex.Forms
 				{
 					// An expander the device does not enable is rejected; 255 gets the unknown
 					// expander message instead.
-					if ((int)chNameExp.Expander != 255)
+					if (chNameExp.Expander != WDevice.NR.UNAVAILABLE)
 					{
 						details = String.Format("CH{0:D2} contains not enabled expander on this device: '{1}'.", chNameExp.Channel, chNameExp.ExpanderName);
 						MessageBox.Show(this, details, Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1028,7 +1028,7 @@ namespace QuavoNex.Forms
 			tsbSave.Enabled = enabled && _wdfModified;
 		}
 
-		private void b(Object sender, EventArgs e)
+		private void OnThreadStart(Object sender, EventArgs e)
 		{
 			if (ThreadStart != null)
 			{
@@ -1040,7 +1040,7 @@ namespace QuavoNex.Forms
 		/// ReadWdfFile and WriteWdfFile subscribe each time they start a thread, so both events
 		/// are emptied here and each thread ends once.
 		/// </summary>
-		private void c(Object sender, EventArgs e)
+		private void OnThreadEnd(Object sender, EventArgs e)
 		{
 			EventHandler threadEnd = ThreadEnd;
 
@@ -1075,12 +1075,12 @@ namespace QuavoNex.Forms
 			_dataTable.Columns.Add("Hidden", typeof(Boolean));
 			_dataTable.Columns.Add("Locked", typeof(Boolean));
 
-			for (int ch = 0; ch < 60; ch++)
+			for (int ch = 0; ch < MCR42Device.CH_COUNT; ch++)
 			{
 				_dataTable.Columns.Add(String.Format("CH{0:D2}", ch), typeof(String));
 			}
 
-			for (int row = 0; row < _firstChMemRow + 40; row++)
+			for (int row = 0; row < _firstChMemRow + MCR42Device.GR_COUNT; row++)
 			{
 				_dataTable.Rows.Add(_dataTable.NewRow());
 			}
@@ -1103,7 +1103,7 @@ namespace QuavoNex.Forms
 			dgvChMem.Rows[0].HeaderCell.Value = "Name";
 			dgvChMem.Rows[1].HeaderCell.Value = "Exp";
 
-			for (int gr = 0; gr < 40; gr++)
+			for (int gr = 0; gr < MCR42Device.GR_COUNT; gr++)
 			{
 				dgvChMem.Rows[_firstChMemRow + gr].HeaderCell.Value = String.Format("GR{0:D2}", gr);
 			}
@@ -1214,7 +1214,7 @@ namespace QuavoNex.Forms
 			frm.ShowDialog(this);
 		}
 
-		private void tmpHidePb_Tick(object sender, EventArgs e)
+		private void tmrHidePb_Tick(object sender, EventArgs e)
 		{
 			tmrHidePb.Stop();
 			sbProgressBar.Visible = false;
@@ -1400,7 +1400,7 @@ namespace QuavoNex.Forms
 						case WBMsg.CMD.MEMCHANNEL:
 							ChMem.Channel ch = _device.ChMem.Groups[e.Payload[0]].Channels[e.Payload[1]];
 
-							dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells[4 + e.Payload[1]].Value = String.Format("{0:F3}", Math.Round((double)ch.Freq / 1000000, 3));
+							dgvChMem.Rows[_firstChMemRow + e.Payload[0]].Cells[4 + e.Payload[1]].Value = String.Format("{0:F3}", Math.Round(ch.Freq / Global.ONE_MHZ, 3));
 							SetChHidden(e.Payload[0], e.Payload[1], ch.IsHidden);
 							SetChLocked(e.Payload[0], e.Payload[1], ch.IsLocked);
 
@@ -1566,7 +1566,7 @@ namespace QuavoNex.Forms
 			ReadDeviceChMem();
 		}
 
-		private void mnuWriteReadChMem_Click(object sender, EventArgs e)
+		private void mnuWriteChMem_Click(object sender, EventArgs e)
 		{
 			WriteDeviceChMem();
 		}

@@ -293,7 +293,7 @@ namespace QuavoNex.Forms
             this.allToolStripMenuItem.Name = "allToolStripMenuItem";
             this.allToolStripMenuItem.Size = new System.Drawing.Size(160, 22);
             this.allToolStripMenuItem.Text = "All";
-            this.allToolStripMenuItem.Click += new System.EventHandler(this.mnuWriteReadChMem_Click);
+            this.allToolStripMenuItem.Click += new System.EventHandler(this.mnuWriteChMem_Click);
             // 
             // mnuWriteChannelsNamesExp
             // 
@@ -798,7 +798,7 @@ namespace QuavoNex.Forms
             // tmrHidePb
             // 
             this.tmrHidePb.Interval = 500;
-            this.tmrHidePb.Tick += new System.EventHandler(this.tmpHidePb_Tick);
+            this.tmrHidePb.Tick += new System.EventHandler(this.tmrHidePb_Tick);
             // 
             // tmrIrActivity
             // 
