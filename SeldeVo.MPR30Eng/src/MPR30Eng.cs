@@ -349,8 +349,8 @@ namespace SeldeVo.MPR30Eng
         {
             // Subscriptions are forwarded straight to the helper, so the helpers raise these
             // events, not this class.
-            add { _upgrader.Done += (ActivityDoneEventHandler)value; }
-            remove { _upgrader.Done -= (ActivityDoneEventHandler)value; }
+            add { _upgrader.Done += value; }
+            remove { _upgrader.Done -= value; }
         }
 
         void IUpgradable.FwUpgrade(string fileName, WDevice.WrMemFile fileType, bool check)
@@ -364,14 +364,14 @@ namespace SeldeVo.MPR30Eng
 
         event ActivityDoneEventHandler IChMemManager.RdDone
         {
-            add { _chMemWrManager.AllChMemRead += (ActivityDoneEventHandler)value; }
-            remove { _chMemWrManager.AllChMemRead -= (ActivityDoneEventHandler)value; }
+            add { _chMemWrManager.AllChMemRead += value; }
+            remove { _chMemWrManager.AllChMemRead -= value; }
         }
 
         event ActivityDoneEventHandler IChMemManager.WrDone
         {
-            add { _chMemWrManager.AllChMemWritten += (ActivityDoneEventHandler)value; }
-            remove { _chMemWrManager.AllChMemWritten -= (ActivityDoneEventHandler)value; }
+            add { _chMemWrManager.AllChMemWritten += value; }
+            remove { _chMemWrManager.AllChMemWritten -= value; }
         }
 
         void IChMemManager.WriteChMem(ChMem chMem, bool verify, bool writeChNameExp)
