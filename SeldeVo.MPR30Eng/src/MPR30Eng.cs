@@ -65,8 +65,7 @@ namespace SeldeVo.MPR30Eng
             _ad = 0; // break device address
 
             _upgrader = new Netv2FwUpgrader(this);
-            // 250 is handed to the channel memory manager as given.
-            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, 250, _endianess);
+            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, FREQ_BASE_UNIT_HZ, _endianess);
 
             // Maps logical memory IDs to entries in the DeviceMemory array given to the base
             // constructor: index 0 is the 0x1900 area and index 1 is the 0x4400 area.
@@ -276,7 +275,7 @@ namespace SeldeVo.MPR30Eng
         {
             // Allocated before the length check, so a wrong mask length throws without sending
             // anything.
-            byte[] payload = new byte[1 + 32];
+            byte[] payload = new byte[1 + NR_EN_BIT_MASK_BYTE_SIZE];
 
             if (mask.Length != NR_EN_BIT_MASK_BYTE_SIZE)
             {
