@@ -159,12 +159,12 @@ namespace SeldeVo.MPR30Eng
                                 // offsets 1 and 3, a 32-bit value at 5 and a 16-bit value at 9, in
                                 // the host's byte order. The length is not checked here, so a
                                 // short payload throws and the exception is only traced.
-                                short dbg_top1 = BitConverter.ToInt16(msg.Payload, 1);
-                                short dbg_top2 = BitConverter.ToInt16(msg.Payload, 3);
-                                int n = BitConverter.ToInt32(msg.Payload, 5);
-                                short m = BitConverter.ToInt16(msg.Payload, 9);
+                                short minFreq = BitConverter.ToInt16(msg.Payload, 1);
+                                short maxFreq = BitConverter.ToInt16(msg.Payload, 3);
+                                int xtal = BitConverter.ToInt32(msg.Payload, 5);
+                                short rdiv = BitConverter.ToInt16(msg.Payload, 9);
 
-                                _pllSetup = new PllSetup(dbg_top1, dbg_top2, n, m);
+                                _pllSetup = new PllSetup(minFreq, maxFreq, xtal, rdiv);
                                 break;
 
                             case 0x23:  // PDA Debug - antenna suggestion values
