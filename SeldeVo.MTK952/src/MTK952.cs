@@ -87,7 +87,7 @@ namespace SeldeVo.MTK952
 
             _chMem = new ChMem(_grCount, _chCount);
             _upgrader = new Netv2FwUpgrader(this);
-            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, 250, _endianess);
+            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, FREQ_BASE_UNIT_HZ, _endianess);
 
             // Mem id remap
             _memIdAdRemap.Add(MemID.FW, 0x00);
