@@ -349,7 +349,7 @@ namespace SeldeVo.UPKmini
                 WBMsg msgIn = msg as WBMsg;
                 // On a CRC error the last message is resent here. Timeout is raised only when the
                 // resend cannot be made, so subscribers never see the retry.
-                if ((WBMsg.RespCode)msgIn.ResponseCode == WBMsg.RespCode.INVALID_CRC)
+                if (msgIn.ResponseCode == WBMsg.RespCode.INVALID_CRC)
                 {
                     if (!ResendLastMsg())
                         OnTimeout();    // In this way we avoid the handling of retries in the high level, the high level is more suitable for exceptions
