@@ -136,7 +136,7 @@ namespace SeldeVo.UPK300
 
       // The last byte of every reply carries the status: 0x06 acknowledges, 0x15 rejects; any
       // other value is ignored without raising an event.
-      if (m.Data[m.Data.Length - 1] == 0x06) // ACK
+      if (m.Data[m.Data.Length - 1] == Upk300Pkt.ACK)
       {
         // The second byte echoes the command code; codes not listed still reach RxMsg listeners
         // below.
@@ -165,7 +165,7 @@ namespace SeldeVo.UPK300
         // announced.
         OnRxMsg(e);
       }
-      else if (m.Data[m.Data.Length - 1] == 0x15) // NAK
+      else if (m.Data[m.Data.Length - 1] == Upk300Pkt.TIMEOUT) // NAK
       {
         // A rejected reply triggers one resend; only when the manager declines to resend is it
         // reported as a timeout, so listeners do not see a timeout for each rejection.
