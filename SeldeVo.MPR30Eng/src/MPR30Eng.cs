@@ -65,8 +65,7 @@ namespace SeldeVo.MPR30Eng
             _ad = 0; // break device address
 
             _upgrader = new Netv2FwUpgrader(this);
-            // 250 is handed to the channel memory manager as given.
-            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, 250, _endianess);
+            _chMemWrManager = new ChMemWrRd(this, WDevice._grCount, WDevice._chCount, FREQ_BASE_UNIT_HZ, _endianess);
 
             // Maps logical memory IDs to entries in the DeviceMemory array given to the base
             // constructor: index 0 is the 0x1900 area and index 1 is the 0x4400 area.
@@ -160,12 +159,12 @@ namespace SeldeVo.MPR30Eng
                                 // offsets 1 and 3, a 32-bit value at 5 and a 16-bit value at 9, in
                                 // the host's byte order. The length is not checked here, so a
                                 // short payload throws and the exception is only traced.
-                                short dbg_top1 = BitConverter.ToInt16(msg.Payload, 1);
-                                short dbg_top2 = BitConverter.ToInt16(msg.Payload, 3);
-                                int n = BitConverter.ToInt32(msg.Payload, 5);
-                                short m = BitConverter.ToInt16(msg.Payload, 9);
+                                short minFreq = BitConverter.ToInt16(msg.Payload, 1);
+                                short maxFreq = BitConverter.ToInt16(msg.Payload, 3);
+                                int xtal = BitConverter.ToInt32(msg.Payload, 5);
+                                short rdiv = BitConverter.ToInt16(msg.Payload, 9);
 
-                                _pllSetup = new PllSetup(dbg_top1, dbg_top2, n, m);
+                                _pllSetup = new PllSetup(minFreq, maxFreq, xtal, rdiv);
                                 break;
 
                             case 0x23:  // PDA Debug - antenna suggestion values
@@ -276,7 +275,7 @@ namespace SeldeVo.MPR30Eng
         {
             // Allocated before the length check, so a wrong mask length throws without sending
             // anything.
-            byte[] payload = new byte[1 + 32];
+            byte[] payload = new byte[1 + NR_EN_BIT_MASK_BYTE_SIZE];
 
             if (mask.Length != NR_EN_BIT_MASK_BYTE_SIZE)
             {
@@ -349,8 +348,8 @@ namespace SeldeVo.MPR30Eng
         {
             // Subscriptions are forwarded straight to the helper, so the helpers raise these
             // events, not this class.
-            add { _upgrader.Done += (ActivityDoneEventHandler)value; }
-            remove { _upgrader.Done -= (ActivityDoneEventHandler)value; }
+            add { _upgrader.Done += value; }
+            remove { _upgrader.Done -= value; }
         }
 
         void IUpgradable.FwUpgrade(string fileName, WDevice.WrMemFile fileType, bool check)
@@ -364,14 +363,14 @@ namespace SeldeVo.MPR30Eng
 
         event ActivityDoneEventHandler IChMemManager.RdDone
         {
-            add { _chMemWrManager.AllChMemRead += (ActivityDoneEventHandler)value; }
-            remove { _chMemWrManager.AllChMemRead -= (ActivityDoneEventHandler)value; }
+            add { _chMemWrManager.AllChMemRead += value; }
+            remove { _chMemWrManager.AllChMemRead -= value; }
         }
 
         event ActivityDoneEventHandler IChMemManager.WrDone
         {
-            add { _chMemWrManager.AllChMemWritten += (ActivityDoneEventHandler)value; }
-            remove { _chMemWrManager.AllChMemWritten -= (ActivityDoneEventHandler)value; }
+            add { _chMemWrManager.AllChMemWritten += value; }
+            remove { _chMemWrManager.AllChMemWritten -= value; }
         }
 
         void IChMemManager.WriteChMem(ChMem chMem, bool verify, bool writeChNameExp)
