@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Norberio.DevComm;
-using SeldeVo.MCR42;
-using WDevice = SeldeVo;
 
 namespace SeldeVo.MCR42
 {
