@@ -153,9 +153,9 @@ namespace SeldeVo.MCR42
             /// </summary>
             public void SetFromPayload(byte[] data)
             {
-                _rxNum = (Int32)data[0];
-                _nGroups = (Int32)data[1];
-                _nChannels = (Int32)data[2];
+                _rxNum = data[0];
+                _nGroups = data[1];
+                _nChannels = data[2];
                 _base = (MCR42Device.Base)data[3];
             }
 
@@ -814,9 +814,9 @@ namespace SeldeVo.MCR42
             int y = (int)x;
             // Only the low three bytes are sent, least significant first, so the largest value
             // that can be carried is 0xFFFFFF units, which is about 4194 MHz.
-            data[3] = (Byte)((int)(y) & 0xff);
-            data[4] = (Byte)((int)(y >> 8) & 0xff);
-            data[5] = (Byte)((int)(y >> 16) & 0xff);
+            data[3] = (Byte)(y & 0xff);
+            data[4] = (Byte)((y >> 8) & 0xff);
+            data[5] = (Byte)((y >> 16) & 0xff);
 
             Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, data: data));
         }
@@ -971,8 +971,8 @@ namespace SeldeVo.MCR42
             data[0] = (byte)tsq;
             if (config != null)
             {
-                data[1] = (byte)config.Byte0;
-                data[2] = (byte)config.Byte1;
+                data[1] = config.Byte0;
+                data[2] = config.Byte1;
             }
 
             Send(WBMsg.Create(WBMsg.CMD.PILOT_TONE, (Byte)ad, data));
@@ -1036,9 +1036,9 @@ namespace SeldeVo.MCR42
             // Frequenza centrale
             Decimal x = (Decimal)freq * 4000;
             int y = (int)x;
-            data[0] = (Byte)((int)(y) & 0xff);
-            data[1] = (Byte)((int)(y >> 8) & 0xff);
-            data[2] = (Byte)((int)(y >> 16) & 0xff);
+            data[0] = (Byte)(y & 0xff);
+            data[1] = (Byte)((y >> 8) & 0xff);
+            data[2] = (Byte)((y >> 16) & 0xff);
             Send(WBMsg.Create(WBMsg.CMD.TUNEFREQUENCY, (Byte)ad, data));
         }
 
@@ -1879,10 +1879,10 @@ namespace SeldeVo.MCR42
                                         // RF mem: RSSI dBuV
                                         if (msg.PayloadSize == 3)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             var dbuv = (sbyte)msg.Payload[2];
 
-                                            _rx[(int)msg.Header.Source].RfMem.Rssi.DbuV[idx] = dbuv;
+                                            _rx[msg.Header.Source].RfMem.Rssi.DbuV[idx] = dbuv;
 
                                             OnRfMemRead(msg.Header.Source, RfMem.MemType.RSSI_DBUV, idx);
                                         }
@@ -1892,7 +1892,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: RSSI ADC
                                         if (msg.PayloadSize == 4)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             byte rxA = msg.Payload[2];
                                             byte rxB = msg.Payload[3];
 
@@ -1906,7 +1906,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: Frequency filter
                                         if (msg.PayloadSize == 4)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             Int16 val = BitConverter.ToInt16(msg.Payload, 2);
 
                                             _rx[msg.Header.Source].RfMem.Filter.Freq[idx] = val;
@@ -1918,7 +1918,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: RF Dac setup
                                         if (msg.PayloadSize == 6)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
 
                                             _rx[msg.Header.Source].RfMem.Filter.RfDac[idx].DacRxA[0] = msg.Payload[2]; 
                                             _rx[msg.Header.Source].RfMem.Filter.RfDac[idx].DacRxA[1] = msg.Payload[3]; 
@@ -1941,10 +1941,10 @@ namespace SeldeVo.MCR42
                                             byte b = msg.Payload[2];
                                             // RssiAdcChanged is raised only when either ADC value
                                             // differs from the stored one.
-                                            if (a != _rx[(Int32)msg.Header.Source].AdcRssiA || b != _rx[(Int32)msg.Header.Source].AdcRssiB)
+                                            if (a != _rx[msg.Header.Source].AdcRssiA || b != _rx[msg.Header.Source].AdcRssiB)
                                             {
-                                                _rx[(Int32)msg.Header.Source].AdcRssiA = a;
-                                                _rx[(Int32)msg.Header.Source].AdcRssiB = b;
+                                                _rx[msg.Header.Source].AdcRssiA = a;
+                                                _rx[msg.Header.Source].AdcRssiB = b;
                                                 OnRssiAdcChanged((RxAd)msg.Header.Source);
                                             }
                                         }
@@ -2022,7 +2022,7 @@ namespace SeldeVo.MCR42
                                             // the selection is stored on the receiver named by the
                                             // header source.
                                             _autoDiversity = Convert.ToBoolean(msg.Payload[1]);
-                                            _rx[(Int32)msg.Header.Source].SetDiversityFromPayload(msg.Payload, 2);
+                                            _rx[msg.Header.Source].SetDiversityFromPayload(msg.Payload, 2);
                                             OnDataChanged(msg);
                                         }
                                         break;
