@@ -436,7 +436,7 @@ namespace SeldeVo.MCR42
             // A name takes at most 12 bytes. It ends at the first zero byte, or at the end of the
             // payload when there is none, so "AB\0xyz" gives "AB". Each byte maps straight to one
             // char, so only single-byte characters come through unchanged.
-            if (msg.PayloadSize <= 12)
+            if (msg.PayloadSize <= MCR42Device.RX_NAME_LENGTH)
             {
                 char[] ch = new char[msg.PayloadSize];
                 int nameSize = 0;
@@ -470,8 +470,8 @@ namespace SeldeVo.MCR42
 
         /// <summary>
         /// Payload layout is group, channel, then the frequency field starting at offset 2. It uses
-        /// the same 250 argument and trailing 0 as RespCmd_TuneFreq, so both replies give the same
-        /// value for Freq.
+        /// the same unit and byte order as RespCmd_TuneFreq, so both replies give the same value
+        /// for Freq.
         /// </summary>
         internal void RespCmd_TuneCh(WBMsg msg)
         {
@@ -479,7 +479,7 @@ namespace SeldeVo.MCR42
             {
                 _gr = msg.Payload[0];
                 _ch = msg.Payload[1];
-                _freq = ChMem.GetFreqFromMsgPayload(msg.Payload, 2, 250, 0);
+                _freq = ChMem.GetFreqFromMsgPayload(msg.Payload, 2, MCR42Device.FREQ_BASE_UNIT_HZ, WDevice.Endianess.Little);
             }
             else
             {
@@ -551,7 +551,7 @@ namespace SeldeVo.MCR42
                 }
                 // The previous scan result is replaced by a new object rather than updated, so a
                 // reference a caller got earlier from ScanData keeps the old data.
-                _scanData = WDevice.ScanData.CreateFromPayload(msg.Payload, 0, 250);
+                _scanData = WDevice.ScanData.CreateFromPayload(msg.Payload, 0, MCR42Device.FREQ_BASE_UNIT_HZ);
             }
             else
             {
@@ -629,7 +629,7 @@ namespace SeldeVo.MCR42
         {
             if (msg.PayloadSize == 3)
             {
-                _freq = ChMem.GetFreqFromMsgPayload(msg.Payload, 0, 250, 0);
+                _freq = ChMem.GetFreqFromMsgPayload(msg.Payload, 0, MCR42Device.FREQ_BASE_UNIT_HZ, WDevice.Endianess.Little);
             }
             else
             {
