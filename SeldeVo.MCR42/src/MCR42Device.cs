@@ -1497,7 +1497,6 @@ namespace SeldeVo.MCR42
 
             try
             {
-                Int32 rec_int;
                 Int32 i;
                 Int32 nrCnt;
                 Int32 nrSaved;
