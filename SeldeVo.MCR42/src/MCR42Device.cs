@@ -110,7 +110,7 @@ namespace SeldeVo.MCR42
             /// </summary>
             public static TopFeed CreateFromPayload(byte[] data, int start)
             {
-                TopFeed _topFeed = null;
+                TopFeed topFeed = null;
                 try
                 {
                     ID id;
@@ -123,13 +123,13 @@ namespace SeldeVo.MCR42
                         {
                             name += (char)data[start + 1 + i];
                         }
-                        _topFeed = new TopFeed();
-                        _topFeed._id = id;
-                        _topFeed._name = name;
+                        topFeed = new TopFeed();
+                        topFeed._id = id;
+                        topFeed._name = name;
                     }
                 }
                 catch { }
-                return _topFeed;
+                return topFeed;
             }
 
             public ID Value { get { return _id; } }
@@ -486,7 +486,7 @@ namespace SeldeVo.MCR42
             string jobName;
             double rDFreq;
             double wDFreq;
-            int wDFreqKHz;
+            int wDFreqHz;
             double min;
             double max;
 
@@ -581,13 +581,13 @@ namespace SeldeVo.MCR42
                         }
 
                         // Controllo che il dato in kHz sia multiplo dello step PLL
-                            wDFreqKHz = (int)rDFreq * 1000;
+                            wDFreqHz = (int)rDFreq * 1000;
                         for (int i = 0; i < _config.RxNum; i++)
                         {
-                            if (wDFreqKHz % _rx[i].RxConfig.PllStepHz != 0)
+                            if (wDFreqHz % _rx[i].RxConfig.PllStepHz != 0)
                             {
                                 validFreq = false;
-                                log = string.Format("Group = {0}, Ch = {1}, Freq = {2} KHz.\n", gr, ch, wDFreqKHz / 1000);
+                                log = string.Format("Group = {0}, Ch = {1}, Freq = {2} KHz.\n", gr, ch, wDFreqHz / 1000);
                                 log += string.Format("    Frequency value is not multiple of RX{0} Pll Step [{1} Hz]", i, _rx[i].RxConfig.PllStepHz);
                                 log += "\n";
                                 log += "    Channel frequency will not be programmed.";
@@ -599,7 +599,7 @@ namespace SeldeVo.MCR42
                         if (validFreq)
                         {
                             // conversione kHz memoria file a Hz memoria device
-                            chMem.Groups[gr].Channels[ch].Freq = wDFreqKHz;
+                            chMem.Groups[gr].Channels[ch].Freq = wDFreqHz;
                         }
                     }
                 }
