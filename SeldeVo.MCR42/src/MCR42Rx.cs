@@ -131,7 +131,7 @@ namespace SeldeVo.MCR42
                 get { return _eventsPending; }
             }
 
-            public bool ErrorsPendings
+            public bool ErrorsPending
             {
                 get { return _errorsPending; }
             }
