@@ -743,7 +743,6 @@ namespace SeldeVo.MCR42
 
             Byte[] data;
             Int32 chStart = 0; ;
-            Int32 chEnd = 0;
 
             if (name.Length > GR_NAME_LEN)
             {
