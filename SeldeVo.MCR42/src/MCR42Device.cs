@@ -1172,15 +1172,13 @@ namespace SeldeVo.MCR42
         {
             // The serial is padded with spaces to 16 bytes. The read handler decodes only 10
             // characters from the reply.
-            const int SERIAL_SIZE = 16;
-
-            Byte[] data = new Byte[1 + SERIAL_SIZE];
+            Byte[] data = new Byte[1 + SERIAL_FULL_SIZE];
             data[0] = 0x01;
 
-            int size = Math.Min(SERIAL_SIZE, serial.Length);
+            int size = Math.Min(SERIAL_FULL_SIZE, serial.Length);
             for (int i = 0; i < size; i++)
                 data[1 + i] = (Byte)serial[i];
-            for (int i = size; i < SERIAL_SIZE; i++)
+            for (int i = size; i < SERIAL_FULL_SIZE; i++)
                 data[1 + i] = (Byte)' ';
 
             Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
@@ -1834,9 +1832,9 @@ namespace SeldeVo.MCR42
 
                                     case 0x01:
                                         // Serial
-                                        char[] serial = new char[10];
+                                        char[] serial = new char[SERIAL_SIZE];
 
-                                        for (int j = 0; j < 10; j++)
+                                        for (int j = 0; j < SERIAL_SIZE; j++)
                                             serial[j] = (char)msg.Payload[1 + j];
 
                                         _serial = new string(serial);
