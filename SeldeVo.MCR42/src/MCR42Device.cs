@@ -110,7 +110,7 @@ namespace SeldeVo.MCR42
             /// </summary>
             public static TopFeed CreateFromPayload(byte[] data, int start)
             {
-                TopFeed _topFeed = null;
+                TopFeed topFeed = null;
                 try
                 {
                     ID id;
@@ -123,13 +123,13 @@ namespace SeldeVo.MCR42
                         {
                             name += (char)data[start + 1 + i];
                         }
-                        _topFeed = new TopFeed();
-                        _topFeed._id = id;
-                        _topFeed._name = name;
+                        topFeed = new TopFeed();
+                        topFeed._id = id;
+                        topFeed._name = name;
                     }
                 }
                 catch { }
-                return _topFeed;
+                return topFeed;
             }
 
             public ID Value { get { return _id; } }
@@ -153,9 +153,9 @@ namespace SeldeVo.MCR42
             /// </summary>
             public void SetFromPayload(byte[] data)
             {
-                _rxNum = (Int32)data[0];
-                _nGroups = (Int32)data[1];
-                _nChannels = (Int32)data[2];
+                _rxNum = data[0];
+                _nGroups = data[1];
+                _nChannels = data[2];
                 _base = (MCR42Device.Base)data[3];
             }
 
@@ -486,7 +486,7 @@ namespace SeldeVo.MCR42
             string jobName;
             double rDFreq;
             double wDFreq;
-            int wDFreqKHz;
+            int wDFreqHz;
             double min;
             double max;
 
@@ -581,13 +581,13 @@ namespace SeldeVo.MCR42
                         }
 
                         // Controllo che il dato in kHz sia multiplo dello step PLL
-                            wDFreqKHz = (int)rDFreq * 1000;
+                            wDFreqHz = (int)rDFreq * 1000;
                         for (int i = 0; i < _config.RxNum; i++)
                         {
-                            if (wDFreqKHz % _rx[i].RxConfig.PllStepHz != 0)
+                            if (wDFreqHz % _rx[i].RxConfig.PllStepHz != 0)
                             {
                                 validFreq = false;
-                                log = string.Format("Group = {0}, Ch = {1}, Freq = {2} KHz.\n", gr, ch, wDFreqKHz / 1000);
+                                log = string.Format("Group = {0}, Ch = {1}, Freq = {2} KHz.\n", gr, ch, wDFreqHz / 1000);
                                 log += string.Format("    Frequency value is not multiple of RX{0} Pll Step [{1} Hz]", i, _rx[i].RxConfig.PllStepHz);
                                 log += "\n";
                                 log += "    Channel frequency will not be programmed.";
@@ -599,7 +599,7 @@ namespace SeldeVo.MCR42
                         if (validFreq)
                         {
                             // conversione kHz memoria file a Hz memoria device
-                            chMem.Groups[gr].Channels[ch].Freq = wDFreqKHz;
+                            chMem.Groups[gr].Channels[ch].Freq = wDFreqHz;
                         }
                     }
                 }
@@ -743,7 +743,6 @@ namespace SeldeVo.MCR42
 
             Byte[] data;
             Int32 chStart = 0; ;
-            Int32 chEnd = 0;
 
             if (name.Length > GR_NAME_LEN)
             {
@@ -814,9 +813,9 @@ namespace SeldeVo.MCR42
             int y = (int)x;
             // Only the low three bytes are sent, least significant first, so the largest value
             // that can be carried is 0xFFFFFF units, which is about 4194 MHz.
-            data[3] = (Byte)((int)(y) & 0xff);
-            data[4] = (Byte)((int)(y >> 8) & 0xff);
-            data[5] = (Byte)((int)(y >> 16) & 0xff);
+            data[3] = (Byte)(y & 0xff);
+            data[4] = (Byte)((y >> 8) & 0xff);
+            data[5] = (Byte)((y >> 16) & 0xff);
 
             Send(WBMsg.Create(WBMsg.CMD.MEMCHANNEL, data: data));
         }
@@ -971,8 +970,8 @@ namespace SeldeVo.MCR42
             data[0] = (byte)tsq;
             if (config != null)
             {
-                data[1] = (byte)config.Byte0;
-                data[2] = (byte)config.Byte1;
+                data[1] = config.Byte0;
+                data[2] = config.Byte1;
             }
 
             Send(WBMsg.Create(WBMsg.CMD.PILOT_TONE, (Byte)ad, data));
@@ -1036,9 +1035,9 @@ namespace SeldeVo.MCR42
             // Frequenza centrale
             Decimal x = (Decimal)freq * 4000;
             int y = (int)x;
-            data[0] = (Byte)((int)(y) & 0xff);
-            data[1] = (Byte)((int)(y >> 8) & 0xff);
-            data[2] = (Byte)((int)(y >> 16) & 0xff);
+            data[0] = (Byte)(y & 0xff);
+            data[1] = (Byte)((y >> 8) & 0xff);
+            data[2] = (Byte)((y >> 16) & 0xff);
             Send(WBMsg.Create(WBMsg.CMD.TUNEFREQUENCY, (Byte)ad, data));
         }
 
@@ -1173,15 +1172,13 @@ namespace SeldeVo.MCR42
         {
             // The serial is padded with spaces to 16 bytes. The read handler decodes only 10
             // characters from the reply.
-            const int SERIAL_SIZE = 16;
-
-            Byte[] data = new Byte[1 + SERIAL_SIZE];
+            Byte[] data = new Byte[1 + SERIAL_FULL_SIZE];
             data[0] = 0x01;
 
-            int size = Math.Min(SERIAL_SIZE, serial.Length);
+            int size = Math.Min(SERIAL_FULL_SIZE, serial.Length);
             for (int i = 0; i < size; i++)
                 data[1 + i] = (Byte)serial[i];
-            for (int i = size; i < SERIAL_SIZE; i++)
+            for (int i = size; i < SERIAL_FULL_SIZE; i++)
                 data[1 + i] = (Byte)' ';
 
             Send(WBMsg.Create(WBMsg.CMD.DEBUG, data: data));
@@ -1497,7 +1494,6 @@ namespace SeldeVo.MCR42
 
             try
             {
-                Int32 rec_int;
                 Int32 i;
                 Int32 nrCnt;
                 Int32 nrSaved;
@@ -1836,9 +1832,9 @@ namespace SeldeVo.MCR42
 
                                     case 0x01:
                                         // Serial
-                                        char[] serial = new char[10];
+                                        char[] serial = new char[SERIAL_SIZE];
 
-                                        for (int j = 0; j < 10; j++)
+                                        for (int j = 0; j < SERIAL_SIZE; j++)
                                             serial[j] = (char)msg.Payload[1 + j];
 
                                         _serial = new string(serial);
@@ -1879,10 +1875,10 @@ namespace SeldeVo.MCR42
                                         // RF mem: RSSI dBuV
                                         if (msg.PayloadSize == 3)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             var dbuv = (sbyte)msg.Payload[2];
 
-                                            _rx[(int)msg.Header.Source].RfMem.Rssi.DbuV[idx] = dbuv;
+                                            _rx[msg.Header.Source].RfMem.Rssi.DbuV[idx] = dbuv;
 
                                             OnRfMemRead(msg.Header.Source, RfMem.MemType.RSSI_DBUV, idx);
                                         }
@@ -1892,7 +1888,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: RSSI ADC
                                         if (msg.PayloadSize == 4)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             byte rxA = msg.Payload[2];
                                             byte rxB = msg.Payload[3];
 
@@ -1906,7 +1902,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: Frequency filter
                                         if (msg.PayloadSize == 4)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
                                             Int16 val = BitConverter.ToInt16(msg.Payload, 2);
 
                                             _rx[msg.Header.Source].RfMem.Filter.Freq[idx] = val;
@@ -1918,7 +1914,7 @@ namespace SeldeVo.MCR42
                                         // RF mem: RF Dac setup
                                         if (msg.PayloadSize == 6)
                                         {
-                                            int idx = (int)msg.Payload[1];
+                                            int idx = msg.Payload[1];
 
                                             _rx[msg.Header.Source].RfMem.Filter.RfDac[idx].DacRxA[0] = msg.Payload[2]; 
                                             _rx[msg.Header.Source].RfMem.Filter.RfDac[idx].DacRxA[1] = msg.Payload[3]; 
@@ -1941,10 +1937,10 @@ namespace SeldeVo.MCR42
                                             byte b = msg.Payload[2];
                                             // RssiAdcChanged is raised only when either ADC value
                                             // differs from the stored one.
-                                            if (a != _rx[(Int32)msg.Header.Source].AdcRssiA || b != _rx[(Int32)msg.Header.Source].AdcRssiB)
+                                            if (a != _rx[msg.Header.Source].AdcRssiA || b != _rx[msg.Header.Source].AdcRssiB)
                                             {
-                                                _rx[(Int32)msg.Header.Source].AdcRssiA = a;
-                                                _rx[(Int32)msg.Header.Source].AdcRssiB = b;
+                                                _rx[msg.Header.Source].AdcRssiA = a;
+                                                _rx[msg.Header.Source].AdcRssiB = b;
                                                 OnRssiAdcChanged((RxAd)msg.Header.Source);
                                             }
                                         }
@@ -2022,7 +2018,7 @@ namespace SeldeVo.MCR42
                                             // the selection is stored on the receiver named by the
                                             // header source.
                                             _autoDiversity = Convert.ToBoolean(msg.Payload[1]);
-                                            _rx[(Int32)msg.Header.Source].SetDiversityFromPayload(msg.Payload, 2);
+                                            _rx[msg.Header.Source].SetDiversityFromPayload(msg.Payload, 2);
                                             OnDataChanged(msg);
                                         }
                                         break;
