@@ -638,9 +638,9 @@ namespace SeldeVo.MCR42
 
             // The counters are reset before sending. Each reply to MEMGROUP or MEMCHANNEL, error
             // replies to MEMCHANNEL included, increments _nRecRespCount, and
-            // CheckForActivityCompleted ends the write when the two counts are equal. The sent
-            // count stays one ahead until the last command is queued, so replies that come in
-            // meanwhile cannot end the write early.
+            // CheckForActivityCompleted ends the write when the two counts are equal. Each command
+            // is counted before it is sent, and the sent count stays one ahead until the last
+            // command is queued, so replies that come in meanwhile cannot end the write early.
             _chMemWriting = true;
             _nSentCmdCount = 1;
             _nRecRespCount = 0;
@@ -650,8 +650,8 @@ namespace SeldeVo.MCR42
             {
                 // Programma il gruppo: prima viene scritto l'header, poi i dati di ogni canale
 
-                SendCmd_WriteGrHeader(gr, chMem.Groups[gr].IsLocked, chMem.Groups[gr].IsHidden, chMem.Groups[gr].Name, chMem.Groups[gr].Descr);
                 _nSentCmdCount++;
+                SendCmd_WriteGrHeader(gr, chMem.Groups[gr].IsLocked, chMem.Groups[gr].IsHidden, chMem.Groups[gr].Name, chMem.Groups[gr].Descr);
 
                 for (int ch = 0; ch < CH_COUNT; ch++)
                 {
@@ -660,8 +660,8 @@ namespace SeldeVo.MCR42
                     if (chMem.Groups[gr].Channels[ch].IsRead == true)
                     {
                         wDFreq = chMem.Groups[gr].Channels[ch].Freq / 1e6;
-                        SendCmd_WriteCh(gr, ch, chMem.Groups[gr].Channels[ch].Flags, wDFreq);
                         _nSentCmdCount++;
+                        SendCmd_WriteCh(gr, ch, chMem.Groups[gr].Channels[ch].Flags, wDFreq);
                     }
                 }
             }
