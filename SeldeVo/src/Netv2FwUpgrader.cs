@@ -143,7 +143,7 @@ namespace SeldeVo
       return true;
     }
 
-    private void WerifyLastRecord()
+    private void VerifyLastRecord()
     {
       int reqAd;
       // Verify record
@@ -179,10 +179,10 @@ namespace SeldeVo
       {   
         switch (msg.Command)
         {
-          case (WBMsg.CMD)0x10: // CMD_UPGRADE_FW
+          case WBMsg.CMD.BOOTLOADER:
             switch (msg.SubCommand)
             {
-              case (WBMsg.SubCmd)0x02: // SubCmdUpgradeCode.WrMemErase
+              case WBMsg.SubCmd.BL_ERASE:
                 
                 if (_status == Status.Erasing)
                 {
@@ -210,7 +210,7 @@ namespace SeldeVo
                 }
                 break;
 
-              case (WBMsg.SubCmd)0x03: // SubCmdUpgradeCode.WrMemRead
+              case WBMsg.SubCmd.BL_READ:
                 if ( (_status == Status.Reading) )
                 {
                   // Verify values read
@@ -240,12 +240,12 @@ namespace SeldeVo
                   }
                 }
                 break;
-              case (WBMsg.SubCmd)0x04: // SubCmdUpgradeCode.WrMemWrite
+              case WBMsg.SubCmd.BL_WRITE:
                 if ( (_status == Status.Writing) )
                 {
                   if (_verify)
                   {
-                    WerifyLastRecord();
+                    VerifyLastRecord();
                   }
                   else
                   {
