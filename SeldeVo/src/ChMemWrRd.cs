@@ -121,17 +121,17 @@ namespace SeldeVo
         {
           if (chMem.Groups[iGr].Channels[iCh].IsRead)
           {
-            double freqMhz  = chMem.Groups[iGr].Channels[iCh].Freq;
+            double freqHz = chMem.Groups[iGr].Channels[iCh].Freq;
             bool   freqOk = true;
 
             if (verify)
             {
               // Check verification
-              if (freqMhz < _minFreqHz)
+              if (freqHz < _minFreqHz)
               {
                 freqOk = false;
               }
-              else if (freqMhz > _maxFreqHz)
+              else if (freqHz > _maxFreqHz)
               {
                 freqOk = false;
               }
@@ -140,7 +140,7 @@ namespace SeldeVo
                 // Rounded to a whole number before the step test so that floating-point residue
                 // does not fail an exact multiple; for example, with a 25000 Hz step, 2450000000
                 // passes and 2450012500 fails.
-                double f = Math.Round(freqMhz, 0);
+                double f = Math.Round(freqHz, 0);
                 if ((f % _pllStepHz) != 0)
                 {
                   freqOk = false;
@@ -152,7 +152,7 @@ namespace SeldeVo
             {
               // Divided by 1e6 and rounded to 3 decimals; for example, 2450000000 is sent as
               // 2450.0.
-              double val = Math.Round((freqMhz / 1000000), 3);
+              double val = Math.Round((freqHz / 1000000), 3);
               _nSentCmdCount ++;
               _device.SendCmd_WriteCh(_ad, iGr, iCh, chMem.Groups[iGr].Channels[iCh].Flags, val);
             }
@@ -263,7 +263,7 @@ namespace SeldeVo
       switch (msg.Command)
       {
         // CH
-        case (WBMsg.CMD)0x25: // 37
+        case WBMsg.CMD.MEMCHANNEL:
           // A CH response is 6 bytes: group, channel, flags, then the frequency starting at offset
           // 3.
           if (msg.PayloadSize == 6)
@@ -332,7 +332,7 @@ namespace SeldeVo
         break;
       
         // GR_HDR
-        case (WBMsg.CMD)0x26: // 38
+        case WBMsg.CMD.MEMGROUP:
           // A group header payload is between 10 and 42 bytes, and byte 0 is the group number.
           if ((msg.PayloadSize >= 10) && 
               (msg.PayloadSize <= 42))
@@ -379,7 +379,7 @@ namespace SeldeVo
         break;
 
         // Serial number | Subcmd GET_CHNAME
-        case (WBMsg.CMD)0x5b: // 91
+        case WBMsg.CMD.CH_MEM2:
           // Command 0x5b with no sub-command is a channel-name response of 11 bytes, with the
           // channel number in byte 1.
           WBMsg.SubCmd subCmd = msg.SubCommand;
