@@ -18,50 +18,6 @@ using System.Text;
 
 namespace SeldeVo
 {
-    public partial class GrMemReadEventArgs : EventArgs
-    {
-        private int _gr;
-
-        public GrMemReadEventArgs(int gr)
-        {
-            _gr = gr;
-        }
-
-        public int Group
-        {
-            get
-            {
-                return _gr;
-            }
-        }
-    }
-
-    public partial class ChMemReadEventArgs : EventArgs
-    {
-        private int _gr,_ch;
-
-        public ChMemReadEventArgs(int gr,int ch)
-        {
-            _gr = gr;
-            _ch = ch;
-        }
-
-        public int Group
-        {
-            get
-            {
-                return _gr;
-            }
-        }
-        public int Channel
-        {
-            get
-            {
-                return _ch;
-            }
-        }
-    }
-
     #region ChMem
     public class ChMem
     {

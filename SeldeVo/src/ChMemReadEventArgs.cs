@@ -2,8 +2,31 @@ using System;
 
 namespace SeldeVo
 {
-    public partial class ChMemReadEventArgs : EventArgs
+    public class ChMemReadEventArgs : EventArgs
     {
+        private int _gr,_ch;
+
+        public ChMemReadEventArgs(int gr,int ch)
+        {
+            _gr = gr;
+            _ch = ch;
+        }
+
+        public int Group
+        {
+            get
+            {
+                return _gr;
+            }
+        }
+        public int Channel
+        {
+            get
+            {
+                return _ch;
+            }
+        }
+
         #region Props & Vars
 
         /// <summary>

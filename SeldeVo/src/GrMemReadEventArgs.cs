@@ -2,8 +2,23 @@ using System;
 
 namespace SeldeVo
 {
-    public partial class GrMemReadEventArgs : EventArgs
+    public class GrMemReadEventArgs : EventArgs
     {
+        private int _gr;
+
+        public GrMemReadEventArgs(int gr)
+        {
+            _gr = gr;
+        }
+
+        public int Group
+        {
+            get
+            {
+                return _gr;
+            }
+        }
+
         #region Props and Vars
 
         /// <summary>
