@@ -7,10 +7,8 @@ using System.IO;
 
 using Norberio.Common;
 using Norberio.Common.File;
-using SeldeVo;
 
 using System.Xml;
-using System.Text;
 
 
 
@@ -201,11 +199,11 @@ namespace SeldeVo
                 _read = true;
             }
 
-            public void SetFromFile(string name, string hidded, string locked,string descr)
+            public void SetFromFile(string name, string hidden, string locked,string descr)
             {
                 // All four values empty means the GROUPxx section was absent. The group keeps its
                 // defaults and stays unread, so Validate ignores its channels.
-                if ((name=="") && (hidded=="") && (locked=="") && (descr==""))
+                if ((name=="") && (hidden=="") && (locked=="") && (descr==""))
                 {
                     // This group wasn't read from file; leave it unchanged
                     _read = false;
@@ -216,9 +214,9 @@ namespace SeldeVo
                     _descr = descr;
 
                     // An empty flag value leaves the current flag alone instead of clearing it.
-                    if (hidded != "")
+                    if (hidden != "")
                     {
-                        IsHidden = ChMem.IsHidden(hidded);
+                        IsHidden = ChMem.IsHidden(hidden);
                     }
 
                     if (locked != "")
@@ -452,7 +450,6 @@ namespace SeldeVo
             #endregion
             
             string section;
-            string header;
             string temp;
 
             int grNum=_groups.Length;
@@ -554,7 +551,7 @@ namespace SeldeVo
                     if (!String.IsNullOrEmpty(tempStr))
                     {
                         double db = Convert.ToDouble(tempStr);
-                        chem.Groups[i].Channels[j].Freq = (int)((double)db * 1000.0);
+                        chem.Groups[i].Channels[j].Freq = (int)(db * 1000.0);
                     }
 
                 } // Channels
@@ -674,26 +671,25 @@ namespace SeldeVo
                 // Existing names are cleared only after the header checks pass. A bad entry found
                 // after this point throws with the names partly loaded.
                 this.ChNamesExp.Clear();
-                int chInex;
+                int chIndex;
                 string chName;
                 WDevice.NR nameNr;
                 string nameExp;
                 foreach (XmlNode nameNd in chNamesNd.ChildNodes)
                 {
-                    chInex = Convert.ToInt32(nameNd.Attributes["Index"].InnerText);
+                    chIndex = Convert.ToInt32(nameNd.Attributes["Index"].InnerText);
                     // Each Index must be below the channel count the file declares. Indexes must
                     // also be unique, or Add throws.
-                    if (chInex < chCount)
+                    if (chIndex < chCount)
                     {
                         chName = nameNd.Attributes["Name"].InnerText;
                         nameExp = nameNd.Attributes["Expander"].InnerText;
                         nameNr = WDevice.GetNrFromName(nameExp);
-                        nameNr = WDevice.GetNrFromName(nameNd.Attributes["Expander"].InnerText);
-                        this.ChNamesExp.Add(chInex, new ChNameExp(chInex, chName, nameNr, nameExp));
+                        this.ChNamesExp.Add(chIndex, new ChNameExp(chIndex, chName, nameNr, nameExp));
                     }
                     else
                     {
-                        throw new SystemException(String.Format("Invalid channel name index ({0}).",chInex));
+                        throw new SystemException(String.Format("Invalid channel name index ({0}).",chIndex));
                     }
                 }
             }
