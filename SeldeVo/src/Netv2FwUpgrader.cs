@@ -374,7 +374,7 @@ namespace SeldeVo
       if (_device.IsInRange(ad, record.DataLen))
       {
         // Split into smaller records if too large
-        int diff = _device.ExcedsDeviceRxBuffer(record.Data, _device.Protocol);
+        int diff = _device.ExceedsDeviceRxBuffer(record.Data, _device.Protocol);
         if (diff >= 0)
         {
           diff++;

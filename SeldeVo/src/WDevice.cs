@@ -443,7 +443,7 @@ namespace SeldeVo
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Application Version
-                        _appVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                        _appVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
 
                         OnDataChanged(rxMsg);
                     }
@@ -453,7 +453,7 @@ namespace SeldeVo
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Bootloader Version
-                        _blVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                        _blVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
 
                         OnDataChanged(rxMsg);
                     }
@@ -462,11 +462,11 @@ namespace SeldeVo
                         // Get device Bootloader Version
                         if (_endianess == Endianess.Little)
                         {
-                            _blVersion = new Version((int)rxMsg.Payload[2], (int)rxMsg.Payload[1], (int)rxMsg.Payload[0]);
+                            _blVersion = new Version(rxMsg.Payload[2], rxMsg.Payload[1], rxMsg.Payload[0]);
                         }
                         else
                         {
-                            _blVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                            _blVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
                         }
 
                         OnDataChanged(rxMsg);
@@ -704,7 +704,7 @@ namespace SeldeVo
             Send(WBMsg.Create(WBMsg.CMD.ERRORS, _ad, null));
         }
 
-        public void SendCmd_ReadEventss()
+        public void SendCmd_ReadEvents()
         {
             Send(WBMsg.Create(WBMsg.CMD.EVENTS, _ad, null));
         }
@@ -1064,7 +1064,7 @@ namespace SeldeVo
         /// The layout is 2 bytes min MHz, 2 bytes max MHz, 4 bytes crystal kHz and 2 bytes R
         /// divider, each in device byte order. Only the low bytes of each field are copied.
         /// </summary>
-        public void SendCmd_WriteRfMemPll(SeldeVo.PllSetup pllSetup)
+        public void SendCmd_WriteRfMemPll(PllSetup pllSetup)
         {
             byte[] buf = new byte[11];
             buf[0] = 0x03;
@@ -1249,7 +1249,7 @@ namespace SeldeVo
         /// number of bytes over the limit. For example, 10 unescaped bytes on NETV2 give 8
         /// + 6 + 10 - 64 = -40.
         /// </summary>
-        internal int ExcedsDeviceRxBuffer(byte[] data, CommMgr.Protocol protocol)
+        internal int ExceedsDeviceRxBuffer(byte[] data, CommMgr.Protocol protocol)
         {
             int size = 0;
 
