@@ -47,7 +47,7 @@ namespace SeldeVo
 		{
 			get { return _memType; }
 		}
-		public int ErasSectorSize
+		public int EraseSectorSize
 		{
 			get { return _eraseSectorSize; }
 		}

@@ -93,7 +93,7 @@ namespace SeldeVo
     
     /// <summary>
     /// Each memory flagged EraseForUpgrade is split into erase commands no larger than
-    /// ErasSectorSize; for example, a size of 10000 with 4096-byte sectors gives 4096, 4096 and
+    /// EraseSectorSize; for example, a size of 10000 with 4096-byte sectors gives 4096, 4096 and
     /// 1808, which is 3 blocks. _erasingBlocks is the number of acknowledgements to wait for.
     /// </summary>
     private void EraseDeviceMemories()
@@ -106,7 +106,7 @@ namespace SeldeVo
       {
         if (_device.Memories[i].EraseForUpgrade)
         {
-          _erasingBlocks += (_device.Memories[i].Size + _device.Memories[i].ErasSectorSize - 1) / _device.Memories[i].ErasSectorSize;
+          _erasingBlocks += (_device.Memories[i].Size + _device.Memories[i].EraseSectorSize - 1) / _device.Memories[i].EraseSectorSize;
         }
       }
       for (int i = 0; i < _device.Memories.Length; i++)
@@ -118,7 +118,7 @@ namespace SeldeVo
           while (sizeToErase > 0)
           {
             // Erasing sector per sector
-            int sectorSizeToErase = Math.Min(_device.Memories[i].ErasSectorSize, sizeToErase);
+            int sectorSizeToErase = Math.Min(_device.Memories[i].EraseSectorSize, sizeToErase);
             _device.SendCmd_EraseMemory(baseAd, sectorSizeToErase);
             baseAd += sectorSizeToErase;
             sizeToErase -= sectorSizeToErase;

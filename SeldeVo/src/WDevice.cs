@@ -1120,14 +1120,14 @@ namespace SeldeVo
                 if (_addressRange[i].EraseForUpgrade)
 	            {
                     int size;
-                    if (_addressRange[i].Size > _addressRange[i].ErasSectorSize)
+                    if (_addressRange[i].Size > _addressRange[i].EraseSectorSize)
                     {
                         // The block count uses integer division and is used only as the progress
                         // denominator.
-                        _erasingBlocks = _addressRange[i].Size / _addressRange[i].ErasSectorSize;
+                        _erasingBlocks = _addressRange[i].Size / _addressRange[i].EraseSectorSize;
                         // The first chunk stops at the next sector boundary. For example, sector
                         // 0x200 and base 0x1080 give 0x200 - 0x80 = 0x180 bytes.
-                        size = _addressRange[i].ErasSectorSize - (_addressRange[i].BaseAd % _addressRange[i].ErasSectorSize);
+                        size = _addressRange[i].EraseSectorSize - (_addressRange[i].BaseAd % _addressRange[i].EraseSectorSize);
                     }
                     else
                     {
