@@ -185,7 +185,7 @@ namespace SeldeVo.MTK952
                                     case 0x03:
                                         // Offset 1 skips the sub-command byte, so the PLL data
                                         // starts at the second payload byte.
-                                        _pllSetup = PllSetup.CreateFormPayload(msg.Payload, 1, _endianess);
+                                        _pllSetup = PllSetup.CreateFromPayload(msg.Payload, 1, _endianess);
                                         break;
                                 }
 

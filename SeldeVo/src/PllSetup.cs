@@ -22,7 +22,7 @@ namespace SeldeVo
 			_step = _xtal / _rdiv;
 		}
 
-		public static PllSetup CreateFormPayload(byte[] data,int index,WDevice.Endianess endianess)
+		public static PllSetup CreateFromPayload(byte[] data,int index,WDevice.Endianess endianess)
 		{
 			PllSetup pll = null;
 
@@ -35,11 +35,11 @@ namespace SeldeVo
 				Array.Reverse(data, (index + 4), 4);
 				Array.Reverse(data, (index + 8), 2);
 			}
-			Int16 _minFreq = BitConverter.ToInt16(data, index);
-			Int16 _maxFreq = BitConverter.ToInt16(data, index+2);
-			int _xTal = BitConverter.ToInt32(data, index+4);
-			Int16 _rDiv = BitConverter.ToInt16(data, index+8);
-			pll = new PllSetup(_minFreq, _maxFreq, _xTal, _rDiv);
+			Int16 minFreq = BitConverter.ToInt16(data, index);
+			Int16 maxFreq = BitConverter.ToInt16(data, index+2);
+			int xTal = BitConverter.ToInt32(data, index+4);
+			Int16 rDiv = BitConverter.ToInt16(data, index+8);
+			pll = new PllSetup(minFreq, maxFreq, xTal, rDiv);
 			return pll;
 		}
 
