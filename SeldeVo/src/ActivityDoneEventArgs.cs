@@ -31,7 +31,7 @@ namespace SeldeVo
         /// Derived from Code, so it is true only for Success; any other code, including
         /// WrVerifyFailed, reads as false.
         /// </summary>
-        public bool Succes
+        public bool Success
         {
             get { return Code == ActivityResultCode.Success; }
         }

@@ -198,7 +198,7 @@ namespace Tests
                     Assert.True(WaitFor(() => wrDone != null));
                     device.ReadChMem(false);
                     Assert.True(WaitFor(() => rdDone != null));
-                    Assert.True(rdDone.Succes);
+                    Assert.True(rdDone.Success);
                     Assert.Equal(new[] { "GROUP01", "STAGE", "BACK" }, new[] { 0, 3, 39 }.Select(g => device.ChMem.Groups[g].Name.Trim()));
                     Assert.Equal("Main stage", device.ChMem.Groups[3].Descr);
                     // Frequencies come most significant byte first; channels not written keep the device's own.
@@ -259,7 +259,7 @@ namespace Tests
                     Assert.True(WaitFor(() => device.BootloaderRunning));
                     ((IUpgradable)device).FwUpgrade(Path.Combine(Settings.WorkDir, pkg.PkgInfo.FwFile), WDevice.WrMemFile.SRec, true);
                     Assert.True(WaitFor(() => done != null));
-                    Assert.True(done.Succes, done.Message);
+                    Assert.True(done.Success, done.Message);
 
                     // The flash holds the firmware.
                     WBMsg read = null;

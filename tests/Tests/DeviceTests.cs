@@ -91,7 +91,7 @@ namespace Tests
 
                     mcr.ReadChMem(false);
                     Assert.True(read.WaitOne(WAIT_MS));
-                    Assert.True(done.Succes);
+                    Assert.True(done.Success);
                     Assert.Equal("GROUP03", mcr.ChMem.Groups[2].Name.Trim());
                     Assert.Equal((470000 + 2 * 5000 + 5 * 75) * 1000, mcr.ChMem.Groups[2].Channels[5].Freq);
                     Assert.Equal((470000 + 39 * 5000 + 59 * 75) * 1000, mcr.ChMem.Groups[39].Channels[59].Freq);
@@ -257,7 +257,7 @@ namespace Tests
 
                     mpr.ReadChMem(false);
                     Assert.True(read.WaitOne(WAIT_MS));
-                    Assert.True(done.Succes);
+                    Assert.True(done.Success);
                     Assert.Equal("GROUP40", mpr.ChMem.Groups[39].Name.Trim());
                     Assert.True(mpr.ChMem.Groups.All(g => g.IsRead && g.Channels.All(c => c.IsRead)));
                     Assert.Equal((470000 + 7 * 5000 + 11 * 75) * 1000, mpr.ChMem.Groups[7].Channels[11].Freq);

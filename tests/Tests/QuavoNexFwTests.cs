@@ -174,7 +174,7 @@ namespace Tests
                     ((IUpgradable)mcr).Done += (s, e) => { done = e; dones++; };
                     ((IUpgradable)mcr).FwUpgrade(Path.Combine(Settings.WorkDir, pkg.PkgInfo.FwFile), WDevice.WrMemFile.SRec, true);
                     Assert.True(WaitFor(() => done != null));
-                    Assert.True(done.Succes, done.Message);
+                    Assert.True(done.Success, done.Message);
 
                     // The flash holds the image, read back in pieces a USB reply carries.
                     WBMsg read = null;

@@ -1626,7 +1626,7 @@ namespace QuavoNex.Forms
 				tmrHidePb.Start();
 				EnablePanel(true);
 
-				if (e.Succes)
+				if (e.Success)
 				{
 					MessageBox.Show(this, "FW upgrade completed.", Global.MSG_BOX_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
 				}

@@ -296,10 +296,10 @@ namespace AlvoNix.Forms
                 return;
             }
 
-            string msg = e.Succes ? "FW upgrade completed." : "FW upgrade failed: " + e.Message;
+            string msg = e.Success ? "FW upgrade completed." : "FW upgrade failed: " + e.Message;
             Log(msg);
             MessageBox.Show(this, msg, Global.MSG_BOX_TITLE, MessageBoxButtons.OK,
-                e.Succes ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+                e.Success ? MessageBoxIcon.Information : MessageBoxIcon.Error);
 
             _fwUpgradePkg.RemoveAllFiles();
             EnableDevice(true);
