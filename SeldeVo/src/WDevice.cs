@@ -872,13 +872,13 @@ namespace SeldeVo
         /// </summary>
         public void SendCmd_WriteGrHeader(byte ad, int gr, bool locked, bool hidden, string name, string descr)
         {
-            if (name.Length > 8)
+            if (name.Length > ChMem.Group.NAME_SIZE)
             {
-                throw new Exception(string.Format("Group name length exedes {0} chars", 8));
+                throw new Exception(string.Format("Group name length exedes {0} chars", ChMem.Group.NAME_SIZE));
             }
-            if (descr.Length > NR_ENUMERATE_BYTES)
+            if (descr.Length > ChMem.Group.DESCR_SIZE)
             {
-                throw new Exception(string.Format("Group description length exedes {0} chars", NR_ENUMERATE_BYTES));
+                throw new Exception(string.Format("Group description length exedes {0} chars", ChMem.Group.DESCR_SIZE));
             }
 
             byte[] payload = new byte[SERIAL_SIZE + descr.Length];
@@ -891,13 +891,13 @@ namespace SeldeVo
             if (locked) payload[1] &= 0xFD;
 
             int i;
-            int end_idx = Math.Min(8, name.Length);
+            int end_idx = Math.Min(ChMem.Group.NAME_SIZE, name.Length);
             for (i = 0; i < end_idx; i++)
             {
                 payload[2 + i] = (byte)name[i];
             }
 
-            for (i = end_idx; i < 8; i++)
+            for (i = end_idx; i < ChMem.Group.NAME_SIZE; i++)
             {
                 payload[2 + i] = (byte)0x20;
             }
@@ -978,19 +978,19 @@ namespace SeldeVo
             payload[0] = 0x00;
             payload[1] = (byte)ch;
 
-            if (name.Length < 8)
+            if (name.Length < ChMem.ChNameExp.NAME_LEN)
             {
-                for (int i = name.Length; i < 8; i++)
+                for (int i = name.Length; i < ChMem.ChNameExp.NAME_LEN; i++)
                 {
                     name += " ";
                 }
             }
-            else if (name.Length > 8)
+            else if (name.Length > ChMem.ChNameExp.NAME_LEN)
             {
-                name = name.Substring(0, 8);
+                name = name.Substring(0, ChMem.ChNameExp.NAME_LEN);
             }
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < ChMem.ChNameExp.NAME_LEN; i++)
             {
                 payload[2 + i] = (byte)name[i];
             }
