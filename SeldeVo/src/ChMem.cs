@@ -774,7 +774,7 @@ namespace SeldeVo
             {
                 // PllSetup gives MinFreq and MaxFreq in MHz; they are converted to Hz here. The
                 // step is passed on unchanged.
-                return Validate((float)(pllSetup.MinFreq * 1000000),(float)(pllSetup.MaxFreq * 1000000),pllSetup.Step);                
+                return Validate(pllSetup.MinFreq * 1000000,pllSetup.MaxFreq * 1000000,pllSetup.Step);                
             }
             else
             {

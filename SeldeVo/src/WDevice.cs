@@ -256,15 +256,15 @@ namespace SeldeVo
                 // unit_base 250 gives 606,500,000 Hz, which is 606.5 MHz.
                 int ftmp = (data[index + 2] << 16) + (data[index + 1] << 8) + data[index + 0];
                 ftmp *= unit_base;
-                double start = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double start = Math.Round(ftmp / 1000000.0, 3);
 
                 ftmp = (data[index + 5] << 16) + (data[index + 4] << 8) + data[index + 3];
                 ftmp *= unit_base;
-                double stop = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double stop = Math.Round(ftmp / 1000000.0, 3);
 
                 ftmp = (data[index + 8] << 16) + (data[index + 7] << 8) + data[index + 6];
                 ftmp *= unit_base;
-                double step = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double step = Math.Round(ftmp / 1000000.0, 3);
 
                 // The timeout is 16-bit little-endian, stored in bytes 9 and 10.
                 ftmp = (data[index + 10] << 8) + data[index + 9];
