@@ -93,7 +93,7 @@ namespace SeldeVo
     
     /// <summary>
     /// Each memory flagged EraseForUpgrade is split into erase commands no larger than
-    /// ErasSectorSize; for example, a size of 10000 with 4096-byte sectors gives 4096, 4096 and
+    /// EraseSectorSize; for example, a size of 10000 with 4096-byte sectors gives 4096, 4096 and
     /// 1808, which is 3 blocks. _erasingBlocks is the number of acknowledgements to wait for.
     /// </summary>
     private void EraseDeviceMemories()
@@ -106,7 +106,7 @@ namespace SeldeVo
       {
         if (_device.Memories[i].EraseForUpgrade)
         {
-          _erasingBlocks += (_device.Memories[i].Size + _device.Memories[i].ErasSectorSize - 1) / _device.Memories[i].ErasSectorSize;
+          _erasingBlocks += (_device.Memories[i].Size + _device.Memories[i].EraseSectorSize - 1) / _device.Memories[i].EraseSectorSize;
         }
       }
       for (int i = 0; i < _device.Memories.Length; i++)
@@ -118,7 +118,7 @@ namespace SeldeVo
           while (sizeToErase > 0)
           {
             // Erasing sector per sector
-            int sectorSizeToErase = Math.Min(_device.Memories[i].ErasSectorSize, sizeToErase);
+            int sectorSizeToErase = Math.Min(_device.Memories[i].EraseSectorSize, sizeToErase);
             _device.SendCmd_EraseMemory(baseAd, sectorSizeToErase);
             baseAd += sectorSizeToErase;
             sizeToErase -= sectorSizeToErase;
@@ -143,7 +143,7 @@ namespace SeldeVo
       return true;
     }
 
-    private void WerifyLastRecord()
+    private void VerifyLastRecord()
     {
       int reqAd;
       // Verify record
@@ -179,10 +179,10 @@ namespace SeldeVo
       {   
         switch (msg.Command)
         {
-          case (WBMsg.CMD)0x10: // CMD_UPGRADE_FW
+          case WBMsg.CMD.BOOTLOADER:
             switch (msg.SubCommand)
             {
-              case (WBMsg.SubCmd)0x02: // SubCmdUpgradeCode.WrMemErase
+              case WBMsg.SubCmd.BL_ERASE:
                 
                 if (_status == Status.Erasing)
                 {
@@ -210,7 +210,7 @@ namespace SeldeVo
                 }
                 break;
 
-              case (WBMsg.SubCmd)0x03: // SubCmdUpgradeCode.WrMemRead
+              case WBMsg.SubCmd.BL_READ:
                 if ( (_status == Status.Reading) )
                 {
                   // Verify values read
@@ -240,12 +240,12 @@ namespace SeldeVo
                   }
                 }
                 break;
-              case (WBMsg.SubCmd)0x04: // SubCmdUpgradeCode.WrMemWrite
+              case WBMsg.SubCmd.BL_WRITE:
                 if ( (_status == Status.Writing) )
                 {
                   if (_verify)
                   {
-                    WerifyLastRecord();
+                    VerifyLastRecord();
                   }
                   else
                   {
@@ -374,7 +374,7 @@ namespace SeldeVo
       if (_device.IsInRange(ad, record.DataLen))
       {
         // Split into smaller records if too large
-        int diff = _device.ExcedsDeviceRxBuffer(record.Data, _device.Protocol);
+        int diff = _device.ExceedsDeviceRxBuffer(record.Data, _device.Protocol);
         if (diff >= 0)
         {
           diff++;

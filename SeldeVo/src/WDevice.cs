@@ -256,15 +256,15 @@ namespace SeldeVo
                 // unit_base 250 gives 606,500,000 Hz, which is 606.5 MHz.
                 int ftmp = (data[index + 2] << 16) + (data[index + 1] << 8) + data[index + 0];
                 ftmp *= unit_base;
-                double start = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double start = Math.Round(ftmp / 1000000.0, 3);
 
                 ftmp = (data[index + 5] << 16) + (data[index + 4] << 8) + data[index + 3];
                 ftmp *= unit_base;
-                double stop = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double stop = Math.Round(ftmp / 1000000.0, 3);
 
                 ftmp = (data[index + 8] << 16) + (data[index + 7] << 8) + data[index + 6];
                 ftmp *= unit_base;
-                double step = Math.Round(((double)ftmp) / 1000000.0, 3);
+                double step = Math.Round(ftmp / 1000000.0, 3);
 
                 // The timeout is 16-bit little-endian, stored in bytes 9 and 10.
                 ftmp = (data[index + 10] << 8) + data[index + 9];
@@ -443,7 +443,7 @@ namespace SeldeVo
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Application Version
-                        _appVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                        _appVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
 
                         OnDataChanged(rxMsg);
                     }
@@ -453,7 +453,7 @@ namespace SeldeVo
                     if (rxMsg.PayloadSize == 3)
                     {
                         // Get device Bootloader Version
-                        _blVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                        _blVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
 
                         OnDataChanged(rxMsg);
                     }
@@ -462,11 +462,11 @@ namespace SeldeVo
                         // Get device Bootloader Version
                         if (_endianess == Endianess.Little)
                         {
-                            _blVersion = new Version((int)rxMsg.Payload[2], (int)rxMsg.Payload[1], (int)rxMsg.Payload[0]);
+                            _blVersion = new Version(rxMsg.Payload[2], rxMsg.Payload[1], rxMsg.Payload[0]);
                         }
                         else
                         {
-                            _blVersion = new Version((int)rxMsg.Payload[0], (int)rxMsg.Payload[1], (int)rxMsg.Payload[2]);
+                            _blVersion = new Version(rxMsg.Payload[0], rxMsg.Payload[1], rxMsg.Payload[2]);
                         }
 
                         OnDataChanged(rxMsg);
@@ -704,7 +704,7 @@ namespace SeldeVo
             Send(WBMsg.Create(WBMsg.CMD.ERRORS, _ad, null));
         }
 
-        public void SendCmd_ReadEventss()
+        public void SendCmd_ReadEvents()
         {
             Send(WBMsg.Create(WBMsg.CMD.EVENTS, _ad, null));
         }
@@ -872,13 +872,13 @@ namespace SeldeVo
         /// </summary>
         public void SendCmd_WriteGrHeader(byte ad, int gr, bool locked, bool hidden, string name, string descr)
         {
-            if (name.Length > 8)
+            if (name.Length > ChMem.Group.NAME_SIZE)
             {
-                throw new Exception(string.Format("Group name length exedes {0} chars", 8));
+                throw new Exception(string.Format("Group name length exedes {0} chars", ChMem.Group.NAME_SIZE));
             }
-            if (descr.Length > NR_ENUMERATE_BYTES)
+            if (descr.Length > ChMem.Group.DESCR_SIZE)
             {
-                throw new Exception(string.Format("Group description length exedes {0} chars", NR_ENUMERATE_BYTES));
+                throw new Exception(string.Format("Group description length exedes {0} chars", ChMem.Group.DESCR_SIZE));
             }
 
             byte[] payload = new byte[SERIAL_SIZE + descr.Length];
@@ -891,13 +891,13 @@ namespace SeldeVo
             if (locked) payload[1] &= 0xFD;
 
             int i;
-            int end_idx = Math.Min(8, name.Length);
+            int end_idx = Math.Min(ChMem.Group.NAME_SIZE, name.Length);
             for (i = 0; i < end_idx; i++)
             {
                 payload[2 + i] = (byte)name[i];
             }
 
-            for (i = end_idx; i < 8; i++)
+            for (i = end_idx; i < ChMem.Group.NAME_SIZE; i++)
             {
                 payload[2 + i] = (byte)0x20;
             }
@@ -978,19 +978,19 @@ namespace SeldeVo
             payload[0] = 0x00;
             payload[1] = (byte)ch;
 
-            if (name.Length < 8)
+            if (name.Length < ChMem.ChNameExp.NAME_LEN)
             {
-                for (int i = name.Length; i < 8; i++)
+                for (int i = name.Length; i < ChMem.ChNameExp.NAME_LEN; i++)
                 {
                     name += " ";
                 }
             }
-            else if (name.Length > 8)
+            else if (name.Length > ChMem.ChNameExp.NAME_LEN)
             {
-                name = name.Substring(0, 8);
+                name = name.Substring(0, ChMem.ChNameExp.NAME_LEN);
             }
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < ChMem.ChNameExp.NAME_LEN; i++)
             {
                 payload[2 + i] = (byte)name[i];
             }
@@ -1064,7 +1064,7 @@ namespace SeldeVo
         /// The layout is 2 bytes min MHz, 2 bytes max MHz, 4 bytes crystal kHz and 2 bytes R
         /// divider, each in device byte order. Only the low bytes of each field are copied.
         /// </summary>
-        public void SendCmd_WriteRfMemPll(SeldeVo.PllSetup pllSetup)
+        public void SendCmd_WriteRfMemPll(PllSetup pllSetup)
         {
             byte[] buf = new byte[11];
             buf[0] = 0x03;
@@ -1120,14 +1120,14 @@ namespace SeldeVo
                 if (_addressRange[i].EraseForUpgrade)
 	            {
                     int size;
-                    if (_addressRange[i].Size > _addressRange[i].ErasSectorSize)
+                    if (_addressRange[i].Size > _addressRange[i].EraseSectorSize)
                     {
                         // The block count uses integer division and is used only as the progress
                         // denominator.
-                        _erasingBlocks = _addressRange[i].Size / _addressRange[i].ErasSectorSize;
+                        _erasingBlocks = _addressRange[i].Size / _addressRange[i].EraseSectorSize;
                         // The first chunk stops at the next sector boundary. For example, sector
                         // 0x200 and base 0x1080 give 0x200 - 0x80 = 0x180 bytes.
-                        size = _addressRange[i].ErasSectorSize - (_addressRange[i].BaseAd % _addressRange[i].ErasSectorSize);
+                        size = _addressRange[i].EraseSectorSize - (_addressRange[i].BaseAd % _addressRange[i].EraseSectorSize);
                     }
                     else
                     {
@@ -1249,7 +1249,7 @@ namespace SeldeVo
         /// number of bytes over the limit. For example, 10 unescaped bytes on NETV2 give 8
         /// + 6 + 10 - 64 = -40.
         /// </summary>
-        internal int ExcedsDeviceRxBuffer(byte[] data, CommMgr.Protocol protocol)
+        internal int ExceedsDeviceRxBuffer(byte[] data, CommMgr.Protocol protocol)
         {
             int size = 0;
 
