@@ -2280,9 +2280,9 @@ namespace SeldeVo.MCR42
             _chMemWrManager.ReadChNamesExp();
         }
 
-        void IChMemManager.WriteChChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
+        void IChMemManager.WriteChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
         {
-            _chMemWrManager.WriteChChNamesExp(chNamesExp);
+            _chMemWrManager.WriteChNamesExp(chNamesExp);
         }
 
         ChMem IChMemManager.ChMem { get { return _chMemWrManager.ChMem; } }

@@ -398,7 +398,7 @@ namespace SeldeVo.MPR30Eng
             throw new SystemException("This device doesn't support channels name data table.");
         }
 
-        void IChMemManager.WriteChChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
+        void IChMemManager.WriteChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
         {
             throw new SystemException("This device doesn't support channels name data table.");
         }

@@ -277,7 +277,7 @@ namespace SeldeVo.MTK952
             throw new SystemException("This device doesn't support channels name data table.");
         }
 
-        void IChMemManager.WriteChChNamesExp(System.Collections.Generic.Dictionary<int, ChMem.ChNameExp> chNamesExp)
+        void IChMemManager.WriteChNamesExp(System.Collections.Generic.Dictionary<int, ChMem.ChNameExp> chNamesExp)
         {
             // Always throws for this unit.
             throw new SystemException("This device doesn't support channels name data table.");

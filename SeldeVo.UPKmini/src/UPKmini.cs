@@ -393,7 +393,7 @@ namespace SeldeVo.UPKmini
         /// <returns>
         /// List of COM port numbers.
         /// </returns>
-        public static List<Int16> FindUPKminConnected()
+        public static List<Int16> FindUPKminiConnected()
         {
             List<Int16> lst = new List<Int16>();
             List<COMPortInfo> ports = null;

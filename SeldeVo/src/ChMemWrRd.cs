@@ -235,7 +235,7 @@ namespace SeldeVo
       _device.OnActivity(0, _nSentCmdCount, "Reading channel names memory...");
     }
 
-    public void WriteChChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
+    public void WriteChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp)
     {
       _nSentCmdCount = 0;
       _nRecRespCount = 0;

@@ -21,7 +21,7 @@ namespace SeldeVo
         void WriteChMem(ChMem chMem, bool verify, bool writeChNameExp);
         void ReadChMem(bool readChnameExp);
         void ReadChNamesExp();
-        void WriteChChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp);
+        void WriteChNamesExp(Dictionary<int, ChMem.ChNameExp> chNamesExp);
         #endregion
 
         #region Props & Vars

@@ -98,7 +98,7 @@ namespace QuavoNex.Forms
                         BkgActivityStart(Status.WritingDevChNameExpMem, 100);
                         // Writes the names just loaded from the file into the device's channel
                         // memory; this only runs if LoadChNameFile did not throw.
-                        memMgr.WriteChChNamesExp(memMgr.ChMem.ChNamesExp);
+                        memMgr.WriteChNamesExp(memMgr.ChMem.ChNamesExp);
                     }
                     catch (SystemException ex)
                     {

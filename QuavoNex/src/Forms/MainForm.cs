@@ -802,7 +802,7 @@ namespace QuavoNex.Forms
 					iChMemManager.WrDone += new ActivityDoneEventHandler (this.ChMemMgrWrDoneHandler);
 
 					BkgActivityStart(Status.WritingDevChNameExpMem, 100);
-					iChMemManager.WriteChChNamesExp(_chMem.ChNamesExp);
+					iChMemManager.WriteChNamesExp(_chMem.ChNamesExp);
 				}		
 			}
 		}
@@ -1270,7 +1270,7 @@ namespace QuavoNex.Forms
 				else
 				{
 					// Without a UPK300 the first UPKmini found on a COM port relays to the device.
-					List<Int16> ports = UPKmini.FindUPKminConnected();
+					List<Int16> ports = UPKmini.FindUPKminiConnected();
 
 					if (ports.Count == 0)
 					{
