@@ -361,17 +361,8 @@ namespace SeldeVo
                 // A group with no channels sent ends the activity on its header.
                 if (_nRecRespCount == _nSentCmdCount)
                 {
-                  Status done = _status;
-                  _status = Status.Idle;
-                  _device.OnActivity(1, 1, "Channels memory " + (done == Status.Reading ? "read." : "written."));
-                  if (done == Status.Reading)
-                  {
-                    OnAllChMemRead(ActivityResultCode.Success, "");
-                  }
-                  else
-                  {
-                    OnAllChMemWritten(ActivityResultCode.Success, "");
-                  }
+                  _device.OnActivity(1, 1, "Channels memory " + (_status == Status.Reading ? "read." : "written."));
+                  EndActivity();
                 }
               }
             }
@@ -419,19 +410,7 @@ namespace SeldeVo
                       msg1 += "written";
                     }
                     _device.OnActivity(1, 1, msg1);
-
-                    // Idle is set before the event handlers run, so one of them may start a new
-                    // read or write.
-                    Status done = _status;
-                    _status = Status.Idle;
-                    if (done == Status.Reading)
-                    {
-                      OnAllChMemRead(ActivityResultCode.Success, "");
-                    }
-                    else
-                    {
-                      OnAllChMemWritten(ActivityResultCode.Success, "");
-                    }
+                    EndActivity();
                   }
                   else
                   {
@@ -453,6 +432,24 @@ namespace SeldeVo
             }
           }
           break;
+      }
+    }
+
+    /// <summary>
+    /// Ends the running read or write. Idle is set before the event handlers run, so one of them
+    /// may start a new read or write.
+    /// </summary>
+    private void EndActivity()
+    {
+      Status done = _status;
+      _status = Status.Idle;
+      if (done == Status.Reading)
+      {
+        OnAllChMemRead(ActivityResultCode.Success, "");
+      }
+      else
+      {
+        OnAllChMemWritten(ActivityResultCode.Success, "");
       }
     }
 
