@@ -256,8 +256,6 @@ namespace QuavoNex.Classes
                 fileName = Path.Combine(
                     Path.GetDirectoryName(md5File),
                     split[1]);
-                //
-                sr.Close();
             }
 
             // verifico che il file esiste
